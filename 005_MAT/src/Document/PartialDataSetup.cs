@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using System.Runtime.InteropServices;
+using Common.Framework.ImportExport;
+using Common.Framework.Localisation;
+
+using MAT.ArrayUpdating;
+
+namespace MAT.Document
+{
+   [
+   Guid ("4C33D460-69D8-47EC-8F9C-C6A791033F3B"),
+   ClassInterface (ClassInterfaceType.None),
+   ComDefaultInterface (typeof (COM.IPartialDataSetup)),
+   ExportToFile (typeof (PartialDataSetup), "MAT.FileType_PartialDataSetup", "*.matpex"),
+   ComVisible (true),
+   LocalizedObject ("App.MAT.Project.Properties.DocumentItems", typeof(PartialDataSetup))
+   ]
+   public class PartialDataSetup : DataSetup, COM.IPartialDataSetup
+   {
+      #region Commonly used stuff
+      public override System.Boolean CanCopy 
+      { 
+         get 
+         {
+            return true; 
+         } 
+      }
+      
+      protected override void OnDelete()
+      {
+         foreach (DeviceInstance deviceInstance in Firmware.Project.DeviceInstances)
+         {
+            if (deviceInstance.PartialSetups.Contains(this))
+            {
+               deviceInstance.PartialSetups.Remove(this);
+            }
+         }
+
+         Firmware.PartialSetups.Remove(this);
+         // Inherited
+         base.OnDelete ();
+      }
+      public override Boolean CanPaste(Type pasteType)
+      {
+         return pasteType == typeof(DataSetupItem);
+      }
+
+
+      object COM.IPartialDataSetup.Items { [System.Diagnostics.DebuggerNonUserCode] get { return this.Items.ToArray (); } }
+      COM.IFirmware COM.IPartialDataSetup.Firmware { [System.Diagnostics.DebuggerNonUserCode] get { return this.Firmware; } }
+      #endregion // Commonly used stuff
+   }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace MAT.Document
+{
+    public class ValueChangedEventArgs : EventArgs
+    {
+        public readonly IDataSetupItem Item;
+        public readonly IValueGet ValueObject;
+
+        public ValueChangedEventArgs( IDataSetupItem item )
+        {
+            Item = item;
+        }
+
+        public ValueChangedEventArgs( IValueGet valueObject )
+        {
+            ValueObject = valueObject;
+        }
+    }
+}
