@@ -404,7 +404,7 @@ namespace Common.A2L
                     linePos = quoteEnd + 1;
                     bEscaped = true;
                 }
-                else if ((quoteEnd < line.Length-1) && (line[quoteEnd+1] == '\"'))
+                else if ((quoteEnd != -1) && (quoteEnd < line.Length-1) && (line[quoteEnd+1] == '\"'))
                 {
                     linePos = quoteEnd + 2;
                     bDoubleQuoted = true;
@@ -418,7 +418,7 @@ namespace Common.A2L
                     }
                     else
                     {
-                        restTheString = line.Substring(linePos);
+                        restTheString = line.Substring(startOfToken);
                     }
 
                     if (bEscaped)

@@ -10,7 +10,8 @@ namespace Common.A2L
         PBYTE = 1,
         PWORD = 2,
         PLONG = 3,
-        DIRECT = 4
+        DIRECT = 4,
+        Direct = DIRECT
     }
     public enum eA2LAttribute
     {
@@ -34,7 +35,12 @@ namespace Common.A2L
         MAP = 3,
         CUBOID = 4,
         VAL_BLK = 5,
-        ASCII = 6
+        ASCII = 6,
+        Value = VALUE,
+        Ascii = ASCII,
+        ValBlk = VAL_BLK,
+        VALUE_BLOCK = VAL_BLK,
+        Array = VAL_BLK
     }
     public enum eA2LConversionType
     {
@@ -43,7 +49,11 @@ namespace Common.A2L
         TAB_NOINTP = 2,
         TAB_VERB = 3,
         RAT_FUNC = 4,
-        FORM = 5
+        FORM = 5,
+        IDENTICAL = 6,
+        LINEAR = 7,
+        Identical = IDENTICAL,
+        Linear = RAT_FUNC
     }
     public enum eA2LDataSize
     {
@@ -66,7 +76,9 @@ namespace Common.A2L
         ROW_DIR = 2,
         ALTERNATE_WITH_X = 3,
         ALTERNATE_WITH_Y = 4,
-        ALTERNATE_CURVES = 5
+        ALTERNATE_CURVES = 5,
+        ColumnDir = COLUMN_DIR,
+        RowDir = ROW_DIR
     }
     public enum eA2LIndexOrder
     {
@@ -114,7 +126,20 @@ namespace Common.A2L
         DATATYPE_SIGNED = 16,
         DATATYPE_FLOAT = 32,
         DATASIZE = 15,
-        DATATYPE = 240
+        DATATYPE = 240,
+        Unknown = NotSet,
+        UByte = UBYTE,
+        SByte = SBYTE,
+        UWord = UWORD,
+        SWord = SWORD,
+        ULint = ULONG,
+        SLint = SLONG,
+        Float = FLOAT32_IEEE,
+        Double = FLOAT64_IEEE,
+        UInt = DATATYPE_UNSIGNED,
+        Int = DATATYPE_SIGNED,
+        SizeMask = DATASIZE,
+        TypeMask = DATATYPE
     }
     public enum eA2LDataTypeForUI
     {

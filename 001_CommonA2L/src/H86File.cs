@@ -70,7 +70,9 @@ namespace Common.A2L
         foreach(A2LMemorySegment segment in a2LModule.ModPar.MemorySegments)
         {
           A2LMemoryLayout mapping = new A2LMemoryLayout();
-          mapping.PrgType = segment.PrgType;
+          // A segment's CODE and DATA are a layout's PRG_CODE and PRG_DATA.
+          mapping.PrgType = segment.PrgType == eA2LPrgType.CODE ? eA2LPrgType.PRG_CODE :
+            segment.PrgType == eA2LPrgType.DATA ? eA2LPrgType.PRG_DATA : segment.PrgType;
           mapping.Address = segment.Address;
           mapping.Size = segment.Size;
           for (int j = 0; j < segment.Offsets.Length; j++)

@@ -165,7 +165,7 @@ namespace Common.Formatter
 			}
 
 			string text = "";
-			long lValue = (long)value;
+			long lValue = Math.Abs((long)value);
 			long lRest;
 			do
 			{
@@ -190,7 +190,8 @@ namespace Common.Formatter
 				text = "0" + text;
 			}
 
-			return text;
+			// Negative values carry a leading minus, so -5 in radix 2 gives '-000000101'.
+			return value <= -1 ? "-" + text : text;
 		}
 
 
@@ -210,6 +211,7 @@ namespace Common.Formatter
 
 			long value = 0;
 			text = text.ToUpper();
+			bool negative = text.StartsWith("-");
 
 			for (int iChar = 0; iChar < text.Length; iChar++)
 			{
@@ -227,7 +229,7 @@ namespace Common.Formatter
 				}
 			}
 
-			return value;
+			return negative ? -value : value;
 		}
 	}
 

@@ -40,23 +40,22 @@ namespace Common.Formatter
 		public double FromString(string text)
 		{
 			TimeSpan timeSpan;
+			string[] tokens = text.Split(':');
+			int hours;
+
+			// Hour counts are split into days first, because TimeSpan would read the hours of
+			// '25:01:01' as days; so that becomes '1.1:01:01', which is 90061 seconds.
+			if (tokens.Length == 3 && int.TryParse(tokens[0], out hours) && TimeSpan.TryParse(string.Format("{0}.{1}:{2}", hours / 24, hours % 24, string.Join(":", tokens, 1, tokens.Length - 1)), out timeSpan))
+			{
+				return timeSpan.Ticks / TimeSpan.TicksPerSecond;
+			}
 
 			if (TimeSpan.TryParse(text, out timeSpan))
 			{
 				return timeSpan.Ticks / TimeSpan.TicksPerSecond;
 			}
 
-			string[] tokens = text.Split(':');
-			int hours;
-
-			// Handles hour counts that TimeSpan rejects by splitting them into days, so '25:01:01'
-			// becomes '1.1:01:01', which is 90061 seconds. Anything else goes to double.Parse,
-			// which throws on non-numeric text.
-			if (tokens.Length == 3 && int.TryParse(tokens[0], out hours) && TimeSpan.TryParse(string.Format("{0}.{1}:{2}", hours / 24, hours % 24, string.Join(":", tokens, 1, tokens.Length - 1)), out timeSpan))
-			{
-				return timeSpan.Ticks / TimeSpan.TicksPerSecond;
-			}
-
+			// Anything else goes to double.Parse, which throws on non-numeric text.
 			return double.Parse(text);
 		}
 

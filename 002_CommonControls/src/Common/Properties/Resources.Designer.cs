@@ -133,5 +133,32 @@ namespace Common.Properties {
                 return ResourceManager.GetString("strGridObjectsSized", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An unexpected error occurred: {0} ... Do you want to continue working?.
+        /// </summary>
+        internal static string strExceptionCatched {
+            get {
+                return ResourceManager.GetString("strExceptionCatched", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An unexpected error occurred: {0} ... The application will now close..
+        /// </summary>
+        internal static string strExceptionCatchedAndExit {
+            get {
+                return ResourceManager.GetString("strExceptionCatchedAndExit", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An unexpected error occurred and could not be handled. Reports are in {0}. ....
+        /// </summary>
+        internal static string strExceptionHandlerFails {
+            get {
+                return ResourceManager.GetString("strExceptionHandlerFails", resourceCulture);
+            }
+        }
     }
 }
