@@ -13,7 +13,7 @@ namespace Common.Controls
 	{
         public virtual eHitTest HitTest(Control Control, Point MouseLocation)
         {
-            if (Control.Bounds.Contains(MouseLocation))
+            if (Control.ClientRectangle.Contains(MouseLocation))
                 return eHitTest.MouseMove;
             else
                 return eHitTest.NoWhere;
@@ -23,6 +23,11 @@ namespace Common.Controls
     //---------------------------------------------------------------
     public class ControlShapeRectangularAttribute : ControlShapeAttribute
     {
+        /// <summary>
+        /// Width in pixels of the edge band that sizes the control
+        /// </summary>
+        const int BorderWidth = 4;
+
         public ControlShapeRectangularAttribute()
         {
         }
@@ -36,6 +41,22 @@ namespace Common.Controls
                 MouseLocation.Y < 0 || MouseLocation.Y >= Control.Height)
                 return was;
 
+            // Near an edge the control is sized from that edge (a corner sizes two), elsewhere it
+            // is moved.
+            if (MouseLocation.X < BorderWidth) was |= eHitTest.SideLeft;
+            if (MouseLocation.X >= Control.Width - BorderWidth) was |= eHitTest.SideRight;
+            if (MouseLocation.Y < BorderWidth) was |= eHitTest.SideTop;
+            if (MouseLocation.Y >= Control.Height - BorderWidth) was |= eHitTest.SideBottom;
+            was |= (was == eHitTest.NoWhere) ? eHitTest.MouseMove : eHitTest.MouseSize;
+
+            switch (was & eHitTest.Sides)
+            {
+                case eHitTest.SideLeft: case eHitTest.SideRight: Control.Cursor = Cursors.SizeWE; break;
+                case eHitTest.SideTop: case eHitTest.SideBottom: Control.Cursor = Cursors.SizeNS; break;
+                case eHitTest.SideLeft | eHitTest.SideTop: case eHitTest.SideRight | eHitTest.SideBottom: Control.Cursor = Cursors.SizeNWSE; break;
+                case eHitTest.SideRight | eHitTest.SideTop: case eHitTest.SideLeft | eHitTest.SideBottom: Control.Cursor = Cursors.SizeNESW; break;
+                default: Control.Cursor = Cursors.SizeAll; break;
+            }
 			return was;
         }
     }

@@ -144,15 +144,25 @@ namespace Common.Controls
 				if (mGridControl == value)
 					return;
 				if (mGridControl != null)
+				{
 					this.Control.Disposed -= new System.EventHandler(Control_Disposed);
+					this.Control.Paint -= new System.Windows.Forms.PaintEventHandler(Control_Paint);
+				}
 				if (this.ScrollableControl!=null)
 					this.ScrollableControl.Scroll -= new System.Windows.Forms.ScrollEventHandler(ScrollableControl_Scroll);
 				mGridControl = value;
 				if (mGridControl != null)
+				{
 					this.Control.Disposed += new System.EventHandler(Control_Disposed);
+					this.Control.Paint += new System.Windows.Forms.PaintEventHandler(Control_Paint);
+				}
 				if (this.ScrollableControl!=null)
 					this.ScrollableControl.Scroll += new System.Windows.Forms.ScrollEventHandler(ScrollableControl_Scroll);
 			}
+		}
+		private void Control_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
+		{
+			Paint(e.Graphics, e.ClipRectangle);
 		}
 		private void ScrollableControl_Scroll(object sender, System.Windows.Forms.ScrollEventArgs e)
 		{

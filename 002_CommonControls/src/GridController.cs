@@ -9,7 +9,6 @@ using Microsoft.VisualBasic.Devices;
 using Common.Framework;
 using Common.Framework.CommandStack;
 using Common.Framework.Document;
-using SandDock.Win2K;
 using System.Threading;
 
 namespace Common.Controls

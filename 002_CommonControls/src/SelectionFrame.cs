@@ -17,6 +17,13 @@ namespace Common.Controls
 {
 	public partial class SelectionFrame : Form
 	{
+		/// <summary>
+		/// Marks the control whose Enabled state shows or hides the frame
+		/// </summary>
+		public interface ISelectionFrameParent
+		{
+		}
+
 		#region Events
 
 		public event EventHandler<MoveSelectionEventArgs> MoveSelection;
@@ -120,7 +127,7 @@ namespace Common.Controls
 				else if (mSelectionFrameParent.Enabled)
 				{
 					LayoutFrame(true);
-					ShowWindow(this.Handle, SW_SHOWNOACTIVATE);
+					this.Visible = true;
 				}
 			}
 		}
@@ -146,12 +153,13 @@ namespace Common.Controls
 
 		#endregion
 
-		#region Dlls
-		private const int SW_HIDE = 0;
-		private const int SW_SHOWNOACTIVATE = 4;
-		[DllImport("user32.dll")]
-		private static extern bool ShowWindow(IntPtr handle, int nShowCmd);
-		#endregion
+		/// <summary>
+		/// Showing the frame leaves the focus where it is.
+		/// </summary>
+		protected override bool ShowWithoutActivation
+		{
+			get { return true; }
+		}
 
 		#region Fields
 
@@ -246,7 +254,7 @@ namespace Common.Controls
 		{
 			// The window stays hidden while grips and bounds change, and is shown again at the end
 			// only if the parent is enabled.
-			ShowWindow(this.Handle, SW_HIDE);
+			this.Visible = false;
 
 			if (Owner == null) Owner = mOwnerControl.FindForm();
 			Rectangle bounds = mSelectionBounds;
@@ -304,7 +312,7 @@ namespace Common.Controls
 
 			if (mSelectionFrameParent.Enabled)
 			{
-				ShowWindow(this.Handle, SW_SHOWNOACTIVATE);
+				this.Visible = true;
 			}
 		}
 

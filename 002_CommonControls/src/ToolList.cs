@@ -17,7 +17,7 @@ namespace Common.Controls
 	{
 		public ToolList()
 		{
-			mColors = new SelectionColors(this, SelectionColors.eEffects.HasFocus | SelectionColors.eEffects.Selected);
+			mColors = new SelectionColors(this, SelectionColors.DefaultToolboxEffect);
 			InitializeComponent();
 			AutoScroll = true;
 		}

@@ -195,18 +195,9 @@ namespace Common.Framework.CommandStack
 
         public void Redo(int nestLevel)
         {
-            LinkedListNode<IUndoCommand> node = mCurrent != null ? mCurrent.Next : mCommandList.First;
-            if (node == null)
-                return;
-            IUndoCommand command = node.Value;
-            while (true)
-            {
-                node = node.Next;
-                if (node == null || node.Value.NestLevel <= nestLevel)
-                    break;
-                command = node.Value;
-            }
-            Redo(command);
+            // Redoes up to and including the next command of that nest level, so a group is
+            // redone together with its children.
+            Redo(RedoCommand(nestLevel));
         }
 
         public void Redo(IUndoCommand lastToRedo)

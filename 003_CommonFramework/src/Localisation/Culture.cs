@@ -94,8 +94,9 @@ namespace Common.Framework.Localisation
 		/// <param name="mi">Menu item to act on</param>
 		static void ChangeMenuItems(ComponentResourceManager Resources, MenuItem mi)
 		{
-			// apply ressources on the menu item
-			Resources.ApplyResources(mi, mi.Name);
+			// apply ressources on the menu item; items made by a control itself have no name
+			if (mi.Name != null)
+				Resources.ApplyResources(mi, mi.Name);
 
 			// iterate items
 			foreach (System.Windows.Forms.MenuItem miCurr in mi.MenuItems)

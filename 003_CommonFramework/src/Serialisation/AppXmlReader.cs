@@ -99,7 +99,7 @@ namespace Common.Framework.Serialisation
         {
             ClassTypeInfo classTypeInfo = ClassTypeInfos.GetTypeInfo(deserializeObject.GetType());
             classTypeInfo.SetParent(deserializeObject, mParents.Peek());
-            mParents.Push(this);
+            mParents.Push(deserializeObject);
 
             if (HasAttributes)
             {

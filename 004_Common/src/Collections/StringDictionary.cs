@@ -1,7 +1,9 @@
 /*
  * A Dictionary keyed and valued by strings, with the usual default and capacity constructors.
  */
+using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 
 namespace Common.Collections
 {
@@ -9,6 +11,7 @@ namespace Common.Collections
 
 	#endregion
 
+	[Serializable]
 	public class StringDictionary : Dictionary<string, string>
 	{
 		#region Construction
@@ -20,6 +23,12 @@ namespace Common.Collections
 
 		public StringDictionary(int capacity)
 			: base(capacity)
+		{
+		}
+
+
+		protected StringDictionary(SerializationInfo info, StreamingContext context)
+			: base(info, context)
 		{
 		}
 

@@ -1,0 +1,74 @@
+/*
+ * A tool window's content. Setting Manager puts the control into a dockable window of that docking
+ * manager, with the control's Guid, caption and dock location.
+ */
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using TD.SandDock;
+
+namespace Common.Controls
+{
+	public class DockableUserControl : UserControl
+	{
+		private DockableWindow mDockableWindow;
+		private Guid mGuid;
+		private ContainerDockLocation mDockLocation = ContainerDockLocation.Right;
+
+		[Browsable(false)]
+		public Guid Guid
+		{
+			get { return mGuid; }
+			set
+			{
+				mGuid = value;
+				if (mDockableWindow != null)
+					mDockableWindow.Guid = value;
+			}
+		}
+
+		[Browsable(false)]
+		public ContainerDockLocation DockLocation
+		{
+			get { return mDockLocation; }
+			set
+			{
+				mDockLocation = value;
+				if (mDockableWindow != null)
+					mDockableWindow.DockLocation = value;
+			}
+		}
+
+		/// <summary>
+		/// The caption of the tool window
+		/// </summary>
+		[Browsable(false)]
+		public string Caption
+		{
+			get { return Text; }
+			set
+			{
+				Text = value;
+				if (mDockableWindow != null)
+					mDockableWindow.Text = value;
+			}
+		}
+
+		[Browsable(false)]
+		public SandDockManager Manager
+		{
+			set
+			{
+				mDockableWindow = new DockableWindow(value, this, Text);
+				mDockableWindow.Guid = mGuid;
+				mDockableWindow.DockLocation = mDockLocation;
+			}
+		}
+
+		[Browsable(false)]
+		public DockableWindow DockableWindow
+		{
+			get { return mDockableWindow; }
+		}
+	}
+}
