@@ -66,6 +66,11 @@ namespace Common.A2L
         AUTO_FLASH_BACK = 64,
         FLASH_BACK = 128,
         DEFAULT = 256,
+        // The pages CCPConnection looks for: the working page in RAM, set up by the control
+        // unit, and the reference page in flash.
+        PageWorking = RAM,
+        PageGlobal = RAM_INIT_BY_ECU,
+        PageReference = FLASH,
       }
 
       // Parameters

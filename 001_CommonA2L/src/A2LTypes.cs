@@ -109,7 +109,8 @@ namespace Common.A2L
         EXCLUDE_FROM_FLASH = 8,
         PRG_CODE = 9,
         PRG_DATA = 10,
-        PRG_RESERVED = 11
+        PRG_RESERVED = 11,
+        DataSystemConstants = 12
     }
     public enum eA2LDataType
     {

@@ -44,7 +44,12 @@ namespace Common.Controls
     /// <summary>
     /// SideLeft|SideTop is 0x50, and (value &amp; Sides) != 0 tells whether any side was hit.
     /// </summary>
-    Sides = 0xf0
+    Sides = 0xf0,
+
+    /// <summary> Mouse is on the content of the shape. </summary>
+    Content = MouseInside,
+    /// <summary> The control itself handles the mouse: no grid operation. </summary>
+    HTCLIENT = NoWhere
   }
 
     public interface IControlShape

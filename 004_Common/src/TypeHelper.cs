@@ -29,9 +29,13 @@ namespace Common
 			}
 		}
 
+		/// <summary>
+		/// The first attribute of that type, the object's own before those of its base classes
+		/// </summary>
 		public static T GetAttribute<T>(object obj) where T : Attribute
 		{
-			return (T)System.Attribute.GetCustomAttribute(obj.GetType(), typeof(T), true);
+			object[] attributes = obj.GetType().GetCustomAttributes(typeof(T), true);
+			return attributes.Length == 0 ? null : (T)attributes[0];
 		}
 
 		public static Type GetType(string typeName)

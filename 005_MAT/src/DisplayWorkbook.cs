@@ -3,8 +3,6 @@ using System.Xml.Serialization;
 using Common;
 using Common.Framework;
 using Common.Framework.Document;
-using Common.Graphics;
-using Common.Graphics.Renderers;
 using MAT.Document;
 
 namespace MAT

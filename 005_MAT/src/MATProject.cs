@@ -24,6 +24,9 @@ namespace MAT
         // Enable Megaline super functions from License file
         public static readonly bool Megaline;
 
+        // Enable Velverix functions from License file
+        public static readonly bool Velverix;
+
         static MATProject()
         {
             // Register for opening a file stream
@@ -32,6 +35,7 @@ namespace MAT
             Common.Framework.Licensing.LicenseManager.Initialize(Path.Combine(System.Windows.Forms.Application.CommonAppDataPath, string.Format("{0}.matlic",
                 Path.GetFileNameWithoutExtension(System.Windows.Forms.Application.ExecutablePath))));
             Megaline = (Common.Framework.Licensing.LicenseManager.Current.GetLicense("Megaline") != null);
+            Velverix = (Common.Framework.Licensing.LicenseManager.Current.GetLicense("Velverix") != null);
             // Check for Megaline license
             Common.A2L.A2LMegaCharacteristic.IGNORE_A2L_READONLY = Megaline;
             Common.A2L.A2LMegaCharacteristic.EXTEND_INTERNAL_RW = Common.Framework.Licensing.LicenseManager.Current.GetLicense("EXTEND_INTERNAL_RW") != null;
@@ -138,18 +142,18 @@ namespace MAT
 
         #region IPluginMain Members
 
-        public static string FirmwareRepository { get { return App.Properties.Settings.FirmwareRepository; } }
+        public static string FirmwareRepository { get { return App.Properties.Settings.Current.FirmwareRepository; } }
 
         public static string LogFolder
         {
-            get { return App.Properties.Settings.LogFolder; }
-            set { App.Properties.Settings.LogFolder = value; }
+            get { return App.Properties.Settings.Current.LogFolder; }
+            set { App.Properties.Settings.Current.LogFolder = value; }
         }
 
         public static bool HistoryLogEnabled
         {
-            get { return App.Properties.Settings.HistoryLogEnabled; }
-            set { App.Properties.Settings.HistoryLogEnabled = value; }
+            get { return App.Properties.Settings.Current.HistoryLogEnabled; }
+            set { App.Properties.Settings.Current.HistoryLogEnabled = value; }
         }
         #endregion
 

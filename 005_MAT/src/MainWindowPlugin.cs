@@ -24,15 +24,10 @@ using TD.SandDock;
 using Common;
 using Common.Controls;
 using Common.Framework;
-using Common.Framework.Controls;
 using Common.Framework.Document;
-using Common.Framework.DataExchange;
 using Common.Framework.ImportExport;
 using Common.Framework.Licensing;
 using Common.Framework.Localisation;
-using Common.Framework.Plugin;
-using Common.Framework.Persist;
-using Common.Framework.Update;
 using Common.A2L;
 
 using MAT.GuiLayer;
@@ -1135,7 +1130,7 @@ namespace MAT
 
                     // The attribute builds the item from the attributed type, and the attribute is
                     // kept on the item for localization later.
-                    toolListItem = pair.Attribute.CreateToolListItem(pair.Type);
+                    toolListItem = (IToolListItem)pair.Attribute.CreateToolListItem(pair.Type);
                     toolListItem.Attribute = pair.Attribute;
                     navigationCategory.Controls[0].Controls.Add(toolListItem as Control);
                 }

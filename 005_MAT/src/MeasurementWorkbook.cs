@@ -68,7 +68,7 @@ namespace MAT
                 if (mText == value)
                     return;
 
-                using (new CommandStackFrame("Text", mText, string.Format("Change sheet name to '{0}'",mText)))
+                using (CreateCommandStackFrame("Text", mText, string.Format("Change sheet name to '{0}'",mText)))
                 {
                     mText = value;
                     OnPropertyChanged("Text", value);

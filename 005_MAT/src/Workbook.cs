@@ -9,28 +9,18 @@ using System.Xml;
 using System.Xml.Serialization;
 
 using MAT.Data;
-using MAT.Data.WildDeviceLinks;
 using MAT.Document;
-using MAT.Document.Send;
 using MAT.Gauges;
-using MAT.Graphics;
 
 using Common;
 using Common.Framework.CommandStack;
 using Common.Controls;
-using Common.Controls.PropertyGridSupport;
-using Common.Document;
 using Common.Framework;
-using Common.Hardware.Device;
-using Common.RuleBook;
-using Common.Services;
 using Common.Framework.Document;
 using Common.Framework.ImportExport;
 using Common.Framework.Localisation;
 using Common.Framework.Serialisation;
-using Common.Framework.Services;
 
-using SandDock;
 
 using App.Properties;
 

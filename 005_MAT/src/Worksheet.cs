@@ -13,21 +13,16 @@ using System.Drawing.Design;
 using System.Windows.Forms.Design;
 
 using MAT.Gauges;
-using MAT.Graphics;
 using MAT.Document;
 
 using Common;
 using Common.Controls;
-using Common.Document;
 using Common.Framework;
 using Common.Framework.ImportExport;
 using Common.Framework.Serialisation;
 using Common.Framework.Document;
 using Common.Framework.CommandStack;
-using Common.RuleBook;
 using Common.Framework.Localisation;
-using Common.Controls.PropertyGridSupport;
-using Common.Framework.Services;
 
 namespace MAT
 {

@@ -256,6 +256,14 @@ namespace Messir.Windows.Forms
             RoundedEdges = false;
         }
 
+        private static Color Blend(Color color, Color other, float amount)
+        {
+            return Color.FromArgb(
+                (int)(color.R + (other.R - color.R) * amount),
+                (int)(color.G + (other.G - color.G) * amount),
+                (int)(color.B + (other.B - color.B) * amount));
+        }
+
         protected override void OnRenderToolStripBackground(ToolStripRenderEventArgs e)
         {
             e.Graphics.FillRectangle(SystemBrushes.Control, e.AffectedBounds);
@@ -295,10 +303,11 @@ namespace Messir.Windows.Forms
                 }
             }
 
+            // Unselected tabs are shaded towards ControlDark, a little less under the mouse.
             Color back = tab.BackColor;
             if (!selected)
             {
-                back = ControlPaint.Dark(back, tab.Selected ? 0.02f : 0.08f);
+                back = Blend(back, SystemColors.ControlDark, tab.Selected ? 0.15f : 0.3f);
             }
             using (SolidBrush brush = new SolidBrush(back))
             {

@@ -27,7 +27,7 @@ namespace TD.SandDock
         private readonly Dictionary<ContainerDockLocation, DockSide> mSides = new Dictionary<ContainerDockLocation, DockSide>();
         private readonly Panel mDocumentArea;
         private readonly TabControl mDocumentTabs;
-        private readonly Button mCloseDocumentButton;
+        private readonly CloseBox mCloseDocumentButton;
         private DockControl mLastActiveTabbedDocument;
 
         public SandDockManager()
@@ -48,12 +48,8 @@ namespace TD.SandDock
             mDocumentTabs.SelectedIndexChanged += delegate { CheckActiveTabbedDocument(); };
             mDocumentTabs.MouseUp += DocumentTabs_MouseUp;
 
-            mCloseDocumentButton = new Button();
-            mCloseDocumentButton.Text = "\u00D7";
-            mCloseDocumentButton.FlatStyle = FlatStyle.Flat;
-            mCloseDocumentButton.FlatAppearance.BorderSize = 0;
+            mCloseDocumentButton = new CloseBox();
             mCloseDocumentButton.Size = new Size(18, 18);
-            mCloseDocumentButton.TabStop = false;
             mCloseDocumentButton.Visible = false;
             mCloseDocumentButton.Click += delegate
             {
@@ -541,6 +537,11 @@ namespace TD.SandDock
 
         private void CheckActiveTabbedDocument()
         {
+            // Pages that go away while the host is being disposed change nothing the program should hear of.
+            if (mDocumentTabs.Disposing || mDocumentTabs.IsDisposed || mDocumentArea.Disposing || mDocumentArea.IsDisposed)
+            {
+                return;
+            }
             DockControl active = ActiveTabbedDocument;
             if (active == mLastActiveTabbedDocument)
             {
@@ -811,6 +812,29 @@ namespace TD.SandDock
             else
             {
                 mSide.ActivateSelected();
+            }
+        }
+    }
+
+    /// <summary>A small cross that closes the active document when clicked.</summary>
+    internal class CloseBox : Control
+    {
+        internal CloseBox()
+        {
+            SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.UserPaint, true);
+            SetStyle(ControlStyles.Selectable, false);
+            TabStop = false;
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            e.Graphics.FillRectangle(SystemBrushes.Control, ClientRectangle);
+            Rectangle box = ClientRectangle;
+            box.Inflate(-5, -5);
+            using (Pen pen = new Pen(SystemColors.ControlText, 1.6f))
+            {
+                e.Graphics.DrawLine(pen, box.Left, box.Top, box.Right - 1, box.Bottom - 1);
+                e.Graphics.DrawLine(pen, box.Left, box.Bottom - 1, box.Right - 1, box.Top);
             }
         }
     }

@@ -33,7 +33,6 @@ namespace App
 
     using MAT.Controller;
     using MAT.Document;
-    using MATProject = MAT.MATProject.MATPlugin;
 
 
     public class MainWindow : Form, IMainView
@@ -225,14 +224,14 @@ namespace App
                     // Only when no data provider domain is set yet: the first workbook in the
                     // desktop section that implements IDataProviderDomain becomes the domain, and
                     // later documents leave an existing domain in place.
-                    if (MATProject.CurrentDomain == null)
+                    if (MAT.MATProject.MATPlugin.CurrentDomain == null)
                     {
                         DesktopSection ds = this.mDocument.GetSection(typeof(DesktopSection)) as DesktopSection;
                         foreach (MAT.IWorkbook wb in ds.Workbooks)
                         {
                             if (wb is IDataProviderDomain)
                             {
-                                MATProject.SetDataProviderDomain(wb as IDataProviderDomain);
+                                MAT.MATProject.MATPlugin.SetDataProviderDomain(wb as IDataProviderDomain);
                                 break;
                             }
                         }

@@ -1,7 +1,6 @@
 using Common.COM;
 using Common.Framework;
 using Common.Framework.Licensing;
-using Common.Framework.Perspectives;
 using MAT.Data;
 using MAT.Document;
 using MAT.Recording;

@@ -1,10 +1,6 @@
 namespace MAT.COM
 {
-    using App.Console.Dashboard;
-    using App.Controls.Input;
-    using App.Controls.Monitoring.Scalar;
     using MAT.Document;
-    using MAT.Text;
     using System;
     using System.Runtime.InteropServices;
 

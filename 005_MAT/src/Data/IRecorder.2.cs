@@ -21,6 +21,7 @@ namespace MAT.Data
         Connected = 0x0001,
         Measure = 0x0002,
         Available = 0x0080,
+        FlashingEnabled = 0x0100,
         /// <summary>
         /// Online is 0x0080 | 0x0001 | 0x0002 = 0x0083, so test it as (status &amp; Online) ==
         /// Online. Offline is zero, so HasFlag(Offline) is true for every status.

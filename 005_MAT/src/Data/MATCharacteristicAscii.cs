@@ -12,7 +12,7 @@ namespace MAT.Data
     [ClassInterface(ClassInterfaceType.None)]
     [ComVisible(true)]
     [ComDefaultInterface(typeof(ILabelAscii))]
-    public class MATCharacteristicAscii : MATCharacteristicScalar, ILabelAscii
+    public class MATCharacteristicAscii : MATCharacteristicScalar, ILabelAscii, IValueGetAscii
     {
         private DataSetupItemAscii mDataSetupItem = null;
         private byte[] mDataBuffer = null;

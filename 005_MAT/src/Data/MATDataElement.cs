@@ -23,7 +23,7 @@ namespace MAT.Data
     /// value, limit and conversion members, while this class owns event wiring, label tracking and
     /// disposal.
     /// </summary>
-    public abstract class MATDataElement : SmartObject, ILabel
+    public abstract class MATDataElement : SmartObject, ILabel, IDataElement, IRawDataGet
     {
         #region Constructor
 

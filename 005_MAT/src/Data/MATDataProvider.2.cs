@@ -11,9 +11,7 @@ using MAT.Comm;
 using MAT.Document;
 using Common;
 using Common.A2L;
-using Common.AppFramework;
 using App;
-using Common.ServiceAgent;
 using Common.Framework;
 
 namespace MAT.Data
@@ -319,7 +317,7 @@ namespace MAT.Data
             try
             {
                 MATCharacteristic characteristic = null;
-                HistoryEntry.OnLoggingHandler handler = delegate(HistoryEntry entry, CancelEventArgs e)
+                HistoryEntry.OnLoggingHandler handler = delegate(HistoryEntry entry, System.ComponentModel.CancelEventArgs e)
                 {
                     ValueChangedHistoryEntry valueChangedEntry = entry as ValueChangedHistoryEntry;
                     e.Cancel = (valueChangedEntry != null && valueChangedEntry.Label == characteristic.Name);

@@ -7,7 +7,6 @@ using Common;
 using A2L = Common.A2L;
 
 using MAT.Document;
-using MAT.OM;
 using MAT.COM;
 using MAT.Comm;
 

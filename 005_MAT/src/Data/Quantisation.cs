@@ -50,7 +50,7 @@ namespace MAT.Data
     /// <param name="nullOffset"></param>
     /// <param name="unitTranslator"></param>
     /// <returns></returns>
-    public static Quantisation Get( eType type, Double[] args, Double nullOffset, IUnitTranslator unitTranslator )
+    public static Quantisation Get( eType type, Double[] args = null, Double nullOffset = 0, IUnitTranslator unitTranslator = null )
     {
         switch( type )
         {

@@ -85,6 +85,16 @@ namespace MAT.Data
       return o;
     }
 
+    public static sLocalSample operator ++(sLocalSample o)
+    {
+      return o + 1;
+    }
+
+    public static sLocalSample operator --(sLocalSample o)
+    {
+      return o - 1;
+    }
+
     public static bool operator ==(sLocalSample o1, sLocalSample o2)
     {
       return o1.Pos == o2.Pos;

@@ -6,7 +6,6 @@ using Common;
 using MAT.COM;
 using Common.A2L;
 using MAT.Comm;
-using Common.Formatters;
 using MAT.GuiLayer;
 using Common.Framework;
 

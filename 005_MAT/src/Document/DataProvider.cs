@@ -14,7 +14,6 @@ using Common;
 using Common.Framework;
 using Common.Framework.Document;
 using Common.Framework.ImportExport;
-using Common.Framework.Command;
 using Common.Framework.Localisation;
 using MAT.Data;
 using MAT.Document;
@@ -107,7 +106,7 @@ namespace MAT.Document
                 if (mUrl == value)
                     return;
 
-                using (new CommandStackFrame("Url", mUrl, "<notext>"))
+                using (CreateCommandStackFrame("Url", mUrl, "<notext>"))
                 {
                     mUrl = value;
                     OpenDataProvider();
@@ -140,7 +139,7 @@ namespace MAT.Document
                 if (mColor == value)
                     return;
 
-                using (new CommandStackFrame("Color", mColor, string.Format(Resources.strUndoColorChange, Name)))
+                using (CreateCommandStackFrame("Color", mColor, string.Format(Resources.strUndoColorChange, Name)))
                 {
                     mColor = value;
                     OnPropertyChanged("Color", mColor);

@@ -85,7 +85,15 @@ namespace MAT.Document
 
         public override object Clone()
         {
-            return Clone((DataSetup)GetType().GetConstructor(Type.EmptyTypes).Invoke(null), true);
+            return Clone(false);
+        }
+
+        /// <summary>
+        /// bAll also copies what makes the setup what it is, such as being a default setup
+        /// </summary>
+        public object Clone(bool bAll)
+        {
+            return Clone((DataSetup)GetType().GetConstructor(Type.EmptyTypes).Invoke(null), bAll);
         }
 
         /// <summary>

@@ -529,7 +529,7 @@ namespace MAT.Document
                 // We need to ensure that the value gets applied here whether it has been changed or not.
                 // Setting this logging handler ensures that value changed history entries do not
                 // get logged.
-                HistoryEntry.OnLoggingHandler la = delegate(HistoryEntry entry, CancelEventArgs e)
+                HistoryEntry.OnLoggingHandler la = delegate(HistoryEntry entry, System.ComponentModel.CancelEventArgs e)
                 {
                     ValueChangedHistoryEntry ve = entry as ValueChangedHistoryEntry;
                     e.Cancel = (ve != null);

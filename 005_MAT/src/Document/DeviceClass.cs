@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using Common;
 using Common.Framework.Document;
-using MAT.Plugin.Framework;
 using Common.A2L;
 using MAT.Types;
 using System.Xml.Serialization;
 using Common.Framework;
 using System.Runtime.InteropServices;
 using MAT.COM;
-using Common.GraphicalText;
 using Common.Framework.Localisation;
 using System.Windows.Forms;
 

@@ -20,7 +20,6 @@ using System.IO;
 using System.Threading;
 
 using Common;
-using Common.Reporting;
 using Common.A2L;
 using Common.Framework;
 using Common.Framework.Document;
@@ -28,7 +27,6 @@ using Common.Framework.Localisation;
 
 using MAT;
 using MAT.Data;
-using MAT.Measurement;
 
 namespace MAT.Document
 {

@@ -16,10 +16,8 @@ using Common.Controls;
 using Common.Framework.Document;
 using Common.Framework.ImportExport;
 using Common.Framework.Localisation;
-using Common.Framework.CommandHandler;
 
 using MAT.Data;
-using MAT.A2L;
 
 namespace MAT.Document
 {
@@ -369,9 +367,9 @@ namespace MAT.Document
                 return true;
             if (typeof(MAT.Document.DisplayMessage).IsAssignableFrom(pasteType))
                 return true;
-            if (Parent is DocumentItemBase)
+            if (Parent is DocumentItem)
             {
-                if ((Parent as DocumentItemBase).CanPaste(pasteType))
+                if ((Parent as DocumentItem).CanPaste(pasteType))
                     return true;
             }
 
@@ -390,9 +388,9 @@ namespace MAT.Document
                 Messages.Add(pasteObject as MAT.Document.DisplayMessage);
                 return true;
             }
-            if (Parent is DocumentItemBase)
+            if (Parent is DocumentItem)
             {
-                if ((Parent as DocumentItemBase).Paste(pasteObject))
+                if ((Parent as DocumentItem).Paste(pasteObject))
                     return true;
             }
 

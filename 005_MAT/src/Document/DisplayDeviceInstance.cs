@@ -14,10 +14,7 @@ namespace MAT.Document
     using Common.Framework.CommandStack;
     using Common.Framework.Document;
     using Common.Framework.ImportExport;
-    using Common.Framework.UIXml;
-    using MATProject;
     using System.IO.Ports;
-    using Common.Framework.Document.Attributes;
     using System.Runtime.InteropServices;
     using global::App;
     using System.Windows.Forms;
@@ -538,7 +535,7 @@ namespace MAT.Document
             {
                 base.Write(stream);
                 DisplayElementValue element = DisplayElement as DisplayElementValue;
-                if (element.NumberFormat == DisplayElementValue.NumberFormatKind.Auto)
+                if (element.NumberFormat == DisplayElementValue.NumberFormatKind.Decimal)
                     stream.WriteByte((byte)(element.NumberLength << 4 | element.NumberDecimals));
                 else
                     stream.WriteByte((byte)element.NumberFormat);

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using Common.Framework.Localisation;
 using Common.Framework.Document;
-using Common.Framework.Localisation.Runtime;
 using System.Xml.Serialization;
 using Common;
 using System.Drawing;

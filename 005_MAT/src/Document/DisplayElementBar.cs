@@ -1,9 +1,7 @@
 using System.ComponentModel;
 using Common.Framework.Localisation;
 using Common.Framework.Document;
-using Common.Framework.Localisation.Runtime;
 using Common.Framework.ImportExport;
-using Common.Framework.Licence;
 using Common;
 
 namespace MAT.Document

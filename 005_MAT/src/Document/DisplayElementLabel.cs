@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Common.Framework.Localisation;
 using MAT.Gauges;
 using Common.Framework.Document;
-using Common.Framework.Localisation.Runtime;
 using System.Xml.Serialization;
 using Common;
 

@@ -2,7 +2,7 @@ using System.Xml.Serialization;
 using System;
 using Common.A2L;
 using System.Collections.Generic;
-using Common.ComponentModel;
+using Common;
 
 namespace MAT.Document
 {

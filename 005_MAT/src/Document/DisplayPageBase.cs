@@ -352,7 +352,7 @@ namespace MAT.Document
             {
                 return true;
             }
-            else if ((Parent is DocumentItemBase) && (Parent as DocumentItemBase).CanPaste(pasteType))
+            else if ((Parent is DocumentItem) && (Parent as DocumentItem).CanPaste(pasteType))
             {
                 return true;
             }
@@ -379,7 +379,7 @@ namespace MAT.Document
 
                 return true;
             }
-            else if ((Parent is DocumentItemBase) && (Parent as DocumentItemBase).Paste(pasteChild))
+            else if ((Parent is DocumentItem) && (Parent as DocumentItem).Paste(pasteChild))
             {
                 return true;
             }

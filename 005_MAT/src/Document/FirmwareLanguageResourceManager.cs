@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Xml;
-using Common.Framework.Settings;
 using System.Globalization;
 
 namespace MAT.Document

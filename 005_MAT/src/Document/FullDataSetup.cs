@@ -291,7 +291,7 @@ namespace MAT.Document
 				return;
 			}
 
-			A2LRecordLayoutFncValues fncValues = characteristic.RecordLayout.FncValues;
+			A2LFncValues fncValues = characteristic.RecordLayout.FncValues;
 			bool supportedLayout = fncValues.Position == 1 &&
 				(fncValues.IndexMode == eA2LIndexMode.ColumnDir || fncValues.IndexMode == eA2LIndexMode.RowDir) &&
 				fncValues.AddrType == eA2LAddrType.Direct;

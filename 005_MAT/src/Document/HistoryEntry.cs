@@ -245,13 +245,13 @@ namespace MAT.Document
         return;
       }
 
-      String fileName = string.Format ("{0}\\{1}.txt", App.Properties.Settings.LogFolder, HistoryLogSource.Name);
+      String fileName = Path.Combine (App.Properties.Settings.Current.LogFolder, HistoryLogSource.Name + ".txt");
       try
       {
         // Directory needs to be there, otherwise stream writer creation will fail
-        if (!Directory.Exists (App.Properties.Settings.LogFolder))
+        if (!Directory.Exists (App.Properties.Settings.Current.LogFolder))
         {
-          Directory.CreateDirectory (App.Properties.Settings.LogFolder);
+          Directory.CreateDirectory (App.Properties.Settings.Current.LogFolder);
         }
 
         // This is a new instrument startup

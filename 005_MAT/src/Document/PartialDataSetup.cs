@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using Common.Framework.ImportExport;
 using Common.Framework.Localisation;
 
-using MAT.ArrayUpdating;
 
 namespace MAT.Document
 {

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 
 using System.Xml.Serialization;
-using Common.Framework.Console;
 using Common.Framework.ImportExport;
 using Common.Framework.Document;
 using Common.Framework;
 using Common;
-using MAT.ArrayUpdating;
 
 
 namespace MAT.Document

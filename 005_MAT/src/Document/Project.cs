@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using System.Xml.Serialization;
 using Common.Framework.ImportExport;
-using MAT.ArrayUpdating;
 using Common;
 using Common.Framework.Document;
 

@@ -7,7 +7,6 @@ using Common;
 using Common.A2L;
 using Common.Framework.Localisation;
 using Common.Framework.Document;
-using Common.Framework.JobManagement;
 using Common.Framework;
 using System.Xml.Serialization;
 
@@ -43,7 +42,7 @@ namespace MAT.Document
 			characteristic.Description = Description;
 			characteristic.Type = eA2LCharacteristicKind.VALUE;
 			A2LFncValues fncValues = characteristic.RecordLayout.FncValues;
-			fncValues.DataType = DataType;
+			fncValues.DataType = (eA2LDataType)DataType;
 			fncValues.Position = 1;
 			fncValues.AddrType = eA2LAddrType.DIRECT;
 			fncValues.IndexMode = eA2LIndexMode.COLUMN_DIR;

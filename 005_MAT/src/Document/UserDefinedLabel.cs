@@ -5,7 +5,6 @@ using Common;
 using Common.A2L;
 using Common.Framework.Document;
 using Common.Framework.Localisation;
-using Common.Framework.ViewMonitor;
 using Common.Framework;
 using System.Xml.Serialization;
 

@@ -7,7 +7,6 @@ using Common;
 using Common.A2L;
 using Common.Framework.Localisation;
 using Common.Framework.Document;
-using Common.Framework.JobManagement;
 using Common.Framework;
 using System.Xml.Serialization;
 
@@ -34,7 +33,7 @@ namespace MAT.Document
 
          measurement.Name = Name;
          measurement.Address = Address;
-         measurement.DataType = DataType;
+         measurement.DataType = (eA2LDataType)DataType;
          measurement.Description = Description;
  
          Double lowerLimit, upperLimit;

@@ -5,13 +5,12 @@
 using System;
 using Common;
 using System.Windows.Forms;
-using Common.Controls.Data;
 using MAT.Data;
 using Common.A2L;
 
 namespace MAT.Document
 {
-    public class ValueChangedEventArgs : EventArgs
+    public partial class ValueChangedEventArgs : EventArgs
     {
         public bool FromUI;
 

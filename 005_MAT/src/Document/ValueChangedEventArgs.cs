@@ -2,7 +2,7 @@ using System;
 
 namespace MAT.Document
 {
-    public class ValueChangedEventArgs : EventArgs
+    public partial class ValueChangedEventArgs : EventArgs
     {
         public readonly IDataSetupItem Item;
         public readonly IValueGet ValueObject;

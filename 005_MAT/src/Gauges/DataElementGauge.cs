@@ -10,8 +10,6 @@ using IDataChannel = MAT.Data.IDataChannel;
 using DataChannelLocker = MAT.Data.DataChannelLocker;
 using System.Drawing.Design;
 using Common.Framework.Document;
-using ComLocale = Common.Framework.Localisation.Locale;
-using ComResources = Common.Framework.Resources;
 
 namespace MAT.Gauges
 {

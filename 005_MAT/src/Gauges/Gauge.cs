@@ -10,9 +10,6 @@ using Common.Framework.Localisation;
 using Common.Controls;
 using System.Drawing.Design;
 using System.Xml.Serialization;
-using Common.Framework.Localisation.Runtime;
-using Common.Controls.Dialogs;
-using Common.Framework.Licence;
 using System.Drawing;
 using System.Windows.Forms;
 

@@ -5,10 +5,8 @@ using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using App.Properties;
 using MAT.Document;
-using Controls;
 using Common.Framework.Localisation;
 using Common;
-using Common.Framework.DataTypes;
 
 namespace MAT.Gauges
 {

@@ -38,7 +38,7 @@ namespace MAT.Gauges
 		{
 			if (pasteChild is IGauge && pasteChild is ICloneable)
 			{
-				(this as IGaugeContainer).Gauges.Add(pasteChild as IGauge);
+				this.Gauges.Add(pasteChild as IGauge);
 				(pasteChild as IDocumentItem).Select();
 				return true;
 			}

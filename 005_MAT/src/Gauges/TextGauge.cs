@@ -3,12 +3,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Design;
 using MAT.Document;
-using Controls;
 using App.Properties;
 using Common.Framework.Localisation;
 using Common;
-using Common.Framework.Subscribe;
-using Common.Framework.DataTypes;
 
 namespace MAT.Gauges
 {    

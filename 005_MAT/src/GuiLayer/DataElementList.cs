@@ -11,8 +11,6 @@ using Common;
 using Common.Controls;
 
 using MAT.Document;
-using MAT.App;
-using App = MAT.App.Window;
 
 using MAT.Data;
 
@@ -60,7 +58,7 @@ namespace MAT.GuiLayer
 
 	    private void InitializeComponent2()
         {
-            mColors = new SelectionColors(this, SelectionColors.eEffects.DrawSelect |  SelectionColors.eEffects.DrawMouseOver);
+            mColors = new SelectionColors(this, SelectionColors.eEffects.GradientEffect |  SelectionColors.eEffects.MouseOverEffect);
 
             this.Guid = GUID;
 
@@ -554,14 +552,14 @@ namespace MAT.GuiLayer
 
             if (e.ItemIndex == mMouseOverIndex)
             {
-                state |= mMouseDown ? SelectionColors.eState.MouseButtonDown : SelectionColors.eState.MouseOnly;
+                state |= mMouseDown ? SelectionColors.eState.MouseDown : SelectionColors.eState.MouseOver;
             }
 
             if (e.Item.Selected) state |= SelectionColors.eState.Selected;
 
             if (e.Item.Focused) state |= SelectionColors.eState.Focused;
 
-            if (mListView.Focused) state |= SelectionColors.eState.ParentFocused;
+            if (mListView.Focused) state |= SelectionColors.eState.HasFocus;
 
 
             mColors.DrawBackground(e.Graphics, e.Bounds, state);

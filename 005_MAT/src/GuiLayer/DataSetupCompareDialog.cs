@@ -66,10 +66,10 @@ namespace MAT.GuiLayer
     }
     protected override void OnLoad(EventArgs e)
     {
-      if (!MAT.App.Properties.Settings.Current.DataSetupCompareDialog_Size.IsEmpty)
+      if (!App.Properties.Settings.Current.DataSetupCompareDialog_Size.IsEmpty)
       {
-        this.Size = MAT.App.Properties.Settings.Current.DataSetupCompareDialog_Size;
-        this.Location = MAT.App.Properties.Settings.Current.DataSetupCompareDialog_Location;
+        this.Size = App.Properties.Settings.Current.DataSetupCompareDialog_Size;
+        this.Location = App.Properties.Settings.Current.DataSetupCompareDialog_Location;
       }
       base.OnLoad(e);
     }
@@ -77,7 +77,7 @@ namespace MAT.GuiLayer
     {
       if (this.DialogResult != DialogResult.OK)
       {
-        if (this.dgwMain.ItemWasChanged && (MessageBox.Show(MAT.App.Properties.Resources.strDiscardChanges, this.Text,
+        if (this.dgwMain.ItemWasChanged && (MessageBox.Show(App.Properties.Resources.strDiscardChanges, this.Text,
                                              MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) != DialogResult.Yes))
         {
           e.Cancel = true;
@@ -89,9 +89,9 @@ namespace MAT.GuiLayer
 
     protected override void OnClosed(System.EventArgs e)
     {
-      MAT.App.Properties.Settings.Current.DataSetupCompareDialog_Location = this.Location;
-      MAT.App.Properties.Settings.Current.DataSetupCompareDialog_Size = this.Size;
-      MAT.App.Properties.Settings.Current.Save();
+      App.Properties.Settings.Current.DataSetupCompareDialog_Location = this.Location;
+      App.Properties.Settings.Current.DataSetupCompareDialog_Size = this.Size;
+      App.Properties.Settings.Current.Save();
       base.OnClosed(e);
     }
     #endregion

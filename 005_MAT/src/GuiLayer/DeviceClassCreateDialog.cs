@@ -6,7 +6,6 @@ using System.IO;
 
 using Common;
 using Common.A2L;
-using Common.Forms;
 using Common.Framework.Document;
 using Common.Framework.CommandStack;
 using Common.Framework.ImportExport;

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using MAT.Document;
 using Common.Framework.Document;
 using Common.Framework.CommandStack;
-using Common.Framework.Licence;
 using Common.Controls;
 
 namespace MAT.GuiLayer
@@ -244,6 +243,7 @@ namespace MAT.GuiLayer
 
         Rectangle IGridItemControl.Bounds
         {
+            get { return Bounds; }
             set { Bounds = value; }
         }
         #endregion

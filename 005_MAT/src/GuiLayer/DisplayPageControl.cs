@@ -1,14 +1,9 @@
 using System.Windows.Forms;
 
 using MAT.Document;
-using MAT.Undo;
 using Common.Controls;
 using Common.Framework.Document;
-using Common.Framework.UndoRedo;
 using System.ComponentModel;
-using MAT.OCTOPUS;
-using MAT.OCTOPUS.Plugins;
-using MAT.DataCollection;
 
 namespace MAT.GuiLayer
 {

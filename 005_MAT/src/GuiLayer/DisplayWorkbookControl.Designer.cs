@@ -7,7 +7,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using App = MATPlugin.App;
 
 using Common;
 using Common.Framework;
@@ -15,10 +14,8 @@ using Common.Framework.Document;
 
 using TD.SandDock;
 using Common.Controls;
-using Common.Controls.SelectionFrame;
+using static Common.Controls.SelectionFrame;
 
-using MAT.Framework.Document;
-using MAT.Framework;
 using MAT.Document;
 
 namespace MAT.GuiLayer

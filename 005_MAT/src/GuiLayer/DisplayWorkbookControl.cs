@@ -15,18 +15,16 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.IO;
 
-using App = MATPlugin.App;
 
 using Common;
 using Common.Framework;
 using Common.Framework.Document;
+using Common.Framework.CommandStack;
 
 using TD.SandDock;
 using Common.Controls;
-using Common.Controls.SelectionFrame;
+using static Common.Controls.SelectionFrame;
 
-using MAT.Framework.Document;
-using MAT.Framework;
 using MAT.Document;
 
 namespace MAT.GuiLayer
@@ -344,16 +342,12 @@ namespace MAT.GuiLayer
             {
                 this.Enabled = true;
 
-                MATProject project = MATProject.Megaline;
-
                 this.mWorkbook.PlugIn.EnumToolboxItems (typeof (DisplayPageBaseControl));
 
                 this.mWorkbook.Document.MainView.SelectLayout (this.mWorkbook.PlugIn.MATLayoutName);
             }
             else
             {
-                MATProject project = MATProject.Megaline;
-
                 this.Enabled = false;
             }
         }

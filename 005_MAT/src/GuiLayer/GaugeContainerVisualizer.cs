@@ -4,7 +4,6 @@ using System.ComponentModel;
 
 using Common.Collections;
 using Common.Controls;
-using Common.Framework.Modification;
 using Common.Framework.Document;
 
 using MAT.Gauges;

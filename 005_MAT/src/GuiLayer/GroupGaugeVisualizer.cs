@@ -94,6 +94,7 @@ namespace MAT.GuiLayer
 
         Rectangle IGridItemControl.Bounds
         {
+            get { return this.Bounds; }
             set
             {
                 this.Bounds = value;

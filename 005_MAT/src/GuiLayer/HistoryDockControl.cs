@@ -1,7 +1,6 @@
 using Common.Controls;
 using Common.Framework.Document;
 using Common.Framework.Localisation;
-using Common.Framework.OptionsPages;
 using MAT.Document;
 using System;
 using System.ComponentModel;

@@ -11,7 +11,6 @@ using Common.Framework.CommandStack;
 using Common.Framework.Document;
 using MAT.Document;
 using MAT.GuiLayer.PropertyView;
-using SectionBorders;
 
 namespace MAT.GuiLayer
 {

@@ -8,17 +8,12 @@ using System.Drawing;
 
 
 using Common.Framework;
-using Common.Framework.Commands;
 using Common.Framework.Document;
 using Common.Framework.Localisation;
-using Common.Framework.Session;
 using Common.Controls;
-using Common.SmartControls.PropertyGrid;
-using Common.SmartControls.Menu.CommandTool;
 using Common;
 
 using MAT.Recording;
-using MAT.Recording.Operations;
 
 using MAT.Document;
 using MAT.Data;
@@ -186,14 +181,14 @@ namespace MAT.GuiLayer
             }
 
             RecordingSetup newMeasurement = new RecordingSetup();
-            newMeasurement.Text = MAT.GuiLayer.App.Properties.Resources.strNewMeasurementWorkbook;
+            newMeasurement.Text = App.Properties.Resources.strNewMeasurementWorkbook;
             if (folder != null)            
                 folder.Items.Add(newMeasurement);
             else if (setup != null)
                 (setup.Parent as RecordingSetupFolder).Items.Add(newMeasurement);
             else
             {
-               folder = new RecordingSetupFolder(MAT.GuiLayer.App.Properties.Resources.strNewRecordingSetupFolder);
+               folder = new RecordingSetupFolder(App.Properties.Resources.strNewRecordingSetupFolder);
                 Project.RecordingSetupFolder.Folders.Add(folder);
                 folder.Items.Add(newMeasurement);
             }
@@ -943,7 +938,7 @@ namespace MAT.GuiLayer
 
         private void tsbCreateFolder_Click(object sender, EventArgs e)
         {
-            RecordingSetupFolder folder = new RecordingSetupFolder(MAT.GuiLayer.App.Properties.Resources.strNewRecordingSetupFolder);
+            RecordingSetupFolder folder = new RecordingSetupFolder(App.Properties.Resources.strNewRecordingSetupFolder);
             Project.RecordingSetupFolder.Folders.Add(folder);
         }
 

@@ -5,12 +5,9 @@ using System.Drawing;
 using System.Windows.Forms;
 using Common;
 using Common.Framework;
-using Common.Framework.Resource;
 using Common.Framework.Document;
 using Common.Framework.CommandStack;
 using Common.Framework.Localisation;
-using Common.Framework.Msg;
-using Common.Framework.ModelessDialog;
 using Common.Controls;
 using MAT.Document;
 
@@ -315,7 +312,7 @@ namespace MAT.GuiLayer
             return tf == null ? null : tf.DataObject;
         }
 
-        private void cmnContextMenu_Opening(object sender, CancelEventArgs e)
+        private void cmnContextMenu_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
             TreeNode node = GetTreeNode(cmnContextMenu);
             if (node == null)
@@ -583,7 +580,7 @@ namespace MAT.GuiLayer
             }
         }
 
-        private void cmnPartialDataSetup_Opening(object sender, CancelEventArgs e)
+        private void cmnPartialDataSetup_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
             TreeNode node = GetTreeNode(sender);
             bool bHasDeviceInstance = node != null && !(node.Parent.Parent is TreeNodeFirmware);

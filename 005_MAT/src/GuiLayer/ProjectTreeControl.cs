@@ -25,7 +25,7 @@ namespace MAT.GuiLayer
       InitializeComponent();
       this.imlProjectTree.Images.Clear();
       this.imlProjectTree.ImageSize = new Size(16, 16);
-      this.imlProjectTree.Images.AddStrip(MAT.App.Properties.Resources.ProjectTreeImageList);
+      this.imlProjectTree.Images.AddStrip(App.Properties.Resources.ProjectTreeImageList);
       this.ImageList = imlProjectTree;
 
       this.AllowDrop = true;

@@ -3,10 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using Common.Firmware;
 using Common.Framework;
-using Common.Framework.Firmware;
-using Common.Framework.Modification;
 using Common.Framework.Document;
 using Common.Framework.Localisation;
 using Common.Controls;

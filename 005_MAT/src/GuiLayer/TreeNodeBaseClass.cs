@@ -10,9 +10,9 @@ using Common.Framework;
 using Common;
 
 using App.Properties;
+using static MAT.MATPlugin;
 using System.Collections;
 
-using MATPlugin;
 using System.Linq;
 
 namespace MAT.GuiLayer

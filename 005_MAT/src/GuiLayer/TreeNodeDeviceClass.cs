@@ -5,7 +5,6 @@ using Common;
 
 using App.Properties;
 using Common.Framework;
-using MATExceptions;
 
 namespace MAT.GuiLayer
 {

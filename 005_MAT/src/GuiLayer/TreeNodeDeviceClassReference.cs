@@ -1,6 +1,7 @@
 using MAT.Document;
 using System.Windows.Forms;
 using Common;
+using Common.Framework;
 
 namespace MAT.GuiLayer
 {

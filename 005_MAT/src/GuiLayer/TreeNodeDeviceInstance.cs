@@ -5,13 +5,10 @@ using Common;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Common.Framework;
-using Common.Framework.Data;
 using System.Drawing;
 
 using App.Properties;
-using MATLib;
-using MATLib.Collections;
-using MATPlugin;
+using static MAT.MATPlugin;
 
 namespace MAT.GuiLayer
 {

@@ -3,11 +3,8 @@ using Common;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Common.Framework;
-using Common.Framework.Data;
 
 using App.Properties;
-using MATLib;
-using MATLib.Collections;
 
 namespace MAT.GuiLayer
 {

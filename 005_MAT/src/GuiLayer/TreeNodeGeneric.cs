@@ -2,6 +2,7 @@ using System;
 
 using System.ComponentModel;
 using System.Windows.Forms;
+using Common;
 using Common.Framework.Document;
 
 namespace MAT.GuiLayer

@@ -59,7 +59,7 @@ namespace MAT.GuiLayer
         {
             if (Parent.Parent is TreeNodeDeviceInstance)
             {
-                string deleteWarning = String.Format(MAT.GuiLayer.App.Properties.Resources.msgDeletePartialSetupReference, mItem.Name, mItem.DeviceInstanceName);
+                string deleteWarning = String.Format(App.Properties.Resources.msgDeletePartialSetupReference, mItem.Name, mItem.DeviceInstanceName);
                 if (DialogResult.OK != MessageBox.Show(deleteWarning, "<ToTranslate>:Information", MessageBoxButtons.OKCancel))
                 {
                     e.Cancel = true;

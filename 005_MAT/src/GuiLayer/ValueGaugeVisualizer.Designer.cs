@@ -5,12 +5,10 @@ using Common.Framework.Document;
 using MAT.Data;
 using MAT.Document;
 using MAT.Gauges;
-using MAT.GuiLayer.Controls;
 using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Common.Framework.Command;
 
 namespace MAT.GuiLayer
 {
@@ -133,7 +131,7 @@ namespace MAT.GuiLayer
 
     protected override void OnCalcLayout()
     {
-      if (!((DocumentItemBase) this.mGauge).Created || ((DocumentItemBase) this.mGauge).Destroying)
+      if (!((DocumentItem) this.mGauge).Created || ((DocumentItem) this.mGauge).Destroying)
         return;
       base.OnCalcLayout();
       using (Graphics graphics = this.CreateGraphics())

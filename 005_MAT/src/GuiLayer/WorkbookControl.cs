@@ -18,8 +18,8 @@ using System.Windows.Forms;
 using Common;
 using Common.Framework;
 using Common.Framework.Document;
-using Common.Framework.PlugIn;
 using TD.SandDock;
+using Messir.Windows.Forms;
 
 namespace MAT.GuiLayer
 {

@@ -6,14 +6,13 @@ using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
 using Common.Framework.Document;
-using Common.Framework.Configuration;
 
 using MAT.Gauges;
 
 namespace MAT.GuiLayer
 {
 
-        [Common.Framework.Document.VisualizerAttribute(typeof(MAT.GuiLayer.Worksheet))]
+        [Common.Framework.Document.VisualizerAttribute(typeof(MAT.Worksheet))]
         public class WorksheetControl : Common.Controls.Workbook, IWorksheetControl, Common.Controls.SelectionFrame.ISelectionFrameParent
         {
                 #region WorksheetControl ////////////////////////////////////////////////

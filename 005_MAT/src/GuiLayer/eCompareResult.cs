@@ -5,7 +5,6 @@ using Common;
 using MAT.Document;
 using MAT.Data;
 using Common.Framework;
-using MAT.GuiLayer.DataProvider;
 
 namespace MAT.GuiLayer
 {
@@ -17,6 +16,7 @@ namespace MAT.GuiLayer
 		UnEqualTypes = 3,
 		DifferentValues = 4,
 		A2LIncompatible = 5,
-		Unknown = 6
+		Unknown = 6,
+		DifferentParameterName = MissingRight
 	}
 }

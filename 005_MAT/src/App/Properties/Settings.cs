@@ -79,7 +79,11 @@ namespace App.Properties
             set { this["Table_CaptionHeight"] = value; }
         }
 
+        /// <summary>
+        /// Widths of the history window's columns
+        /// </summary>
         [UserScopedSetting]
+        [DefaultSettingValue("<?xml version=\"1.0\" encoding=\"utf-16\"?><ArrayOfString xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\"><string>24</string><string>130</string><string>160</string><string>100</string><string>100</string></ArrayOfString>")]
         public StringCollection TableColumnSizes
         {
             get { return (StringCollection)this["TableColumnSizes"]; }

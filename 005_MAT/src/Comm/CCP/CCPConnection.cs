@@ -6,8 +6,8 @@ namespace MAT.Comm.CCP
    using System.Windows.Forms;
    using System.Collections.Generic;
    using System.Threading;
-   using MAT.Common;
-   using MAT.Common.A2L;
+   using Common;
+   using Common.A2L;
    using System.Collections;
 
    public abstract class CCPConnection : IConnection, IDisposable

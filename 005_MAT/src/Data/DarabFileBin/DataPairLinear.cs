@@ -7,13 +7,7 @@
 using Common;
 using System;
 using Common.Controls;
-using Common.Units;
-using Common.Units.Compute;
-using Common.Units.Expressions;
-using MAT.OSIP.QualityCheck;
 using MAT.Document;
-using Common.Const;
-using Common.Diagnostics;
 
 namespace MAT.Data.DarabFileBin
 {

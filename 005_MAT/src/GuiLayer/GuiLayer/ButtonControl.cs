@@ -6,40 +6,16 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using TagEditor;
-using VisibilityEditor;
-using LinkCollection;
-using LinkCollection.Editors;
-using LinkAdministration;
-using ItemConnector;
-using SerializeBitmapBase64;
 
-using CCPSyncher;
-using CCPSyncher.Executors;
-using CCPSyncher.Interface;
 
 using MAT.GuiLayer;
-using MAT.GuiLayer.LinkAdministration;
 
-using AnalogGauge;
-using AnalogGauge.GaugeCollection;
 
 using Common.Framework;
 using Common.Framework.Document;
-using Common.Framework.Configuration;
-using Common.A2L.Document;
-using Common.A2L.Generator;
-using Common.A2L.Parser;
-using Common.A2L.UserData;
-using Common.Framework.Synching;
 
-using AnalyseVisualizer;
-using Common.Visualizer;
 
-using A2LDatabase;
 
-using Common.A2L.acidclient;
-using CapturedValuesVisualizer;
 
 namespace MAT.GuiLayer.GuiLayer
 {

@@ -5,11 +5,9 @@ using System.Xml.Serialization;
 using Common;
 using MAT.Document;
 using Common.Framework.Document;
-using ComLocale = Common.Framework.Localisation.Locale;
-using ComResources = Common.Framework.Resources;
 using Common.Framework.Localisation;
 
-namespace MAT
+namespace MAT.Gauges
 {
 	[LocalizedObject("App.MAT.Document.DocumentItems", typeof(ValueGauge))]
 	public class ValueGauge : MAT.Gauges.DataElementGauge

@@ -3,15 +3,13 @@ using System.Text;
 using System.Xml.Serialization;
 using System.ComponentModel;
 using MAT.Document;
-using Controls;
 using App.Properties;
 using MAT.Gauges;
 using System.ComponentModel.Design;
 using Common.Framework.Localisation;
 using Common;
-using Common.Framework.DataTypes;
 
-namespace MAT
+namespace MAT.Gauges
 {
     [LocalizedObject("App.MAT.Document.DocumentItems", typeof(TableGauge))]
     public class TableGauge : MAT.Gauges.DataElementGauge

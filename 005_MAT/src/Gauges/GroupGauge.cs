@@ -6,10 +6,8 @@ using Common.Framework.Document;
 using App.Properties;
 using System.ComponentModel;
 using Common.Framework.Localisation;
-using ComLocale = Common.Framework.Localisation.Locale;
-using ComResources = Common.Framework.Resources;
 
-namespace MAT
+namespace MAT.Gauges
 {
 	[LocalizedObject("App.MAT.Document.DocumentItems", typeof(GroupGauge))]
 	public class GroupGauge : MAT.Gauges.PanelGauge

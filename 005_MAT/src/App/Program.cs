@@ -1,0 +1,58 @@
+using System;
+using System.Windows.Forms;
+using Common.Framework;
+using Common.Framework.Localisation;
+
+namespace App
+{
+    /// <summary>
+    /// The start of the program. /regserver and /unregserver register or unregister the COM
+    /// server and end; /Embedding (given by COM when it starts the server) marks the program as
+    /// embedded. Otherwise the calibration plug-in is created and joined to the main window as
+    /// soon as the window exists.
+    /// </summary>
+    public static class Program
+    {
+        /// <summary>
+        /// Started by COM as a local server
+        /// </summary>
+        public static bool IsEmbedded { get; private set; }
+
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            foreach (string arg in args)
+            {
+                switch (arg.TrimStart('/', '-').ToLowerInvariant())
+                {
+                    case "regserver":
+                        MAT.COM.Application.Register(typeof(MAT.COM.Application));
+                        return 0;
+                    case "unregserver":
+                        MAT.COM.Application.Unregister(typeof(MAT.COM.Application));
+                        return 0;
+                    case "embedding":
+                        IsEmbedded = true;
+                        break;
+                }
+            }
+
+            System.Windows.Forms.Application.EnableVisualStyles();
+            System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
+            Splasher.Show(typeof(SplashForm));
+
+            // The toolbox and file type texts are looked up under "MAT."
+            LocalizedStore.AddResourceManager("MAT", "App.Properties.Resources", typeof(Program).Assembly);
+
+            MAT.MainWindowPlugin plugIn = new MAT.MainWindowPlugin();
+            FrameworkManager.MainViewCreated += delegate(object sender, EventArgs e)
+            {
+                plugIn.SetMainView((IMainView)sender);
+            };
+
+            System.Windows.Forms.Application.Run(new MainWindow());
+            MAT.MATManager.Dispose();
+            return 0;
+        }
+    }
+}
