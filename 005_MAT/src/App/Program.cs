@@ -1,7 +1,10 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Common.Framework;
 using Common.Framework.Localisation;
+
+[assembly: InternalsVisibleTo("MAT.Tests")]
 
 namespace App
 {
@@ -40,7 +43,17 @@ namespace App
             System.Windows.Forms.Application.EnableVisualStyles();
             System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
             Splasher.Show(typeof(SplashForm));
+            System.Windows.Forms.Application.Run(CreateMainWindow());
+            MAT.MATManager.Dispose();
+            return 0;
+        }
 
+        /// <summary>
+        /// Creates the plug-in and the main window, which the plug-in joins when the window is
+        /// created
+        /// </summary>
+        internal static MainWindow CreateMainWindow()
+        {
             // The toolbox and file type texts are looked up under "MAT."
             LocalizedStore.AddResourceManager("MAT", "App.Properties.Resources", typeof(Program).Assembly);
 
@@ -49,10 +62,7 @@ namespace App
             {
                 plugIn.SetMainView((IMainView)sender);
             };
-
-            System.Windows.Forms.Application.Run(new MainWindow());
-            MAT.MATManager.Dispose();
-            return 0;
+            return new MainWindow();
         }
     }
 }

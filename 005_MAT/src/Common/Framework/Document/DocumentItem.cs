@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using System.Xml.Serialization;
 using Common.Framework.CommandStack;
@@ -73,7 +74,8 @@ namespace Common.Framework.Document
         }
 
         /// <summary>
-        /// Setting the parent moves the item
+        /// Setting the parent moves the item: it is destroyed when it loses its parent and created
+        /// when its new parent is
         /// </summary>
         [XmlIgnore, Browsable(false)]
         public IDocumentItem Parent
@@ -84,8 +86,12 @@ namespace Common.Framework.Document
                 if (mParent == value)
                     return;
                 IDocumentItem oldParent = mParent;
+                if (value == null)
+                    Destroy();
                 mParent = value;
                 OnParentChanged(new ParentChangeEventArgs(oldParent, value));
+                if (value != null && value.Created)
+                    Create();
             }
         }
 
@@ -148,16 +154,18 @@ namespace Common.Framework.Document
             {
                 Creating = false;
             }
+            OnPropertyChanged("Created", true);
         }
 
         /// <summary>
-        /// Builds the visualizer, then creates the items of the registered lists
+        /// Builds the visualizer, then creates the items of the registered lists and of the
+        /// properties
         /// </summary>
         protected virtual void OnCreate()
         {
             foreach (Type visualizerType in VisualizerTypes(GetType()))
                 VisualizerAttribute.CreateVisualizer(visualizerType, this);
-            foreach (IDocumentItem item in ListItems())
+            foreach (IDocumentItem item in ListItems().Concat(PropertyItems()))
                 item.Create();
         }
 
@@ -175,6 +183,7 @@ namespace Common.Framework.Document
                 Destroying = false;
                 Created = false;
             }
+            OnPropertyChanged("Created", false);
         }
 
         /// <summary>
@@ -182,7 +191,7 @@ namespace Common.Framework.Document
         /// </summary>
         protected virtual void OnDestroy()
         {
-            foreach (IDocumentItem item in ListItems())
+            foreach (IDocumentItem item in ListItems().Concat(PropertyItems()))
                 item.Destroy();
             if (DisposeVisualizer != null)
                 DisposeVisualizer(this, EventArgs.Empty);
@@ -293,6 +302,27 @@ namespace Common.Framework.Document
         IEnumerable<IDocumentItem> ListItems()
         {
             return mLists.Keys.SelectMany(list => list.Cast<object>()).OfType<IDocumentItem>().ToArray();
+        }
+
+        /// <summary>
+        /// The items this item owns through its serialised properties; one without a parent is
+        /// given this item as parent
+        /// </summary>
+        IEnumerable<IDocumentItem> PropertyItems()
+        {
+            List<IDocumentItem> items = new List<IDocumentItem>();
+            foreach (PropertyInfo property in GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (!typeof(IDocumentItem).IsAssignableFrom(property.PropertyType) || property.GetIndexParameters().Length > 0 ||
+                    property.IsDefined(typeof(XmlIgnoreAttribute), true) || property.IsDefined(typeof(XmlReferenceAttribute), true))
+                    continue;
+                DocumentItem item = property.GetValue(this, null) as DocumentItem;
+                if (item != null && item.mParent == null)
+                    item.mParent = this;
+                if (item != null && item.mParent == this)
+                    items.Add(item);
+            }
+            return items;
         }
 
         void List_ItemAdded(object sender, SmartListEventArgs e)
