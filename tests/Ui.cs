@@ -13,42 +13,65 @@ namespace MAT.Tests
     /// </summary>
     static class Ui
     {
-        public static App.MainWindow Window;
+        static App.MainWindow mWindow;
+        static readonly object mStartLock = new object();
         public static Func<Form, bool> Answer;
         public static readonly List<string> Dialogs = new List<string>();
-        static readonly object mLock = new object();
 
-        static Ui()
+        public static App.MainWindow Window
         {
-            App.Properties.Settings.Current.DocumentMru = null;
-            App.Properties.Settings.Current.FirmwareRepository = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mat-tests-empty-repository");
-            ManualResetEvent shown = new ManualResetEvent(false);
-            Exception failure = null;
-            App.MainWindow window = null;
-            // The thread must not touch Ui's fields before this constructor ends.
-            Thread thread = new Thread(delegate()
+            get
             {
-                try
+                Start();
+                return mWindow;
+            }
+        }
+
+        static void Start()
+        {
+            lock (mStartLock)
+            {
+                if (mWindow != null)
+                    return;
+                App.Properties.Settings.Current.DocumentMru = null;
+                ManualResetEvent shown = new ManualResetEvent(false);
+                Exception failure = null;
+                Thread thread = new Thread(delegate()
                 {
-                    window = App.Program.CreateMainWindow();
-                    window.Shown += delegate { shown.Set(); };
-                    System.Windows.Forms.Application.Run(window);
-                }
-                catch (Exception ex)
-                {
-                    failure = ex;
-                    shown.Set();
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.IsBackground = true;
-            thread.Start();
-            new Thread(AnswerDialogs) { IsBackground = true }.Start();
-            shown.WaitOne(60000);
-            if (failure != null)
-                throw new Exception("The main window failed: " + failure, failure);
-            Window = window;
-            Run(delegate { });
+                    try
+                    {
+                        App.MainWindow window = App.Program.CreateMainWindow();
+                        window.Shown += delegate { mWindow = window; shown.Set(); };
+                        System.Windows.Forms.Application.Run(window);
+                    }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                        shown.Set();
+                    }
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.IsBackground = true;
+                thread.Start();
+                new Thread(AnswerDialogs) { IsBackground = true }.Start();
+                shown.WaitOne(60000);
+                if (failure != null)
+                    throw new Exception("The main window failed: " + failure, failure);
+            }
+            // A new project posts the device class dialog; it is cancelled before any test runs.
+            WaitFor(() => Dialogs.Count > 0);
+        }
+
+        /// <summary>
+        /// Replaces the document with a new one, as File > New does, and returns its project.
+        /// The device class dialog that a new project posts is cancelled.
+        /// </summary>
+        public static MAT.Document.Project NewDocument()
+        {
+            int dialogs = Dialogs.Count;
+            Run(delegate { Window.Document = new MAT.Document.Document(); });
+            WaitFor(() => Dialogs.Count > dialogs);
+            return Run(() => (MAT.Document.Project)Window.Document.GetSection(typeof(MAT.Document.Project)));
         }
 
         public static void Run(Action action)
@@ -73,27 +96,47 @@ namespace MAT.Tests
         }
 
         /// <summary>
+        /// Runs the UI thread until the condition holds, at most the given time
+        /// </summary>
+        public static void WaitFor(Func<bool> condition, int milliseconds = 20000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!Run(condition))
+            {
+                if (DateTime.Now > end)
+                    throw new TimeoutException("Condition not reached in time");
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
         /// Closes every modal dialog: through Answer when it takes it, else with Cancel
         /// </summary>
         static void AnswerDialogs()
         {
+            HashSet<Form> answered = new HashSet<Form>();
             while (true)
             {
                 Thread.Sleep(100);
                 Form[] forms;
                 try { forms = System.Windows.Forms.Application.OpenForms.Cast<Form>().ToArray(); }
                 catch (InvalidOperationException) { continue; }
-                foreach (Form form in forms.Where(f => f.Modal && f.Visible))
+                answered.RemoveWhere(f => !forms.Contains(f));
+                foreach (Form form in forms.Where(f => f.Modal && f.Visible && !answered.Contains(f)))
                 {
+                    answered.Add(form);
                     try
                     {
-                        form.Invoke((MethodInvoker)delegate
+                        // Not waiting: answering may open another dialog, which is answered next.
+                        form.BeginInvoke((MethodInvoker)delegate
                         {
-                            if (!form.Visible)
-                                return;
-                            lock (mLock)
+                            lock (Dialogs)
                                 Dialogs.Add(form.GetType().Name + ": " + form.Text);
-                            if (Answer == null || !Answer(form))
+                            Func<Form, bool> answer = Answer;
+                            bool taken = false;
+                            try { taken = answer != null && answer(form); }
+                            catch (Exception ex) { lock (Dialogs) Dialogs.Add("answer failed: " + ex); }
+                            if (!taken)
                                 form.DialogResult = DialogResult.Cancel;
                         });
                     }
