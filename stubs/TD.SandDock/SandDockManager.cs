@@ -474,6 +474,16 @@ namespace TD.SandDock
                 return;
             }
             bool selected = mDocumentTabs.SelectedTab == page;
+            // Mono's TabControl reads a stale selection when the focus is in the page that goes,
+            // so another page is selected first, or the focus leaves the last one.
+            if (selected && mDocumentTabs.TabPages.Count > 1)
+            {
+                mDocumentTabs.SelectedIndex = index == 0 ? 1 : index - 1;
+            }
+            else if (selected)
+            {
+                mDocumentTabs.SelectedIndex = -1;
+            }
             mDocumentTabs.TabPages.Remove(page);
             int count = mDocumentTabs.TabPages.Count;
             if (selected && count > 0)
