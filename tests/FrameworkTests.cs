@@ -27,7 +27,7 @@ namespace MAT.Tests
             {
                 Workbook workbook = FirstWorkbook();
                 Worksheet worksheet = (Worksheet)workbook.Worksheets.Single();
-                string oldText = worksheet.Text;
+                string oldText = worksheet.Text, workbookText = workbook.Text;
                 CommandStack stack = Ui.Window.Document.CommandStack;
 
                 worksheet.Text = "A";
@@ -44,7 +44,7 @@ namespace MAT.Tests
                 Assert.Equal("both", stack.UndoCommand(0).Description);
                 stack.Undo(0);
                 Assert.Equal("A", worksheet.Text);
-                Assert.Equal("Workbook", workbook.Text);
+                Assert.Equal(workbookText, workbook.Text);
                 stack.Redo(0);
                 Assert.Equal("B", worksheet.Text);
                 Assert.Equal("W2", workbook.Text);

@@ -60,5 +60,90 @@ namespace MAT.Tests
                 Assert.False(document.CommandStack.IsModified);
             });
         }
+    
+        static T Item<T>(string name) where T : System.Windows.Forms.ToolStripItem
+        {
+            return All(Ui.Window).OfType<System.Windows.Forms.ToolStrip>().SelectMany(strip => Items(strip.Items)).OfType<T>().FirstOrDefault(item => item.Name == name);
+        }
+
+        static System.Collections.Generic.IEnumerable<System.Windows.Forms.ToolStripItem> Items(System.Windows.Forms.ToolStripItemCollection items)
+        {
+            foreach (System.Windows.Forms.ToolStripItem item in items)
+            {
+                yield return item;
+                System.Windows.Forms.ToolStripDropDownItem dropDown = item as System.Windows.Forms.ToolStripDropDownItem;
+                if (dropDown != null)
+                    foreach (System.Windows.Forms.ToolStripItem child in Items(dropDown.DropDownItems))
+                        yield return child;
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<System.Windows.Forms.Control> All(System.Windows.Forms.Control control)
+        {
+            return new[] { control }.Concat(control.Controls.Cast<System.Windows.Forms.Control>().SelectMany(All));
+        }
+
+        [Fact]
+        public void RecentFileReopensTheDocument()
+        {
+            Ui.NewDocument();
+            string file = Path.Combine(Path.GetTempPath(), "recent-" + System.Guid.NewGuid().ToString("N") + ".matdoc");
+            Ui.Run(delegate
+            {
+                Ui.Window.Document.SaveAs(file);
+                Ui.Window.Document.CommandStack.ResetModified();
+            });
+            Ui.NewDocument();
+            Ui.Run(delegate
+            {
+                System.Windows.Forms.ToolStripMenuItem recent = Item<System.Windows.Forms.ToolStripMenuItem>("mnuMRUDocuments");
+                System.Windows.Forms.ToolStripItem first = recent.DropDownItems[0];
+                Assert.Equal(file, first.Tag);
+                first.PerformClick();
+                Assert.Equal(file, Ui.Window.Document.FullName);
+            });
+        }
+
+        [Fact]
+        public void ReadOnlyFilterButtonFiltersTheProperties()
+        {
+            Ui.Run(delegate
+            {
+                System.Windows.Forms.ToolStripButton readOnly = Item<System.Windows.Forms.ToolStripButton>("showReadOnlyProperties");
+                bool before = (Ui.Window.PropertyGridFilter & Common.RuntimePropertyKind.ReadOnly) != 0;
+                readOnly.PerformClick();
+                Assert.NotEqual(before, (Ui.Window.PropertyGridFilter & Common.RuntimePropertyKind.ReadOnly) != 0);
+                readOnly.PerformClick();
+            });
+        }
+
+        [Fact]
+        public void ClosingAModifiedDocumentAsksAndCancelKeepsTheWindow()
+        {
+            Ui.NewDocument();
+            int dialogs = Ui.Dialogs.Count;
+            Ui.Run(delegate
+            {
+                Workbook workbook = (Workbook)((DesktopSection)Ui.Window.Document.GetSection(typeof(DesktopSection))).Workbooks.Single();
+                workbook.Text = "Changed";
+                Ui.Window.Close();
+            });
+            Assert.EndsWith(App.Properties.Resources.strDlgSaveDocumentCaption, Ui.Dialogs.Skip(dialogs).Single());
+            Assert.True(Ui.Run(() => Ui.Window.Visible));
+        }
+
+        [Fact]
+        public void SearchFindsAnItemOfTheDocument()
+        {
+            Ui.NewDocument();
+            Ui.Run(delegate
+            {
+                App.SearchDialog search = new App.SearchDialog();
+                search.Document = Ui.Window.Document;
+                search.SearchFor("Worksheet 1");
+                System.Windows.Forms.ListView results = All(search).OfType<System.Windows.Forms.ListView>().Single();
+                Assert.Equal("Worksheet 1", results.Items.Cast<System.Windows.Forms.ListViewItem>().Single().Text);
+            });
+        }
     }
 }

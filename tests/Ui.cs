@@ -69,8 +69,12 @@ namespace MAT.Tests
         public static MAT.Document.Project NewDocument()
         {
             int dialogs = Dialogs.Count;
-            Run(delegate { Window.Document = new MAT.Document.Document(); });
-            WaitFor(() => Dialogs.Count > dialogs);
+            Run(delegate
+            {
+                Window.Document = new MAT.Document.Document();
+                Window.Document.CommandStack.ResetModified();
+            });
+            WaitFor(() => Dialogs.Count > dialogs && !System.Windows.Forms.Application.OpenForms.Cast<Form>().Any(f => f.Modal && f.Visible));
             return Run(() => (MAT.Document.Project)Window.Document.GetSection(typeof(MAT.Document.Project)));
         }
 

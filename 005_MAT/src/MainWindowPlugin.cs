@@ -568,7 +568,7 @@ namespace MAT
                 DesktopSection desktopSection = new DesktopSection();
 
                 Workbook workbook = new Workbook();
-                workbook.Text = String.Format(App.Properties.Resources.strNewWorkbook, WorkbookId);
+                workbook.Text = String.Format("{0} {1}", App.Properties.Resources.strNewWorkbook, WorkbookId);
                 Worksheet worksheet = new Worksheet();
                 worksheet.Text = String.Format("{0} {1}", App.Properties.Resources.strEmptyWorksheet, workbook.Worksheets.Count + 1);
                 workbook.Worksheets.Add(worksheet);
@@ -670,7 +670,7 @@ namespace MAT
                 if (e.Quiet)
                     return;
                 FullDataSetup fullDataSetup = e.AffectedObject as FullDataSetup;
-                if (DialogResult.OK != MessageBox.Show(String.Format(App.Properties.Resources.msgDeleteDataSetup, fullDataSetup.Name), App.Properties.Resources.msgDeleteDataSetup, MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2))
+                if (DialogResult.OK != MessageBox.Show(String.Format(App.Properties.Resources.msgDeleteDataSetup, fullDataSetup.Name), App.Properties.Resources.msgDeleteDataSetupCaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2))
                     e.Cancel = true;
             }
         }
@@ -1148,7 +1148,7 @@ namespace MAT
 
             Workbook workbook = new Workbook(String.Format("{0} {1}", App.Properties.Resources.strNewWorkbook, WorkbookId));
             Worksheet worksheet = new Worksheet();
-            worksheet.Text = App.Properties.Resources.strEmptyWorksheet;
+            worksheet.Text = String.Format("{0} {1}", App.Properties.Resources.strEmptyWorksheet, workbook.Worksheets.Count + 1);
             workbook.Worksheets.Add(worksheet);
 
             DocumentSection.Workbooks.Add(workbook);

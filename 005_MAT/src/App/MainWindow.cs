@@ -868,8 +868,8 @@ namespace App
                     ClipboardEnabled = false;
                 else
                 {
-                    CutCopyEnabled = ClipboardCommands.CanCopy;
-                    CutDeleteEnabled = ClipboardCommands.CanDelete(true);
+                    CutCopyEnabled &= ClipboardCommands.CanCopy;
+                    CutDeleteEnabled &= ClipboardCommands.CanDelete(true);
                 }
             }
 
@@ -2008,6 +2008,7 @@ namespace App
             this.showReadOnlyProperties.Image = App.Properties.Resources.propview_ro;
             this.showReadOnlyProperties.Name = "showReadOnlyProperties";
             this.showReadOnlyProperties.Tag = "ReadOnly";
+            this.showReadOnlyProperties.Click += new System.EventHandler(this.PropertyGridButtons_Click);
             // 
             // showDebugProperties
             // 
