@@ -39,25 +39,6 @@ namespace MAT
             return firmwareInformation;
         }
 
-        private class ZipStreamWrapper : IStaticDataSource
-        {
-            private Stream mStream;
-            public ZipStreamWrapper(Stream stream)
-            {
-                mStream = stream;
-            }
-
-            #region IStaticDataSource Members
-
-            public Stream GetSource()
-            {
-                mStream.Position = 0;
-                return mStream;
-            }
-
-            #endregion
-        }
-
         public static FirmwareInformation FindInstance(string fullName)
         {
             WeakReference r;
