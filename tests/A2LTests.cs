@@ -20,6 +20,7 @@ namespace MAT.Tests
             A2LModule module = Module(file);
 
             A2LCharacteristic speed = module.Find<A2LCharacteristic>(c => c.Name == "MaxSpeed");
+            Assert.IsType<A2LMegaCharacteristic>(speed);
             Assert.Equal(0x20010, speed.Address);
             Assert.Equal("CM_Speed", speed.CompuMethod.Name);
             Assert.Equal(eA2LConversionType.RAT_FUNC, speed.CompuMethod.ConversionType);
