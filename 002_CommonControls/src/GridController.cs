@@ -246,6 +246,9 @@ namespace Common.Controls
                 e.Control.MouseMove += new MouseEventHandler(Child_MouseMove);
                 e.Control.MouseUp += new MouseEventHandler(Child_MouseUp);
 
+                // Mono raises the Layout for an added control without naming it (Panel_Layout)
+                (sender as IGridControl).Grid.SnapToGrid((e.Control as IGridItemControl).GridItem, true);
+
                 if (GridItemControlAdded != null)
                     GridItemControlAdded(sender, e);
             }
@@ -292,6 +295,9 @@ namespace Common.Controls
                 else if (e.AffectedProperty == "Bounds" && gridItem.GridItem.Selected)
                     Owner_SelectedItemsChanged(null, null);
             }
+            // Mono names no control in its layout events: the frame follows any moved child
+            else if (e.AffectedControl == null && e.AffectedProperty == "Bounds")
+                Owner_SelectedItemsChanged(null, null);
         }
         private void Panel_SizeChanged(object sender, EventArgs e)
         {

@@ -160,8 +160,8 @@ namespace Common.Controls
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
 			this.Margin = new System.Windows.Forms.Padding(0);
 			this.Name = "SelectionFrame";
-			this.ShowIcon = false;
 			this.ShowInTaskbar = false;
+			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			((System.ComponentModel.ISupportInitialize)(this.mGripMove)).EndInit();
 			this.ResumeLayout(false);
 		}

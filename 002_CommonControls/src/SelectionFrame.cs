@@ -253,8 +253,10 @@ namespace Common.Controls
 		void LayoutFrame(bool updateClipRegion)
 		{
 			// The window stays hidden while grips and bounds change, and is shown again at the end
-			// only if the parent is enabled.
-			this.Visible = false;
+			// only if the parent is enabled. While a grip is pressed it stays shown: hiding it would
+			// end the drag (Mono releases the mouse of a hidden window).
+			if (mDragBoxFromMouseDown.IsEmpty)
+				this.Visible = false;
 
 			if (Owner == null) Owner = mOwnerControl.FindForm();
 			Rectangle bounds = mSelectionBounds;
@@ -363,7 +365,44 @@ namespace Common.Controls
 				}
 
 			Region = region;
+			ShapeMonoWindow();
 		}
+
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			ShapeMonoWindow();
+		}
+
+		#region Window shape under Mono
+
+		// Mono only clips the painting to a form's Region, the window stays a rectangle over the
+		// selected items. There the region's rectangles become the shape of the X window (libXext).
+		static readonly Type sMonoHwnd = Type.GetType("Mono.Runtime") == null ? null : typeof(Control).Assembly.GetType("System.Windows.Forms.Hwnd");
+
+		struct XRectangle
+		{
+			public short X, Y;
+			public ushort Width, Height;
+		}
+
+		[DllImport("libXext")]
+		static extern void XShapeCombineRectangles(IntPtr display, IntPtr window, int kind, int x, int y, XRectangle[] rectangles, int count, int operation, int ordering);
+
+		void ShapeMonoWindow()
+		{
+			if (sMonoHwnd == null || !IsHandleCreated || Region == null)
+				return;
+			object hwnd = sMonoHwnd.GetMethod("ObjectFromHandle").Invoke(null, new object[] { Handle });
+			IntPtr window = (IntPtr)sMonoHwnd.GetProperty("WholeWindow").GetValue(hwnd, null);
+			IntPtr display = (IntPtr)typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("DisplayHandle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			XRectangle[] rectangles = Array.ConvertAll(Region.GetRegionScans(new System.Drawing.Drawing2D.Matrix()),
+				r => new XRectangle { X = (short)r.X, Y = (short)r.Y, Width = (ushort)r.Width, Height = (ushort)r.Height });
+			// ShapeBounding (0), ShapeSet (0), Unsorted (0); the input shape follows the bounding shape
+			XShapeCombineRectangles(display, window, 0, 0, 0, rectangles, rectangles.Length, 0, 0);
+		}
+
+		#endregion
 
 
 		private void Grip_MouseDown(object sender, MouseEventArgs e)

@@ -984,7 +984,7 @@ namespace MAT
                 }
             }
 
-            if (navigationCategory != null && navigationCategory.Controls.Count == 0)
+            if (navigationCategory != null && navigationCategory.Controls[0].Controls.Count == 0)
             {
                 mToolBox.NavigationBar.Controls.Remove(navigationCategory);
                 navigationCategory.Dispose();
@@ -1135,6 +1135,8 @@ namespace MAT
                     navigationCategory.Controls[0].Controls.Add(toolListItem as Control);
                 }
             }
+            // The firmware's templates went with the categories
+            EnumToolItemTemplates(mCurrentFirmwareInformation);
         }
 
         /// <summary>

@@ -50,6 +50,8 @@ namespace MAT
         /// <returns></returns>
         protected override bool OnAddItem(ISmartList list, SmartListEventArgs e)
         {
+            // The provider is created (and so opened) first, then it is told as the domain's
+            bool added = base.OnAddItem(list, e);
             if (list == mDataProviders)
             {
                 MAT.Document.DataProvider dataProvider = e.Item as MAT.Document.DataProvider;
@@ -64,7 +66,7 @@ namespace MAT
                 OnDataProvidersChanged(e);
             }
 
-            return base.OnAddItem(list, e);
+            return added;
         }
 
         /// <summary>

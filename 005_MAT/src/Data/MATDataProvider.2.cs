@@ -314,14 +314,14 @@ namespace MAT.Data
             StringBuilder sb = new StringBuilder(128);
 
             string[] arrLabels = labelList.Replace(" ", "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            MATCharacteristic characteristic = null;
+            HistoryEntry.OnLoggingHandler handler = delegate(HistoryEntry entry, System.ComponentModel.CancelEventArgs e)
+            {
+                ValueChangedHistoryEntry valueChangedEntry = entry as ValueChangedHistoryEntry;
+                e.Cancel = (valueChangedEntry != null && valueChangedEntry.Label == characteristic.Name);
+            };
             try
             {
-                MATCharacteristic characteristic = null;
-                HistoryEntry.OnLoggingHandler handler = delegate(HistoryEntry entry, System.ComponentModel.CancelEventArgs e)
-                {
-                    ValueChangedHistoryEntry valueChangedEntry = entry as ValueChangedHistoryEntry;
-                    e.Cancel = (valueChangedEntry != null && valueChangedEntry.Label == characteristic.Name);
-                };
                 HistoryEntry.OnLogging += handler;
                 // Create data elements for the labels to verify
                 CreateCharacteristics(arrLabels); 
@@ -371,10 +371,14 @@ namespace MAT.Data
                     characteristic.DataSetupItem.IgnoreLimits = false;
                     original.Dispose();
                 }
-                HistoryEntry.OnLogging -= handler;
             }
             catch
             { }
+            finally
+            {
+                // Also when a label fails: otherwise the handler stays and throws on every change
+                HistoryEntry.OnLogging -= handler;
+            }
             return bFailed == false ? sb.ToString() : string.Empty;
 
         }
@@ -661,7 +665,7 @@ namespace MAT.Data
                     {
                         if (characteristic.RecordLayout.FncValues.IndexMode == eA2LIndexMode.RowDir || characteristic.RecordLayout.FncValues.IndexMode == eA2LIndexMode.ColumnDir)
                         {
-                            if (characteristic.RecordLayout.FncValues.AddrType == eA2LAddrType.PBYTE)
+                            if (characteristic.RecordLayout.FncValues.AddrType == eA2LAddrType.Direct)
                             {
                                 element = new MATCharacteristicDouble(this);
                             }
@@ -685,7 +689,7 @@ namespace MAT.Data
                     {
                         if (characteristic.RecordLayout.FncValues.IndexMode == eA2LIndexMode.RowDir || characteristic.RecordLayout.FncValues.IndexMode == eA2LIndexMode.ColumnDir)
                         {
-                            if (characteristic.RecordLayout.FncValues.AddrType == eA2LAddrType.PBYTE)
+                            if (characteristic.RecordLayout.FncValues.AddrType == eA2LAddrType.Direct)
                             {
                                 element = new MATCharacteristicArray(this);
                             }

@@ -235,7 +235,8 @@ namespace MAT.Document
 
         void OpenDataProvider()
         {
-            if ( Created && Url != null )
+            // Also while being created: OnCreate opens the provider before Created is set
+            if ( ( Created || Creating ) && Url != null )
             {
                 if ( mDataProvider.IDataProvider != null )
                     mDataProvider.IDataProvider.Opened -= IDataProvider_Opened;

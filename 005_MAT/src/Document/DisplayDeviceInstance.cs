@@ -84,8 +84,9 @@ namespace MAT.Document
                     return;
 
                 using (CreateCommandStackFrame("Display", mDisplay, "TODO:Text"))
-                using (Display oldDisplay = mDisplay)
                 {
+                    // The replaced display is kept by the undo frame, so it is not disposed
+                    Display oldDisplay = mDisplay;
                     mDisplay = value;
                     if (null != mDisplay) mDisplay.Parent = this;
                     OnPropertyChanged("Display", mDisplay);
@@ -877,7 +878,7 @@ namespace MAT.Document
                     LogEntry.Create(LogEntry.eLogKind.Error, 0, global::App.Properties.Resources.strDisplayConfiguration, string.Format("No memory segmant found for display label (address): {0} (0x{1:X})", labelName, a2lLabel.Address + offset));
                     return;
                 }
-                int writeCount = memPage.DeviceSize - a2lLabel.Address + memPage.DeviceAddress;
+                int writeCount = memPage.DeviceSize - (a2lLabel.Address + offset) + memPage.DeviceAddress;
                 if (writeCount > stream.Length - offset)
                     writeCount = writeSize - offset;
 

@@ -44,6 +44,8 @@ namespace MAT.Document
         {
             get
             {
+                if (IfDataDisplay == null)
+                    return base.InternalDataSetupLabels;
                 string[] labels = new string[]
                 {
                         IfDataDisplay.LabelVersionInfo,                        

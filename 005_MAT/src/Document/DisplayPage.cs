@@ -67,10 +67,10 @@ namespace MAT.Document
                     return;
                 }
 
-                using (CommandFrame Frame = CreateCommandStackFrame("Visibilty", mVisibility, "TODO:Text"))
+                using (CommandFrame Frame = CreateCommandStackFrame("Visibility", mVisibility, "TODO:Text"))
                 {
                     mVisibility = value;
-                    OnPropertyChanged("Visibilty", mVisibility);
+                    OnPropertyChanged("Visibility", mVisibility);
                 }
             }
         }

@@ -145,7 +145,7 @@ namespace MAT.Gauges
             {
                 if (mForeColor != value)
                 {
-                    using (CreateCommandStackFrame("TextColor", mForeColor, Resources.strUndoTextColorChanged))
+                    using (CreateCommandStackFrame("ForeColor", mForeColor, Resources.strUndoTextColorChanged))
                     {
                         mForeColor = value;
                         OnPropertyChanged("TextColor", value);

@@ -16,7 +16,7 @@ namespace MAT.GuiLayer
     /// Gauge visualizer for Bar element. 
     /// </summary>
     [Visualizer(typeof(DisplayElementBar))]
-    [ToolListItemImage("MAT", "Toolbox_Category_Gauges", "BarGaugeToolItem", "Toolbox_GroupGauge", typeof(DisplayElementBarVisualizer), typeof(DisplayPageBaseControl))]
+    [ToolListItemImage("MAT", "Toolbox_Category_Gauges", "BarGaugeToolItem", "Toolbox_BarGauge", typeof(DisplayElementBarVisualizer), typeof(DisplayPageBaseControl))]
     public class DisplayElementBarVisualizer : DisplayElementVisualizer
     {
         public static object CreateInstance(object parent, IToolListItem item, Point location)

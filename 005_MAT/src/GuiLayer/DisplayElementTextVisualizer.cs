@@ -15,7 +15,7 @@ namespace MAT.GuiLayer
     /// Gauge visualizer for Text Label element. 
     /// </summary>
     [Visualizer(typeof(DisplayElementText))]
-    [ToolListItemImage("MAT", "Toolbox_Category_Gauges", "TextGaugeToolItem", "Toolbox_GroupGauge", typeof(DisplayElementTextVisualizer), typeof(DisplayPageBaseControl))]
+    [ToolListItemImage("MAT", "Toolbox_Category_Gauges", "TextGaugeToolItem", "Toolbox_TextGauge", typeof(DisplayElementTextVisualizer), typeof(DisplayPageBaseControl))]
     public class DisplayElementTextVisualizer : DisplayElementVisualizer
     {
         public static object CreateInstance(object parent, IToolListItem item, Point location)

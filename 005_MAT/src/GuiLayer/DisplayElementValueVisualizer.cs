@@ -16,7 +16,7 @@ namespace MAT.GuiLayer
     /// Gauge visualizer for Value element. 
     /// </summary>
     [Visualizer(typeof(DisplayElementValue))]
-    [ToolListItemImage("MAT", "Toolbox_Category_Gauges", "ValueGaugeToolItem", "Toolbox_GroupGauge", typeof(DisplayElementValueVisualizer), typeof(DisplayPageBaseControl))]
+    [ToolListItemImage("MAT", "Toolbox_Category_Gauges", "ValueGaugeToolItem", "Toolbox_ValueGauge", typeof(DisplayElementValueVisualizer), typeof(DisplayPageBaseControl))]
     public class DisplayElementValueVisualizer : DisplayElementVisualizer
     {
         public static object CreateInstance(object parent, IToolListItem item, Point location)

@@ -58,6 +58,7 @@ namespace MAT.GuiLayer
             InitializeComponent();
             mCaptionHeight = mGauge.CaptionHeight;
             new PropertyValueHelper(this, mGauge);
+            mGauge.PropertyChanged += Gauge_PropertyChanged;
         }
 
         #endregion
@@ -343,6 +344,13 @@ namespace MAT.GuiLayer
                 return;
             }
             UpdateValue(e);
+        }
+
+        // The visualizer is made while its gauge is being created; the layout waits until then
+        private void Gauge_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "Created" && mGauge.Created && !IsDisposed)
+                OnDataElementChanged();
         }
 
         private void splitContainer_SplitterMoved(object sender, SplitterEventArgs e)

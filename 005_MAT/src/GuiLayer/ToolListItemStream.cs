@@ -16,6 +16,7 @@ using MAT.Gauges;
 
 namespace MAT.GuiLayer
 {
+    [ToolListItem("MAT", "Toolbox_Category_Templates", typeof(ToolListItemStream), typeof(WorksheetControl))]
     public class ToolListItemStream : Control, IToolListItem
     {
         private FirmwareInformation mFirmwareInformation;

@@ -21,6 +21,7 @@ namespace MAT.GuiLayer
     private IContainer components;
     private TextBox edlValue;
     private SplitContainer spcValueUnit;
+    private bool mEntering;
 
     public static ValueGauge CreateInstance(object parent, IToolListItem item, Point location)
     {
@@ -238,8 +239,19 @@ namespace MAT.GuiLayer
     protected override void OnEnter(EventArgs e)
     {
       base.OnEnter(e);
-      this.edlValue.Select();
-      this.edlValue.SelectAll();
+      // Mono raises Enter on this control again while the text box takes the focus
+      if (this.mEntering)
+        return;
+      this.mEntering = true;
+      try
+      {
+        this.edlValue.Select();
+        this.edlValue.SelectAll();
+      }
+      finally
+      {
+        this.mEntering = false;
+      }
     }
 
     private void spcValueUnit_SplitterMoved(object sender, SplitterEventArgs e)

@@ -392,7 +392,10 @@ namespace MAT.GuiLayer
                 {
                     mWorkbook.Document.MainView.MergeMenu(true, menuStrip);
                 }
-                mWorkbook.PlugIn.EnumToolboxItems(mSelectedSheet.GetType());
+                if (mSelectedSheet != null)
+                {
+                    mWorkbook.PlugIn.EnumToolboxItems(mSelectedSheet.GetType());
+                }
                 mWorkbook.PlugIn.SetDataProviderDomain(mWorkbook);
                 mWorkbook.Document.MainView.SelectLayout(mWorkbook.PlugIn.MATLayoutName);
             }
