@@ -134,6 +134,9 @@ namespace MAT.Tests
                 ValueGauge value = worksheet.Gauges.OfType<ValueGauge>().Single();
                 Assert.Same(elements["MaxSpeed"], value.Value);
                 Assert.Same(elements["Curve"], worksheet.Gauges.OfType<TableGauge>().Single().Value);
+                DataGridView table = GaugeHelpers.Find<DataGridView>((Control)VisualizerStore.Get(worksheet.Gauges.OfType<TableGauge>().Single()), "dgvTable");
+                Assert.Equal(4, table.Columns.Count);
+                Assert.Equal(((IValueGetArray)elements["Curve"]).GetText(3), table.Rows[0].Cells[3].Value);
 
                 IValueGetSetScalar maxSpeed = (IValueGetSetScalar)elements["MaxSpeed"];
                 TextBox edit = GaugeHelpers.Find<TextBox>((Control)VisualizerStore.Get(value), "edlValue");

@@ -13,7 +13,7 @@ namespace MAT.Data
 	[ClassInterface(ClassInterfaceType.None)]
 	[ComVisible(true)]
 	[ComDefaultInterface(typeof(ILabelArray))]
-	public class MATCharacteristicArray : MATCharacteristic, ILabelArray, IRecordable, IRawDataGetArray
+	public class MATCharacteristicArray : MATCharacteristic, ILabelArray, IRecordable, IRawDataGetArray, IValueGetSetArray
 	{
 		private DataSetupItemArray mDataSetupItem = null;
 		private MemoryPage mMemoryPage = null;

@@ -190,7 +190,7 @@ abstract public class MATMeasurement : MATDataElement, IMeasurementElement
    [ClassInterface(ClassInterfaceType.None)]
    [ComDefaultInterface(typeof(ILabelArray))]
    [ComVisibleAttribute(true)]
-   public class MATMeasurementArray : MATMeasurement, ILabelArray, IMeasurementElement, IRecordable , IRawDataGetArray
+   public class MATMeasurementArray : MATMeasurement, ILabelArray, IMeasurementElement, IRecordable , IRawDataGetArray, IValueGetArray
    {
       double[] mValues;
       A2L.A2LMegaMeasurementIfData mIfData;
