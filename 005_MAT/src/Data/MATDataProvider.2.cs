@@ -16,7 +16,7 @@ using Common.Framework;
 
 namespace MAT.Data
 {
-    public class MATDataProvider : SmartObject, IOnlineDataProvider
+    public class MATDataProvider : SmartObject, IOnlineDataProvider, IRecordingProvider
     {
         private bool mDisposed = false;
         private int mProgressStepSize = -1;

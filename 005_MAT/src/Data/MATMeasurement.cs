@@ -231,6 +231,10 @@ abstract public class MATMeasurement : MATDataElement, IMeasurementElement
          {
             A2L.eA2LDataType type = Array.mA2LMeasurement.DataType;
             int elementSize = this.ElementSize;
+            byte[] rawData = new byte[Array.Size];
+            Array.GetRawData(rawData, 0);
+            Buffer.BlockCopy(data, index, rawData, this.Index * elementSize, this.Length * elementSize);
+            Array.PutRawData(rawData, 0, rawData.Length);
             for (int i = 0; i < this.Length; ++i)
             {
                double rawValue = A2L.MemoryBuffer.ReadRaw(data, type, index);

@@ -789,6 +789,8 @@ namespace MAT.GuiLayer
 
         private void UpdateMeasurementTreeView()
         {
+            // Mono keeps the selected node of the cleared tree
+            tvwMeasurements.SelectedNode = null;
             tvwMeasurements.Nodes.Clear();
 
             BuildRecordingSetupTree(tvwMeasurements.Nodes, Project.RecordingSetupFolder);

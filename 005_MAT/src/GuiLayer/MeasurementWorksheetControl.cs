@@ -413,15 +413,15 @@ namespace MAT.GuiLayer
 
 		private void UpdateFileNamePreview()
 		{
-            string templateFile = string.Format("file://{0}", System.IO.Path.Combine(Setup.FileFolder, Setup.FileTemplate));
+            string templateFile = string.Format("file://{0}", System.IO.Path.Combine(edlFolder.Text, cmbFileName.Text));
             string resolvedName = string.Empty;
             if (MATPlugin.PlugIn.CurrentDataProvider != null)
             {
-                resolvedName = RecordingManager.GenerateFilename(templateFile, MATPlugin.PlugIn.CurrentDataProvider.IDataProvider);
+                resolvedName = RecordingManager.GenerateFilename(templateFile, MATPlugin.PlugIn.CurrentDataProvider.IDataProvider, Setup);
             }
             else
             {
-                resolvedName = RecordingManager.GenerateFilename(templateFile, null);
+                resolvedName = RecordingManager.GenerateFilename(templateFile, null, Setup);
             }
             lNamePreview.Text = resolvedName.Substring(7);
 		}
@@ -499,6 +499,9 @@ namespace MAT.GuiLayer
 
 		private void Combobox_Leave(object sender, EventArgs e)
 		{
+			// Mono sends no CBN_SELENDCANCEL: the insert position of the wildcards is also taken here
+			if (sender == cmbFileName)
+				ComboBoxListener_SelEndCancel(sender, e);
 			UpdateAutoCompleteMRU(sender as ComboBox);
 		}
 

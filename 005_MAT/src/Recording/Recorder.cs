@@ -113,7 +113,7 @@ namespace MAT.Recording
 
         private void AddAttribute(XmlElement element, string name, object value)
         {
-            element.Attributes.Append(CreateAttribute(name, value.ToString()));
+            element.Attributes.Append(CreateAttribute(name, Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)));
         }
 
         #endregion
@@ -149,8 +149,8 @@ namespace MAT.Recording
             AddAttribute(channel, "type", "UNSIGNED");
             AddAttribute(channel, "bits", "32");
             XmlElement quant = CreateElement("QUANTISATION", null);
-            AddAttribute(quant, "offset", "0,0");
-            AddAttribute(quant, "factor", "0,001");
+            AddAttribute(quant, "offset", "0.0");
+            AddAttribute(quant, "factor", "0.001");
             channel.AppendChild(quant);
             masterBlock.AppendChild(channel);
 

@@ -39,7 +39,7 @@ namespace MAT.Recording
       if (!CanStartRecorder(dataProvider))
         return null;
 
-      url = GenerateFilename(url, dataProvider);
+      url = GenerateFilename(url, dataProvider, recordingSetup);
 
       if (url.StartsWith("file://", System.StringComparison.InvariantCultureIgnoreCase))
       {
@@ -113,9 +113,8 @@ namespace MAT.Recording
       return recorder;
     }
 
-    public static string GenerateFilename(string template, IDataProvider dataProvider)
+    public static string GenerateFilename(string template, IDataProvider dataProvider, IRecordingSetup ms)
     {
-      IRecordingSetup ms = null;
       if (string.IsNullOrEmpty(template))
         return string.Empty;
 
@@ -143,9 +142,10 @@ namespace MAT.Recording
       }
       else
       {
-        filename = Regex.Replace(filename, "{devicename}", "DeviceName", RegexOptions.IgnoreCase);
+        filename = Regex.Replace(filename, "{name}", "DeviceName", RegexOptions.IgnoreCase);
         filename = Regex.Replace(filename, "{serialnumber}", "#012345", RegexOptions.IgnoreCase);
         filename = Regex.Replace(filename, "{deviceclass}", "DeviceClassName", RegexOptions.IgnoreCase);
+        filename = Regex.Replace(filename, "{firmware}", "FirmwareName", RegexOptions.IgnoreCase);
       }
 
       // configname
