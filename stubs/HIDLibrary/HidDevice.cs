@@ -1,7 +1,10 @@
 // Stands in for HIDLibrary's HidDevice, HidDeviceCapabilities and HidDeviceData (an open USB HID device, in the
 // modified form the program uses). Here the device is the USB side of a SimulatedControlUnit:
 // - SetOutputRecord hands the command to the unit at once and keeps its reply for GetInputRecord, which returns
-//   each reply once and NoDataRead after that (a command without reply stays unanswered);
+//   the latest reply, again and again like HidD_GetInputReport (NoDataRead before the first one): a command
+//   without reply leaves the reply before it in place;
+// - a unit no longer named by MAT_SIMULATED_ECU is switched off: it neither answers nor sends DAQ reports,
+//   while its USB device stays open until the program scans again;
 // - while the device is open, a thread collects the unit's DAQ reports every 10 ms into a FIFO of
 //   InputBufferCount reports, read through ReadAsync/ReadEnd like an overlapped ReadFile: a completed read sets
 //   the event of the caller's NativeOverlapped, and the Win32 last error is set as the caller expects
@@ -168,8 +171,7 @@ namespace HIDLibrary
                 }
                 byte[] cro = new byte[data.Length - 1];
                 Array.Copy(data, 1, cro, 0, cro.Length);
-                byte[] dto = mUnit.Command(cro, ReportLength - 1);
-                mReply = null;
+                byte[] dto = HidDevices.IsSwitchedOn(mDevicePath) ? mUnit.Command(cro, ReportLength - 1) : null;
                 if (dto != null)
                 {
                     mReply = new byte[ReportLength];
@@ -180,7 +182,7 @@ namespace HIDLibrary
         }
 
         /// <summary>
-        /// The latest command reply [report id][DTO], each one once; NoDataRead when none is new.
+        /// The latest command reply [report id][DTO]; NoDataRead before the first one.
         /// </summary>
         public HidDeviceData GetInputRecord()
         {
@@ -194,9 +196,7 @@ namespace HIDLibrary
                 {
                     return new HidDeviceData(HidDeviceData.ReadStatus.NoDataRead);
                 }
-                byte[] reply = mReply;
-                mReply = null;
-                return new HidDeviceData(reply, HidDeviceData.ReadStatus.Success);
+                return new HidDeviceData((byte[])mReply.Clone(), HidDeviceData.ReadStatus.Success);
             }
         }
 
@@ -278,6 +278,10 @@ namespace HIDLibrary
             ManualResetEvent stop = (ManualResetEvent)stopEvent;
             while (!stop.WaitOne(DaqPeriod_ms))
             {
+                if (!HidDevices.IsSwitchedOn(mDevicePath))
+                {
+                    continue;
+                }
                 List<byte[]> reports = mUnit.SampleDaq(ReportLength - 1);
                 if (reports.Count == 0)
                 {

@@ -48,6 +48,15 @@ namespace HIDLibrary
         }
 
         /// <summary>
+        /// True while MAT_SIMULATED_ECU names the image of the unit behind the device path.
+        /// </summary>
+        internal static bool IsSwitchedOn(string devicePath)
+        {
+            string path = SimulatedImagePath();
+            return !String.IsNullOrEmpty(path) && devicePath == "sim://" + Path.GetFullPath(path);
+        }
+
+        /// <summary>
         /// The Intel-HEX file holding the simulated control unit's memory, or null for no simulated unit.
         /// </summary>
         private static string SimulatedImagePath()

@@ -1,6 +1,7 @@
 // Stands in for the control unit behind the USB HID link (no real device exists here): a simulated CCP slave.
 // Its memory is sparse, loaded from an Intel-HEX file (records 00, 01, 02, 04; bytes not in the file read 0),
-// and it answers the CCP commands the program sends from and into that memory. Packets as the program builds
+// and it answers the CCP commands the program sends from and into that memory. Its flash is the memory the
+// file holds: CLEAR_MEMORY and PROGRAM elsewhere are refused as out of range. Packets as the program builds
 // them, multi-byte values little-endian:
 //   command  [CMD][CTR][p0 ...]
 //   reply    [0xFF][ERR][CTR][d0 ...]      ERR 0x00 ok, 0x30 unknown command, 0x32 parameter out of range
@@ -44,6 +45,8 @@ namespace HIDLibrary
 
         private readonly object mLock = new object();
         private readonly Dictionary<uint, byte[]> mMemory = new Dictionary<uint, byte[]>();
+        // The address ranges [start, end) of the file's data records, contiguous ones joined
+        private readonly List<KeyValuePair<uint, uint>> mFlash = new List<KeyValuePair<uint, uint>>();
         private readonly uint[] mMta = new uint[2];
         private readonly SortedDictionary<byte, DaqList> mDaqLists = new SortedDictionary<byte, DaqList>();
         private DaqList mDaqPtrList = null;
@@ -146,7 +149,7 @@ namespace HIDLibrary
                 case 0x03: // DNLOAD
                 case 0x18: // PROGRAM
                     size = P(cro, 0);
-                    if (size > cro.Length - 3)
+                    if (size > cro.Length - 3 || (P(cro, -2) == 0x18 && !IsFlash(mMta[0], (uint)size)))
                     {
                         return ERR_OUT_OF_RANGE;
                     }
@@ -155,7 +158,7 @@ namespace HIDLibrary
                     return ERR_OK;
                 case 0x23: // DNLOAD_6
                 case 0x22: // PROGRAM_6
-                    if (cro.Length < 8)
+                    if (cro.Length < 8 || (P(cro, -2) == 0x22 && !IsFlash(mMta[0], 6)))
                     {
                         return ERR_OUT_OF_RANGE;
                     }
@@ -188,6 +191,10 @@ namespace HIDLibrary
                     BitConverter.GetBytes(sum).CopyTo(dto, 3);
                     return ERR_OK;
                 case 0x10: // CLEAR_MEMORY: erase to 0xFF
+                    if (!IsFlash(mMta[0], U32(cro, 0)))
+                    {
+                        return ERR_OUT_OF_RANGE;
+                    }
                     for (uint i = 0, n = U32(cro, 0); i < n; i++)
                     {
                         WriteByte(mMta[0] + i, 0xFF);
@@ -283,6 +290,18 @@ namespace HIDLibrary
             return (uint)(P(cro, p) | (P(cro, p + 1) << 8) | (P(cro, p + 2) << 16) | (P(cro, p + 3) << 24));
         }
 
+        private bool IsFlash(uint address, uint size)
+        {
+            foreach (KeyValuePair<uint, uint> range in mFlash)
+            {
+                if (address >= range.Key && (ulong)address + size <= range.Value)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         private byte ReadByte(uint address)
         {
             byte[] chunk;
@@ -352,6 +371,16 @@ namespace HIDLibrary
                 {
                     case 0x00: // data
                         Write(baseAddress + offset, record, 4, record[0]);
+                        uint start = baseAddress + offset;
+                        int last = mFlash.Count - 1;
+                        if (last >= 0 && mFlash[last].Value == start)
+                        {
+                            mFlash[last] = new KeyValuePair<uint, uint>(mFlash[last].Key, start + record[0]);
+                        }
+                        else
+                        {
+                            mFlash.Add(new KeyValuePair<uint, uint>(start, start + record[0]));
+                        }
                         break;
                     case 0x01: // end of file
                         return;

@@ -13,6 +13,7 @@ namespace MAT.Controller
   internal static class ControlUnitDetector
   {
     static int mIgnoreDataProviderChanges = 0;
+    static int mIdentifying = 0;
     static Timer mTestTimer;
 
     static MainWindowPlugin PlugIn { get { return MATPlugin.PlugIn; } }
@@ -40,7 +41,8 @@ namespace MAT.Controller
       MATDataProvider matDataProvider = null;
       eConnectionStatus status = eConnectionStatus.Offline; 
 
-      if (!Enabled) return;
+      // a dialog shown while a device is identified (e.g. setup items added) runs the timer too
+      if (!Enabled || mIdentifying != 0) return;
 
       // Document closed?
       if (PlugIn.DocumentSection == null) return;
@@ -84,7 +86,7 @@ namespace MAT.Controller
 
     private static void PlugIn_DataProviderDomainChanged(object sender, EventArgs e)
     {
-      if (PlugIn.CurrentDomain == null)
+      if (PlugIn.CurrentDomain == null || mIgnoreDataProviderChanges != 0)
         return;
 
       IdentifyDevices(true);
@@ -207,14 +209,18 @@ namespace MAT.Controller
     {
       var firmwareList = new List<Firmware>();
       firmwareList.Add(deviceInstance.Firmware);
+      mIdentifying++;
       IdentifyDevice(connection, firmwareList, deviceInstance, true);
+      mIdentifying--;
     }
 
     static void IdentifyDevice(IConnection connection, bool disableLoggingIfNoDevice)
     {
       var firmwareList = new List<Firmware>(32);
       EnumFirmware(firmwareList);
+      mIdentifying++;
       IdentifyDevice(connection, firmwareList, null, disableLoggingIfNoDevice);
+      mIdentifying--;
     }
 
     static void IdentifyDevice(IConnection connection, List<Firmware> firmwareList, DeviceInstance thisDeviceInstance, bool disableLoggingIfNoDevice)

@@ -51,8 +51,7 @@ namespace MAT.Data
 		internal override bool ReadFromDevice()
 		{
 			int address = mA2LCharacteristic.Address;
-			int size = (int) mA2LCharacteristic.RecordLayout.FncValues.DataType & 0xF;
-			byte[] array = mMemoryPage.GetData(address , size);
+			byte[] array = mMemoryPage.GetData(address , Size);
 			if (mDataProvider.Connection.Upload(address, array)) {
 				mMemoryPage.PutData(address , array);
 				ReadFromMemory();

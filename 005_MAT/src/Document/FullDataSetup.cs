@@ -194,6 +194,24 @@ namespace MAT.Document
 				}
 				mMergeWithDefaultSetup = false;
 
+				bool itemsChanged = false;
+				if (firmware.A2LFile.Project != null)
+				{
+					A2LModule module = firmware.A2LFile.Project.Module;
+					foreach (A2LElement element in module.Children)
+					{
+						if (element is A2LCharacteristic)
+						{
+							bool itemAdded;
+							AddDataSetupItem(element as A2LCharacteristic, null, out itemAdded);
+							if (itemAdded)
+							{
+								itemsChanged = true;
+							}
+						}
+					}
+				}
+
 				if (firmware.FirmwareCodePages != null && firmware.FirmwareCodePages.Length > 0)
 				{
 					foreach (IDataSetupItem item in mItems)
@@ -215,24 +233,6 @@ namespace MAT.Document
 				if (!IsDefault && firmware.DefaultDataSetup != null)
 				{
 					Merge(firmware.DefaultDataSetup);
-				}
-
-				bool itemsChanged = false;
-				if (firmware.A2LFile.Project != null)
-				{
-					A2LModule module = firmware.A2LFile.Project.Module;
-					foreach (A2LElement element in module.Children)
-					{
-						if (element is A2LCharacteristic)
-						{
-							bool itemAdded;
-							AddDataSetupItem(element as A2LCharacteristic, null, out itemAdded);
-							if (itemAdded)
-							{
-								itemsChanged = true;
-							}
-						}
-					}
 				}
 
 				if (firmware.A2LFileLoaded && firmware.A2LFile != null && firmware.A2LFile.Project != null)

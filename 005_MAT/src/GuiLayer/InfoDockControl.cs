@@ -128,7 +128,11 @@ namespace MAT.GuiLayer
 
     private void CurrentDomain_DataProvidersChanged(object sender, Common.SmartListEventArgs e)
     {
-      UpdateTreeView();
+      // the domain tells before it creates an added data provider, which opens the device's provider
+      if (IsHandleCreated)
+        BeginInvoke((MethodInvoker)UpdateTreeView);
+      else
+        UpdateTreeView();
     }
 
     private void DataProvider_ItemPropertyChanged(object sender, Common.ItemPropertyChangedEventArgs e)

@@ -520,10 +520,10 @@ namespace MAT.Comm.CCP
 
          if (!OnConnect()) return false;
 
+         Boolean successful = true;
          try
          {
             InUse = true;
-            Boolean successful = true;
             LogEntry logEntry = LogEntry.Create(LogEntry.eLogKind.Information, 99, "Firmware", "");
             Int32 offset = 0;
             Int32 allSize = 0;
@@ -582,7 +582,7 @@ namespace MAT.Comm.CCP
             InUse = false;
          }
 
-         return true;
+         return successful;
       }
       protected Boolean TryConnect(Int32 retries, Int32 timeBetweenRetries)
       {
@@ -702,14 +702,15 @@ namespace MAT.Comm.CCP
             for (Int32 i = 0; i < memoryPage.Data.Length;)
             {
                mCurrentProgress = (i * 100) / memoryPage.Data.Length;
-               for(Int32 j = 0; j < FLASH_BLOCKSIZE;)
+               Int32 block = Math.Min(FLASH_BLOCKSIZE, memoryPage.Data.Length - i);
+               for(Int32 j = 0; j < block;)
                {
-                  Int32 size = FLASH_BLOCKSIZE - j;
+                  Int32 size = block - j;
                   if (!PROGRAM(memoryPage.Data, i + j, ref size)) return false;
                   j += size;
                }
                i += FLASH_BLOCKSIZE;
-               offset += FLASH_BLOCKSIZE;
+               offset += block;
             }
          }
          return true;

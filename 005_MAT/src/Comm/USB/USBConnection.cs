@@ -307,7 +307,7 @@ namespace MAT.Comm.USB
                     DelayCmd_ms = size * mMegaIfDataUSB.DelayCmClear / 512;
                     break;
                 case CCP_Commands.cmMOVE:
-                    int memSize = cro.ReadInt16(0);
+                    int memSize = cro.ReadInt32(0);
                     DelayCmd_ms = memSize * mMegaIfDataUSB.DelayCmMove / 2048;
                     break;
                 default:
@@ -390,6 +390,7 @@ namespace MAT.Comm.USB
                         if (mErrorOnTimeout)
                         {
                             Common.LogEntry.Create(Common.LogEntry.eLogKind.ERR, 99, "USB", "Timeout CRO: " + ByteArrayToString(cro.mData));
+                            Success = false;
                         }
                         else
                         {

@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MAT.Data;
+using MAT.Document;
+using Xunit;
+
+namespace MAT.Tests
+{
+    /// <summary>
+    /// The device jobs of the Information window against the simulated control unit of tests/data/unit.hex:
+    /// code of an older firmware, MaxSpeed 100 (10.0 km/h), Curve 5..8, serial SN4711, EngineSpeed 3000,
+    /// and a reference page at 0x30000 with MaxSpeed 120 and Curve 9..12.
+    /// </summary>
+    public class DeviceTests : IDisposable
+    {
+        public void Dispose()
+        {
+            DeviceHelpers.Unplug();
+        }
+
+        [Fact]
+        public void PluggedUnitIsIdentifiedFromItsLabelsAndAttachedToANewDeviceInstance()
+        {
+            MATDataProvider provider = DeviceHelpers.Attach("unit.hex");
+            Ui.Run(delegate
+            {
+                DeviceInstance unit = provider.DeviceInstance;
+                // the whole serial comes from the unit, not only its first character
+                Assert.Equal("TestClass #SN4711", unit.Name);
+                Assert.Equal("SN4711", unit.SerialNo);
+                Assert.Equal("FW1.0", unit.FirmwareIdent);
+                Assert.True(unit.FirmwareOk);
+                Assert.Equal(eConnectionStatus.Available, provider.ConnectionStatus);
+                Assert.True(DeviceHelpers.Item("btnToggleOnline").Enabled);
+            });
+        }
+
+        [Fact]
+        public void SilentUnitGivesNoDataAndIsReportedLost()
+        {
+            MATDataProvider provider = DeviceHelpers.Attach("unit.hex");
+            DeviceHelpers.Click("btnToggleOnline");
+            DeviceHelpers.SwitchOff();
+            // the unit's commands time out: the last reply the USB device holds is no answer
+            DeviceHelpers.Click("btnUpload");
+            Assert.Equal(10.0, Ui.Run(() => DeviceHelpers.Scalar(provider, "MaxSpeed").Value));
+            Ui.WaitFor(() => provider.Connection == null, 10000);
+            Assert.Contains(App.Properties.Resources.strConnectionLost, DeviceHelpers.Messages());
+            Assert.False(Ui.Run(() => DeviceHelpers.Item("btnToggleOnline").Enabled));
+        }
+
+        [Fact]
+        public void OnlineTakesTheUnitsSetupAndMeasuresItCyclically()
+        {
+            MATDataProvider provider = DeviceHelpers.Attach("unit.hex");
+            List<double> speeds = new List<double>();
+            Ui.Run(delegate
+            {
+                // as a gauge shows it
+                MATMeasurementDouble speed = (MATMeasurementDouble)provider.DataElements["EngineSpeed"];
+                speed.ValueChanged += delegate { speeds.Add(speed.Value); };
+            });
+            DeviceHelpers.Click("btnToggleOnline");
+            Assert.Contains(Ui.Dialogs, dialog => dialog.StartsWith("DataSetupCompareDialog"));
+            Assert.Equal(eConnectionStatus.Online, Ui.Run(() => provider.ConnectionStatus));
+            Assert.Equal(10.0, Ui.Run(() => DeviceHelpers.Scalar(provider, "MaxSpeed").Value));
+            Ui.WaitFor(() => speeds.Contains(300.0));
+            Ui.Run(() => provider.Connection.Download(0x20080, new byte[] { 0xA0, 0x0F }));
+            Ui.WaitFor(() => speeds.Contains(400.0));
+            DeviceHelpers.Click("btnToggleOnline");
+            Assert.Equal(eConnectionStatus.Available, Ui.Run(() => provider.ConnectionStatus));
+        }
+
+        [Fact]
+        public void UploadReadsTheSetupAndDownloadWritesIt()
+        {
+            MATDataProvider provider = DeviceHelpers.Attach("unit.hex");
+            DeviceHelpers.Click("btnUpload");
+            Assert.Equal(10.0, Ui.Run(() => DeviceHelpers.Scalar(provider, "MaxSpeed").Value));
+            Assert.Equal(new double[] { 5, 6, 7, 8 }, Ui.Run(() => DeviceHelpers.Array(provider, "Curve").Values));
+            Ui.Run(() => DeviceHelpers.Scalar(provider, "MaxSpeed").Value = 15.0);
+            DeviceHelpers.Click("btnDownload");
+            Assert.Equal(new byte[] { 150, 0 }, DeviceHelpers.Memory(provider, 0x20010, 2));
+        }
+
+        [Fact]
+        public void ValuesEditedOnlineAreWrittenToTheUnit()
+        {
+            MATDataProvider provider = DeviceHelpers.Attach("unit.hex");
+            DeviceHelpers.Click("btnToggleOnline");
+            Ui.Run(delegate
+            {
+                DeviceHelpers.Scalar(provider, "MaxSpeed").Value = 17.5;
+                DeviceHelpers.Array(provider, "Curve").Values = new double[] { 5, 6, 70, 8 };
+            });
+            Assert.Equal(new byte[] { 175, 0 }, DeviceHelpers.Memory(provider, 0x20010, 2));
+            Assert.Equal(new byte[] { 5, 0, 6, 0, 70, 0, 8, 0 }, DeviceHelpers.Memory(provider, 0x20020, 8));
+        }
+
+        [Fact]
+        public void PagesAreCopiedBetweenReferenceAndWorkPage()
+        {
+            MATDataProvider provider = DeviceHelpers.Attach("unit.hex");
+            DeviceHelpers.Click("mnuReferenceToWorkPage");
+            Assert.Equal(12.0, Ui.Run(() => DeviceHelpers.Scalar(provider, "MaxSpeed").Value));
+            Assert.Equal(new byte[] { 120, 0 }, DeviceHelpers.Memory(provider, 0x20010, 2));
+            Ui.Run(() => DeviceHelpers.Scalar(provider, "MaxSpeed").Value = 14.0);
+            DeviceHelpers.Click("mnuWorkToReferencePage");
+            Assert.Equal(new byte[] { 140, 0 }, DeviceHelpers.Memory(provider, 0x30010, 2));
+        }
+
+        [Fact]
+        public void ProgrammingWritesTheFirmwaresCodeIntoTheUnit()
+        {
+            MATDataProvider provider = DeviceHelpers.Attach("unit.hex");
+            byte[] code = Ui.Run(() => provider.DeviceInstance.Firmware.FirmwareCodePages.Single().Data);
+            // a page of 0x90 bytes: one block of 128 and one of 16
+            Assert.Equal(0x90, code.Length);
+            Assert.NotEqual(code, DeviceHelpers.Memory(provider, 0x10000, code.Length));
+            int dialogs = Ui.Dialogs.Count;
+            DeviceHelpers.Click("mnuProgramFirmware");
+            Assert.DoesNotContain(Ui.Dialogs.Skip(dialogs), dialog => dialog.EndsWith(App.Properties.Resources.msgProgramCaption));
+            Assert.Equal(code, DeviceHelpers.Memory(provider, 0x10000, code.Length));
+        }
+
+        [Fact]
+        public void ProgrammingAUnitWithTooLittleFlashReportsTheFailure()
+        {
+            // unit-small.hex: the unit's flash ends at 0x10080, before the firmware's code does
+            MATDataProvider provider = DeviceHelpers.Attach("unit-small.hex");
+            int dialogs = Ui.Dialogs.Count;
+            DeviceHelpers.Click("mnuProgramFirmware");
+            Assert.Contains(Ui.Dialogs.Skip(dialogs), dialog => dialog.EndsWith(App.Properties.Resources.msgProgramCaption));
+        }
+    }
+}
