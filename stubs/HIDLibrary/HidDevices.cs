@@ -68,7 +68,7 @@ namespace HIDLibrary
     public static class HidDeviceEventMonitor
     {
         /// <summary>
-        /// The window that receives WM_DEVICECHANGE; kept only, since the simulated unit is never plugged or unplugged.
+        /// The window that receives WM_DEVICECHANGE; kept only, since no Windows message tells of the simulated unit.
         /// </summary>
         public static IntPtr NotifyWindowHandle { get; set; }
 
