@@ -116,8 +116,10 @@ namespace MAT.Tests
                 Assert.Equal("Workbook", LocalizedStore.GetString("MAT.FileType_Workbook"));
                 Assert.Equal("", LocalizedStore.GetString("MAT.NoSuchKey") ?? "");
 
+                ListView messages = Common.LogEntry.SystemLogListView;
                 using (Common.Controls.LogDockControl log = new Common.Controls.LogDockControl())
                 {
+                    Common.LogEntry.SystemLogListView = messages;
                     ColumnHeader column = ((ListView)log.Controls.Find("lvwMessages", true).Single()).Columns[0];
                     string text = column.Text;
                     column.Text = "changed";

@@ -36,6 +36,7 @@ namespace Common
 		string mDescription;
 		string mSource;
 		ListViewItem mItem;
+		ListView mList;
 
 		public static LogEntry Create(eLogKind logKind, ePriority priority, string source, string description)
 		{
@@ -80,8 +81,9 @@ namespace Common
 					return;
 				if (value)
 				{
-					mItem = new ListViewItem(new string[] { "", "" });
-					Invoke(list, () => list.Items.Add(mItem));
+					ListViewItem item = mItem = new ListViewItem(new string[] { "", "" });
+					mList = list;
+					Invoke(list, () => list.Items.Add(item));
 					Update();
 				}
 				else
@@ -93,12 +95,15 @@ namespace Common
 			}
 		}
 
+		/// <summary>
+		/// Runs on the list's thread after the row was added there
+		/// </summary>
 		void Update()
 		{
 			ListViewItem item = mItem;
-			if (item == null || item.ListView == null)
+			if (item == null)
 				return;
-			Invoke(item.ListView, delegate
+			Invoke(mList, delegate
 			{
 				item.Text = mDescription;
 				item.SubItems[1].Text = mSource;
