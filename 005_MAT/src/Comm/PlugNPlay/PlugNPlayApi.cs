@@ -35,9 +35,13 @@ namespace MAT.Comm.PlugNPlay
             }
         }
 
+        /// <summary>
+        /// Called at exit; the hidden window goes with the process. Mono's DestroyHandle throws
+        /// for a window that belongs to no control.
+        /// </summary>
         public static void Dispose()
         {
-            mMessageFilterWindow.DestroyHandle();
+            mMessageFilterWindow.ReleaseHandle();
         }
 
         internal static void RaiseOnDeviceChange(IntPtr wParam, IntPtr lParam)
