@@ -20,15 +20,16 @@ namespace MAT.Tests
     static class DeviceHelpers
     {
         /// <summary>
-        /// A new project with the test firmware and a plugged unit with the given memory image;
-        /// returns the data provider of the device instance the program attached the unit to.
+        /// A new project with the test firmware (extra adds entries to its file) and a plugged unit
+        /// with the given memory image; returns the data provider of the device instance the
+        /// program attached the unit to.
         /// </summary>
-        public static MATDataProvider Attach(string image)
+        public static MATDataProvider Attach(string image, Action<ICSharpCode.SharpZipLib.Zip.ZipFile> extra = null)
         {
             // the program's message log, which a test may have pointed elsewhere
             Ui.Run(() => Common.LogEntry.SystemLogListView = All(Ui.Window).OfType<Common.Controls.LogDockControl>().Single()
                 .Controls.Find("lvwMessages", true).OfType<ListView>().Single());
-            TestRepository.Make(new[] { "FW1" });
+            TestRepository.Make(new[] { "FW1" }, extra);
             Project project = Ui.NewDocument();
             TestRepository.AddToProject(project);
             Plug(image);

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
-using Common.A2L;
 using MAT.Data;
 using MAT.Document;
 using MAT.GuiLayer;
@@ -19,17 +18,12 @@ namespace MAT.Tests
     /// </summary>
     static class RecordingHelpers
     {
-        public const string Image = "ecu.h86";
-
         /// <summary>
-        /// A new document with the test firmware (its A2L text changed by a2l), the simulated unit
-        /// plugged in and taken online as a user does, the merge dialog answered with OK
+        /// A new project with the test firmware (its A2L text changed by a2l) and the simulated
+        /// unit of tests/data/unit.hex attached and taken online in the Information window
         /// </summary>
         public static MATDataProvider Online(Func<string, string> a2l = null)
         {
-            // Messages go to the main window's message list (a test may have made one of its own)
-            Ui.Run(() => Common.LogEntry.SystemLogListView = Find<ListView>(Ui.Window, "lvwMessages"));
-            Project project = Ui.NewDocument();
             Action<ICSharpCode.SharpZipLib.Zip.ZipFile> extra = null;
             if (a2l != null)
             {
@@ -37,63 +31,30 @@ namespace MAT.Tests
                 File.WriteAllText(path, a2l(File.ReadAllText(TestData.Path("ecu.a2l"))));
                 extra = zip => zip.Add(path, "ecu.a2l");
             }
-            TestRepository.Make(new[] { "FW1" }, extra);
-            TestRepository.AddToProject(project);
-            Plug(Image);
-            MATDataProvider provider = null;
-            Ui.WaitFor(() => { if (project.DeviceInstances.Count > 0 && MATPlugin.PlugIn.CurrentDataProvider != null && MATPlugin.PlugIn.CurrentDataProvider.IDataProvider == null) MATPlugin.PlugIn.CurrentDataProvider.Open(MATPlugin.PlugIn.CurrentDataProvider.Url); /*TEMP*/
-                return (provider = project.DeviceInstances.Select(d => d.DataProvider as MATDataProvider).FirstOrDefault()) != null
-                && provider.Connection != null; });
-            Ui.Answer = form =>
-            {
-                if (!(form is DataSetupCompareDialog))
-                    return false;
-                form.Controls.Find("btnOK", true).OfType<Button>().First().PerformClick();
-                return true;
-            };
-            try
-            {
-                Ui.Run(() => { try { provider.Online = true; } catch (Exception) { } /*TEMP*/ });
-                Ui.WaitFor(() => provider.Online);
-            }
-            finally
-            {
-                Ui.Answer = null;
-            }
-            try { Ui.WaitFor(() => !Application.OpenForms.Cast<Form>().Any(f => f.Modal)); } catch (TimeoutException) { throw new Exception(string.Join(" ; ", Ui.Dialogs) + " ## " + Ui.Run(() => string.Join(";", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " " + f.Text + " " + f.Modal + " " + f.Visible + " disp=" + f.IsDisposed + " h=" + f.IsHandleCreated + " dr=" + f.DialogResult + " tv=" + string.Join(",", f.Controls.Find("tvwSelectionTree", true).OfType<TreeView>().SelectMany(t => t.Nodes.Cast<TreeNode>()).Select(n => n.Text + n.Checked)))))); }
+            MATDataProvider provider = DeviceHelpers.Attach("unit.hex", extra);
+            DeviceHelpers.Click("btnToggleOnline");
+            Ui.WaitFor(() => provider.Online && !Application.OpenForms.Cast<Form>().Any(f => f.Modal));
             return provider;
         }
 
-        /// <summary>Unplugs the unit, so that later tests find none</summary>
-        public static void Unplug()
+        /// <summary>
+        /// Shows the labels as gauges do, until each has had its first value from the unit. A
+        /// recording of labels that are measured already starts without changing the unit's DAQ
+        /// lists: reports still under way when the lists change are read in the new layout, where
+        /// a label just added reads 0 (see the report of issue 7).
+        /// </summary>
+        public static void Show(MATDataProvider provider, params string[] labels)
         {
-            Environment.SetEnvironmentVariable("MAT_SIMULATED_ECU", null);
-            Ui.Run(() => MAT.Comm.PlugNPlay.PlugNPlayApi.RaiseOnDeviceChange(new IntPtr(7), IntPtr.Zero));
-        }
-
-        static void Plug(string image)
-        {
-            string path = Path.Combine(Path.GetTempPath(), "mat-ecu-" + Guid.NewGuid().ToString("N") + ".hex");
-            File.Copy(TestData.Path(image), path);
-            Environment.SetEnvironmentVariable("MAT_SIMULATED_ECU", path);
-            Ui.Run(() => MAT.Comm.PlugNPlay.PlugNPlayApi.RaiseOnDeviceChange(new IntPtr(7), IntPtr.Zero));
-        }
-
-        /// <summary>The texts of the program's message log</summary>
-        public static string[] Messages()
-        {
-            return Ui.Run(() => Common.LogEntry.SystemLogListView.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray());
-        }
-
-        /// <summary>The bytes of the unit's memory image at the address, as the firmware's A2L lays it out</summary>
-        public static byte[] Memory(MATDataProvider provider, int address, int size)
-        {
-            A2LModule module = provider.DeviceInstance.A2LModule;
-            MemoryPage page = H86File.Load(TestData.Open(Image), module, true).Single(p => p.IsValidAddress(address));
-            byte[] bytes = new byte[size];
-            for (int i = 0; i < size; i++)
-                bytes[i] = (byte)page.ReadUInt8(address + i);
-            return bytes;
+            HashSet<string> received = new HashSet<string>();
+            Ui.Run(delegate
+            {
+                foreach (string label in labels)
+                {
+                    string name = label;
+                    ((MATDataElement)provider.DataElements[name]).ValueChanged += delegate { received.Add(name); };
+                }
+            });
+            Ui.WaitFor(() => received.Count == labels.Length);
         }
 
         public static MeasurementDockControl Dock
@@ -101,21 +62,20 @@ namespace MAT.Tests
             get { return (MeasurementDockControl)Ui.Window.Controls.Find("MeasurementDockControl", true).Single(); }
         }
 
+        public static TreeView Tree
+        {
+            get { return Find<TreeView>(Dock, "tvwMeasurements"); }
+        }
+
         /// <summary>Clicks a button (or a menu item of a drop-down button) of the Measurements window</summary>
         public static void Click(string name)
         {
-            ToolStrip toolStrip = (ToolStrip)Dock.Controls.Find("tsmMeasurement", true).Single();
-            ToolStripItem item = toolStrip.Items.Cast<ToolStripItem>()
+            ToolStripItem item = Find<ToolStrip>(Dock, "tsmMeasurement").Items.Cast<ToolStripItem>()
                 .SelectMany(i => new[] { i }.Concat((i as ToolStripDropDownItem)?.DropDownItems.Cast<ToolStripItem>() ?? new ToolStripItem[0]))
                 .Single(i => i.Name == name);
             if (!item.Enabled || (item.OwnerItem != null && !item.OwnerItem.Enabled))
                 throw new InvalidOperationException(name + " is disabled");
             item.PerformClick();
-        }
-
-        public static TreeView Tree
-        {
-            get { return (TreeView)Dock.Controls.Find("tvwMeasurements", true).Single(); }
         }
 
         /// <summary>The measurement worksheet shown for the setup</summary>
@@ -138,6 +98,7 @@ namespace MAT.Tests
             Raise(target, "OnDragDrop", new DragEventArgs(data, 0, 10, 10, DragDropEffects.Copy, DragDropEffects.Copy));
         }
 
+        /// <summary>Raises a control's event as Windows Forms does</summary>
         public static void Raise(Control control, string onEvent, EventArgs e)
         {
             typeof(Control).GetMethod(onEvent, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null)
@@ -145,12 +106,12 @@ namespace MAT.Tests
         }
 
         /// <summary>
-        /// Makes a recording setup of the labels through the Measurements window: a new setup,
-        /// the labels dropped on its worksheet, its folder and file-name template typed in
+        /// Makes a recording setup of the labels in the Measurements window: a new setup, the
+        /// labels dropped on its worksheet, its folder and file-name template typed in
         /// </summary>
         public static RecordingSetup MakeSetup(MATDataProvider provider, string folder, string template, params string[] labels)
         {
-            Project project = provider.DeviceInstance.DeviceClass.Project;
+            Project project = Ui.Run(() => provider.DeviceInstance.DeviceClass.Project);
             Ui.Run(() => Click("tsbAddMeasurement"));
             RecordingSetup setup = Ui.Run(() => project.RecordingSetupFolder.Folders.SelectMany(f => f.Items).Last());
             Ui.Run(delegate

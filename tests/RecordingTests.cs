@@ -19,7 +19,7 @@ namespace MAT.Tests
     {
         public void Dispose()
         {
-            Unplug();
+            DeviceHelpers.Unplug();
         }
 
         static string NewFolder()
@@ -30,12 +30,9 @@ namespace MAT.Tests
         /// <summary>The labels' bytes in the unit's memory, one after the other, as a record holds them</summary>
         static byte[] MemoryOf(MATDataProvider provider, params string[] labels)
         {
-            return labels.SelectMany(name =>
-            {
-                IDataElement element = provider.DataElements[name];
-                A2LMeasurement measurement = provider.DeviceInstance.A2LModule.Find<A2LMeasurement>(m => m.Name == name);
-                return Memory(provider, measurement.Address, ((MATDataElement)element).Size);
-            }).ToArray();
+            return labels.SelectMany(name => DeviceHelpers.Memory(provider,
+                Ui.Run(() => provider.DeviceInstance.A2LModule.Find<A2LMeasurement>(m => m.Name == name).Address),
+                Ui.Run(() => ((MATDataElement)provider.DataElements[name]).Size))).ToArray();
         }
 
         [Fact]
@@ -87,13 +84,21 @@ namespace MAT.Tests
             MATDataProvider provider = Online();
             string folder = NewFolder();
             MakeSetup(provider, folder, "{name}", "EngineSpeed", "Temperature");
+            byte[] before = MemoryOf(provider, "EngineSpeed", "Temperature");
+            MATMeasurementDouble speed = Ui.Run(() => (MATMeasurementDouble)provider.DataElements["EngineSpeed"]);
+            Show(provider, "EngineSpeed", "Temperature");
 
             Ui.Run(() => Click("tsmSaveToFile"));
             IRecorder recorder = Ui.Run(() => provider.Recorder);
             Assert.NotNull(recorder);
             bool stoppingShown = false;
             recorder.Stopping += delegate { stoppingShown = Application.OpenForms.OfType<RecordingStoppedDialog>().Any(f => f.Visible); };
-            Thread.Sleep(500);
+            Thread.Sleep(200);
+            // EngineSpeed 4000 (400.0 km/h) in the unit's memory
+            Ui.Run(() => provider.Connection.Download(0x20080, new byte[] { 0xA0, 0x0F }));
+            byte[] after = MemoryOf(provider, "EngineSpeed", "Temperature");
+            Ui.WaitFor(() => speed.Value == 400.0);
+            Thread.Sleep(200);
             Ui.Run(() => Click("tsbStopMeasurement"));
 
             Assert.True(stoppingShown);
@@ -101,11 +106,12 @@ namespace MAT.Tests
             RecordingFile file = RecordingFile.Read(Path.Combine(folder, Ui.Run(() => provider.DeviceInstance.Name) + ".bin"));
             Assert.True(file.Closed);
             Assert.Equal(new[] { "Master", "Block_0" }, file.Blocks);
-            byte[] memory = Ui.Run(() => MemoryOf(provider, "EngineSpeed", "Temperature"));
-            Assert.NotEmpty(file.Data("Block_0"));
-            Assert.All(file.Data("Block_0"), record => Assert.Equal(memory, record));
+            byte[][] records = file.Data("Block_0").ToArray();
+            Assert.Equal(before, records.First());
+            Assert.Equal(after, records.Last());
+            Assert.Equal(records.Length, records.TakeWhile(r => r.SequenceEqual(before)).Count() + records.SkipWhile(r => r.SequenceEqual(before)).Count(r => r.SequenceEqual(after)));
             uint[] times = file.Data("Master").Select(record => BitConverter.ToUInt32(record, 0)).ToArray();
-            Assert.Equal(file.Data("Block_0").Count(), times.Length);
+            Assert.Equal(records.Length, times.Length);
             Assert.Equal(times.OrderBy(t => t), times);
         }
 
@@ -124,7 +130,7 @@ namespace MAT.Tests
             Ui.Run(() => Click("tsmSaveToConnection"));
 
             Assert.Null(Ui.Run(() => provider.Recorder));
-            Assert.Contains(string.Format(App.Properties.Resources.strRecordingStartFailed, setup.Text), Messages());
+            Assert.Contains(string.Format(App.Properties.Resources.strRecordingStartFailed, setup.Text), DeviceHelpers.Messages());
         }
 
         [Fact]
@@ -147,7 +153,8 @@ namespace MAT.Tests
             RecordingFile file = RecordingFile.Read(Path.Combine(folder, "com.bin"));
             Assert.True(file.Closed);
             Assert.NotEmpty(file.Data("Block_0"));
-            Assert.All(file.Data("Block_0"), record => Assert.Equal(Ui.Run(() => MemoryOf(provider, "Temperature")), record));
+            byte[] memory = MemoryOf(provider, "Temperature");
+            Assert.All(file.Data("Block_0"), record => Assert.Equal(memory, record));
         }
 
         /// <summary>
@@ -158,6 +165,7 @@ namespace MAT.Tests
         {
             string folder = NewFolder();
             MakeSetup(provider, folder, "rec", labels);
+            Show(provider, labels);
             Ui.Run(() => Click("tsmSaveToFile"));
             Thread.Sleep(300);
             Ui.Run(() => Click("tsbStopMeasurement"));
@@ -173,7 +181,7 @@ namespace MAT.Tests
             RecordingFile file = Record(provider, "Points", "Temperature");
 
             Assert.NotEmpty(file.Data("Block_0"));
-            byte[] memory = Ui.Run(() => MemoryOf(provider, "Points", "Temperature"));
+            byte[] memory = MemoryOf(provider, "Points", "Temperature");
             Assert.Contains(memory, b => b != 0);
             Assert.All(file.Data("Block_0"), record => Assert.Equal(memory, record));
         }
