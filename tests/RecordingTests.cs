@@ -109,6 +109,7 @@ namespace MAT.Tests
             byte[][] records = file.Data("Block_0").ToArray();
             Assert.Equal(before, records.First());
             Assert.Equal(after, records.Last());
+            // the values before the change, then the values after it
             Assert.Equal(records.Length, records.TakeWhile(r => r.SequenceEqual(before)).Count() + records.SkipWhile(r => r.SequenceEqual(before)).Count(r => r.SequenceEqual(after)));
             uint[] times = file.Data("Master").Select(record => BitConverter.ToUInt32(record, 0)).ToArray();
             Assert.Equal(records.Length, times.Length);
@@ -157,29 +158,20 @@ namespace MAT.Tests
             Assert.All(file.Data("Block_0"), record => Assert.Equal(memory, record));
         }
 
-        /// <summary>
-        /// Records the setup's labels for a moment, started and stopped in the Measurements window,
-        /// and reads the file back
-        /// </summary>
-        static RecordingFile Record(MATDataProvider provider, params string[] labels)
-        {
-            string folder = NewFolder();
-            MakeSetup(provider, folder, "rec", labels);
-            Show(provider, labels);
-            Ui.Run(() => Click("tsmSaveToFile"));
-            Thread.Sleep(300);
-            Ui.Run(() => Click("tsbStopMeasurement"));
-            return RecordingFile.Read(Path.Combine(folder, "rec.bin"));
-        }
-
         [Fact]
         public void RecordedArraysHoldTheElementsTheUnitSent()
         {
             MATDataProvider provider = Online(a2l => a2l.Replace("/end MODULE",
                 "/begin MEASUREMENT Points \"\" UWORD CM_Raw 1 0 0 1000 ECU_ADDRESS 0x20020 ARRAY_SIZE 4 /end MEASUREMENT\n/end MODULE"));
 
-            RecordingFile file = Record(provider, "Points", "Temperature");
+            string folder = NewFolder();
+            MakeSetup(provider, folder, "rec", "Points", "Temperature");
+            Show(provider, "Points", "Temperature");
+            Ui.Run(() => Click("tsmSaveToFile"));
+            Thread.Sleep(300);
+            Ui.Run(() => Click("tsbStopMeasurement"));
 
+            RecordingFile file = RecordingFile.Read(Path.Combine(folder, "rec.bin"));
             Assert.NotEmpty(file.Data("Block_0"));
             byte[] memory = MemoryOf(provider, "Points", "Temperature");
             Assert.Contains(memory, b => b != 0);
@@ -190,18 +182,24 @@ namespace MAT.Tests
         public void SchemaNumbersAreWrittenTheSameInEveryCulture()
         {
             MATDataProvider provider = Online();
-            CultureInfo culture = Ui.Run(() => Thread.CurrentThread.CurrentCulture);
-            Ui.Run(() => Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE"));
-            RecordingFile file;
-            try
+            string folder = NewFolder();
+            MakeSetup(provider, folder, "rec", "EngineSpeed");
+            Ui.Run(delegate
             {
-                file = Record(provider, "EngineSpeed");
-            }
-            finally
-            {
-                Ui.Run(() => Thread.CurrentThread.CurrentCulture = culture);
-            }
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    Click("tsmSaveToFile");
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
+            });
+            Ui.Run(() => Click("tsbStopMeasurement"));
 
+            RecordingFile file = RecordingFile.Read(Path.Combine(folder, "rec.bin"));
             XmlDocument schema = new XmlDocument();
             schema.LoadXml(file.Schema);
             Assert.Equal(new[] { "0.0", "0.001", "0", "0.1" }, schema.SelectNodes("//QUANTISATION").Cast<XmlElement>()
