@@ -51,7 +51,7 @@ namespace MAT
 
                 TreeNodeBaseClass tnbc = selectTargetDialog.SelectedNode;
 
-                if (tnbc.DataObject is FullDataSetup)
+                if (tnbc.DataObject is DataSetup)
                 {
                     ReplaceTo(dataSetup, selectTargetDialog.SelectedDataSetup);
                 }

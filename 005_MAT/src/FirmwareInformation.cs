@@ -199,7 +199,7 @@ namespace MAT
                 {
                     foreach (ZipEntry zipentry in mZipFile)
                     {
-                        if (zipentry.Name.EndsWith(".a2l"))
+                        if (zipentry.Name.EndsWith(".a2l", StringComparison.OrdinalIgnoreCase))
                             return mZipFile.GetInputStream(zipentry);
                     }
                 }

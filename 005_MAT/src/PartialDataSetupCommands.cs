@@ -55,7 +55,7 @@ namespace MAT
 
         public static void Edit(PartialDataSetup dataSetup)
         {
-            using (FrameworkManager.CommandStack.CreateFrame(new UndoCommand(App.Properties.Resources.strUndoPartialSetupDeleted)))
+            using (FrameworkManager.CommandStack.CreateFrame(new UndoCommand(App.Properties.Resources.strUndoDataSetupChanged)))
             {
                 CreatePartialSetupDialog createPartialSetupDialog = new CreatePartialSetupDialog();
                 createPartialSetupDialog.dgwMain.EnableFilter(new eCompareResult[] { eCompareResult.DifferentParameterName, eCompareResult.DifferentValues });

@@ -189,7 +189,7 @@ namespace MAT.Document
             [DebuggerStepperBoundary]
             set
             {
-                using (CreateCommandStackFrame(@"Values", this.Values,
+                using (CreateCommandStackFrame(@"Values", this.Values == null ? null : this.Values.Clone(),
                     String.Format(App.Properties.Resources.strCharacteristicChanged, this.Name, this.TextUI)))
                 {
                     BeginChanges();
@@ -236,7 +236,7 @@ namespace MAT.Document
         /// <param name="value">Value to set.</param>
         protected override void SetTextInternal(string value)
         {
-            using (CreateCommandStackFrame(@"Values", this.Values,
+            using (CreateCommandStackFrame(@"Values", this.Values == null ? null : this.Values.Clone(),
                 String.Format(App.Properties.Resources.strCharacteristicChanged, this.Name, this.TextUI)))
             {
                 BeginChanges();
@@ -355,7 +355,7 @@ namespace MAT.Document
         /// <returns>Header text.</returns>
         public string GetHeader(int index)
         {
-            return mIfData.GetHeader(index);
+            return mIfData != null ? mIfData.GetHeader(index) : index.ToString();
         }
 
         /// <summary>

@@ -218,6 +218,7 @@ namespace MAT.Document
 				}
 
 				bool itemsChanged = false;
+				bool newSetup = mItems.Count == 0;
 				if (firmware.A2LFile.Project != null)
 				{
 					A2LModule module = firmware.A2LFile.Project.Module;
@@ -227,7 +228,7 @@ namespace MAT.Document
 						{
 							bool itemAdded;
 							AddDataSetupItem(element as A2LCharacteristic, null, out itemAdded);
-							if (itemAdded)
+							if (itemAdded && !newSetup)
 							{
 								itemsChanged = true;
 							}

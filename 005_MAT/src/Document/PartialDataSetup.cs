@@ -44,7 +44,7 @@ namespace MAT.Document
       }
       public override Boolean CanPaste(Type pasteType)
       {
-         return pasteType == typeof(DataSetupItem);
+         return typeof(DataSetupItem).IsAssignableFrom(pasteType);
       }
 
 

@@ -83,7 +83,7 @@ namespace MAT.Document
          }
          set
          {
-            if (value == "<Invalid")
+            if (value == "<Invalid>")
             {
                Address = 0;
             }
@@ -236,7 +236,7 @@ namespace MAT.Document
       #region internal methods
       protected void InitCompuMethod(A2LCompuMethod compuMethod, out Double lowerLimit, out Double upperLimit)
       {
-         compuMethod.ConversionType = eA2LConversionType.FORM;
+         compuMethod.ConversionType = eA2LConversionType.RAT_FUNC;
          compuMethod.Coeffs1 = 1.0;
          compuMethod.Coeffs2 = -Offset;
          compuMethod.Coeffs5 = Factor;

@@ -162,7 +162,7 @@ namespace MAT.GuiLayer
 				return;
 			}
 
-			string path = string.Format("{0}\\{1}.txt", MATProject.LogFolder, mCurrentDeviceInstance.Name);
+			string path = System.IO.Path.Combine(MATProject.LogFolder, mCurrentDeviceInstance.Name + ".txt");
 
 			if(!System.IO.File.Exists(path))
 			{

@@ -331,6 +331,10 @@ namespace MAT.GuiLayer
             if (mMergedMenu != null)
             {
                 mMergedMenu.Tag = cmnContextMenu.Tag;
+                if (mMergedMenu == cmnPartialDataSetup)
+                {
+                    cmnPartialDataSetup_Opening(mMergedMenu, e);
+                }
                 ToolStripManager.Merge(mMergedMenu, this.cmnContextMenu);
             }
 

@@ -37,7 +37,21 @@ namespace MAT.GuiLayer
       this.TreeViewNodeSorter = sorter;
       base.Sort();
       this.TreeViewNodeSorter = null;
+      RecalculateRows(this);
       this.EndUpdate();
+    }
+
+    /// <summary>
+    /// Mono keeps a sorted tree sorted by text once a sorter was set, and its sort leaves the rows
+    /// drawn and hit where they were: clear the flag and insert a row at the top, which lays out
+    /// all rows again.
+    /// </summary>
+    internal static void RecalculateRows(TreeView tree)
+    {
+      tree.Sorted = false;
+      TreeNode row = new TreeNode();
+      tree.Nodes.Insert(0, row);
+      row.Remove();
     }
 
     public int Compare(object obj1, object obj2)

@@ -54,6 +54,7 @@ namespace MAT.GuiLayer
                 TreeView.TreeViewNodeSorter = sorter;
                 TreeView.Sort();
                 TreeView.TreeViewNodeSorter = null;
+                ProjectTreeControl.RecalculateRows(TreeView);
                 TreeView.EndUpdate();
             }
         }

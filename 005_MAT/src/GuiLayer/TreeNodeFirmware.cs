@@ -212,7 +212,9 @@ namespace MAT.GuiLayer
             {
                 allowedEffect = DragDropEffects.None;
             }
-            return base.DoDrag(data, ref allowedEffect);
+            // A firmware is not copied: it is dragged onto a device instance to become its firmware
+            base.DoDrag(data, ref allowedEffect);
+            return allowedEffect != DragDropEffects.None;
         }
         public override void DoDrop(IDataObject dataObject, ClipboardData clipboardData)
         {

@@ -147,8 +147,9 @@ namespace Common.Framework.Document
             Creating = true;
             try
             {
-                OnCreate();
+                // OnCreate and the items it creates see this item created already
                 Created = true;
+                OnCreate();
             }
             finally
             {

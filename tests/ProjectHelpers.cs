@@ -1,0 +1,233 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Common.Framework;
+using ICSharpCode.SharpZipLib.Zip;
+using MAT.Document;
+using MAT.GuiLayer;
+
+namespace MAT.Tests
+{
+    /// <summary>
+    /// The project explorer as a user works it: right-click menus, drag and drop, and answers
+    /// to the dialogs the project jobs open.
+    /// </summary>
+    static class ProjectHelpers
+    {
+        /// <summary>
+        /// A new document whose project holds the test device class with the firmware named,
+        /// added from a repository made for it
+        /// </summary>
+        public static DeviceClass NewProject(params string[] firmwareNames)
+        {
+            TestRepository.Make(firmwareNames);
+            return TestRepository.AddToProject(Ui.NewDocument());
+        }
+
+        public static Firmware Firmware(DeviceClass deviceClass, string name)
+        {
+            return Ui.Run(() => deviceClass.FirmwareList.Find(f => f.Name == name));
+        }
+
+        public static ProjectDockControl Dock
+        {
+            get { return MATPlugin.PlugIn.ProjectDockControl; }
+        }
+
+        public static ProjectTreeControl Tree
+        {
+            get { return Dock.Controls.Find("tvwOverview", true).OfType<ProjectTreeControl>().First(); }
+        }
+
+        /// <summary>
+        /// The node of the given type that shows the item (run on the UI thread)
+        /// </summary>
+        public static T Node<T>(object item) where T : TreeNodeBaseClass
+        {
+            return All(Tree.Nodes).OfType<T>().First(node => node.DataObject == item);
+        }
+
+        static System.Collections.Generic.IEnumerable<TreeNode> All(TreeNodeCollection nodes)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                yield return node;
+                foreach (TreeNode child in All(node.Nodes))
+                    yield return child;
+            }
+        }
+
+        static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
+        }
+
+        /// <summary>
+        /// Right-clicks the node and tells whether the named entry of its menu is shown
+        /// </summary>
+        public static bool MenuShows(TreeNode node, string entry)
+        {
+            ContextMenuStrip menu = OpenMenu(node);
+            try
+            {
+                return menu.Items.Find(entry, true).Single().Available;
+            }
+            finally
+            {
+                menu.Close();
+            }
+        }
+
+        /// <summary>
+        /// Right-clicks the node and clicks the named entry of its menu (run on the UI thread)
+        /// </summary>
+        public static void Menu(TreeNode node, string entry, string subEntry = null)
+        {
+            ContextMenuStrip menu = OpenMenu(node);
+            ToolStripItem item = menu.Items.Find(entry, true).Single();
+            if (subEntry != null)
+            {
+                ToolStripMenuItem parent = (ToolStripMenuItem)item;
+                parent.ShowDropDown();
+                item = parent.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == subEntry);
+            }
+            menu.Close();
+            item.PerformClick();
+        }
+
+        /// <summary>
+        /// Renames the node's item as a user does with F2: the explorer gets the edited label
+        /// </summary>
+        public static void Rename(TreeNode node, string label)
+        {
+            Tree.SelectedNode = node;
+            Call(Dock, "tvwOverview_KeyDown", Tree, new KeyEventArgs(Keys.F2));
+            NodeLabelEditEventArgs e = new NodeLabelEditEventArgs(node, label);
+            Call(Dock, "tvwOverview_BeforeLabelEdit", Tree, new NodeLabelEditEventArgs(node));
+            Call(Dock, "tvwOverview_AfterLabelEdit", Tree, e);
+            if (node.IsEditing)
+                node.EndEdit(true);
+        }
+
+        static ContextMenuStrip OpenMenu(TreeNode node)
+        {
+            ProjectTreeControl tree = Tree;
+            // The explorer becomes the selection of the main window when it gets the focus
+            Call(Dock, "OnEnter", EventArgs.Empty);
+            Rectangle bounds = node.Bounds;
+            Call(Dock, "tvwProjects_NodeMouseClick", tree,
+                new TreeNodeMouseClickEventArgs(node, MouseButtons.Right, 1, bounds.X + 2, bounds.Y + 2));
+            return (ContextMenuStrip)typeof(ProjectDockControl)
+                .GetField("cmnContextMenu", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Dock);
+        }
+
+        /// <summary>
+        /// Drags the source node onto the target node with the mouse, as the explorer builds
+        /// the drag data, and drops it if the target accepts it. Returns the effect shown.
+        /// </summary>
+        public static DragDropEffects Drag(TreeNodeBaseClass source, TreeNodeBaseClass target)
+        {
+            DragDropEffects allowed = DragDropEffects.All;
+            DataObject data = new DataObject();
+            ClipboardData clip = new ClipboardData();
+            if (!source.DoDrag(clip, ref allowed))
+                return DragDropEffects.None;
+            data.SetData(clip.GetType(), clip);
+            allowed |= DragDropEffects.Link;
+            if (source is TreeNodeFullDataSetupFolder)
+                data.SetData(source.GetType(), source.DataObject);
+            else
+                data.SetData(source.DataObject.GetType(), source.DataObject);
+
+            ProjectTreeControl tree = Tree;
+            Point point = tree.PointToScreen(new Point(target.Bounds.X + 2, target.Bounds.Y + 2));
+            DragEventArgs e = new DragEventArgs(data, 0, point.X, point.Y, allowed, DragDropEffects.None);
+            Call(Dock, "tvwProjects_DragOver", tree, e);
+            if (e.Effect != DragDropEffects.None)
+                Call(Dock, "tvwProjects_DragDrop", tree, e);
+            return e.Effect;
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in Descendants(child))
+                    yield return grandChild;
+            }
+        }
+
+        public static T Control<T>(Form form, string name) where T : Control
+        {
+            return form.Controls.Find(name, true).OfType<T>().First();
+        }
+
+        /// <summary>
+        /// Answers a name dialog with the name
+        /// </summary>
+        public static bool Name(Form form, string name)
+        {
+            NameChangeDialog dialog = form as NameChangeDialog;
+            if (dialog == null)
+                return false;
+            dialog.NewName = name;
+            Control<Button>(form, "btnOK").PerformClick();
+            return true;
+        }
+
+        /// <summary>
+        /// Answers a message box with OK, or Yes when it asks yes or no
+        /// </summary>
+        public static bool Confirm(Form form)
+        {
+            if (form.GetType().Name != "MessageBoxForm")
+                return false;
+            bool yesNo = Descendants(form).OfType<Button>().Any(b => b.DialogResult == DialogResult.Yes);
+            form.DialogResult = yesNo ? DialogResult.Yes : DialogResult.OK;
+            return true;
+        }
+
+        /// <summary>
+        /// Makes a firmware file of the test A2L (under the entry name given) and H86
+        /// </summary>
+        public static void MakeFirmware(string path, string a2lName, params string[] extraFiles)
+        {
+            using (ZipFile zip = ZipFile.Create(path))
+            {
+                zip.Password = MATProject.ZipPassword;
+                zip.BeginUpdate();
+                zip.Add(TestData.Path("ecu.a2l"), a2lName);
+                zip.Add(TestData.Path("ecu.h86"), "ecu.h86");
+                foreach (string file in extraFiles)
+                    zip.Add(file, Path.GetFileName(file));
+                zip.CommitUpdate();
+            }
+        }
+
+        /// <summary>
+        /// Presses the dialog's OK button
+        /// </summary>
+        public static bool Ok(Form form)
+        {
+            ((Button)form.AcceptButton).PerformClick();
+            return true;
+        }
+
+        /// <summary>
+        /// Chooses the file in a file dialog and presses its Open or Save button
+        /// </summary>
+        public static bool File(Form form, string path)
+        {
+            ComboBox name = Descendants(form).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+            if (name == null)
+                return false;
+            name.Text = path;
+            ((Button)form.AcceptButton).PerformClick();
+            return true;
+        }
+    }
+}

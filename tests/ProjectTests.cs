@@ -1,0 +1,175 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ICSharpCode.SharpZipLib.Zip;
+using Common.Framework.ImportExport;
+using MAT.Document;
+using MAT.GuiLayer;
+using Xunit;
+using static MAT.Tests.ProjectHelpers;
+
+namespace MAT.Tests
+{
+    /// <summary>
+    /// The project jobs, done as a user does them in the project explorer
+    /// </summary>
+    public class ProjectTests : IDisposable
+    {
+        public void Dispose()
+        {
+            Ui.Answer = null;
+        }
+
+        /// <summary>
+        /// Answers the device class dialog: ticks or unticks the firmware named, presses OK
+        /// </summary>
+        static Func<Form, bool> Tick(string firmware, bool ticked)
+        {
+            return form =>
+            {
+                if (!(form is DeviceClassCreateDialog))
+                    return Confirm(form);
+                TreeNode node = Control<TreeView>(form, "tvwSelectionTree").Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == firmware);
+                node.Checked = ticked;
+                Control<Button>(form, "btnOk").PerformClick();
+                return true;
+            };
+        }
+
+        [Fact]
+        public void RepositoryFirmwareIsAddedWithItsDefaultSetupsAndRemovedByUnticking()
+        {
+            DeviceClass deviceClass = NewProject("FW1");
+            Firmware fw1 = Firmware(deviceClass, "FW1");
+            Assert.Equal(new[] { "Default Setup" }, Ui.Run(() => fw1.FullSetups.Select(s => s.Name + (s.IsDefault ? "" : "?")).ToArray()));
+            Assert.Equal(5, Ui.Run(() => fw1.DefaultDataSetup.Items.Count));
+
+            // A second firmware whose zip holds its A2L in capitals and a default setup with a tuned speed limit
+            string setupFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "Tuned.matcex");
+            Directory.CreateDirectory(Path.GetDirectoryName(setupFile));
+            Ui.Run(delegate
+            {
+                FullDataSetup tuned = (FullDataSetup)fw1.DefaultDataSetup.Clone();
+                ((DataSetupItemDouble)tuned.Find("MaxSpeed")).Value = 12.5;
+                MemoryStream stream = new MemoryStream();
+                Exporter.ToStream(tuned, stream);
+                System.IO.File.WriteAllBytes(setupFile, stream.ToArray());
+            });
+            MakeFirmware(Path.Combine(App.Properties.Settings.Current.FirmwareRepository, TestRepository.DeviceClass, "FW2.mata2l"), "ECU.A2L", setupFile);
+
+            Ui.Answer = Tick("FW2", true);
+            Ui.Run(() => Menu(Node<TreeNodeDeviceClass>(deviceClass), "tsmAddFirmware"));
+            Firmware fw2 = Firmware(deviceClass, "FW2");
+            Ui.WaitFor(() => fw2.A2LFileLoaded);
+            Assert.Equal("Tuned", Ui.Run(() => fw2.DefaultDataSetup.Name));
+            Assert.Equal(new[] { "Tuned" }, Ui.Run(() => fw2.FullSetups.Select(s => s.Name).ToArray()));
+            Assert.Equal(12.5, Ui.Run(() => ((DataSetupItemDouble)fw2.DefaultDataSetup.Find("MaxSpeed")).Value));
+
+            int dialogs = Ui.Dialogs.Count;
+            Ui.Answer = Tick("FW1", false);
+            Ui.Run(() => Menu(Node<TreeNodeDeviceClass>(deviceClass), "tsmAddFirmware"));
+            Assert.Equal(new[] { "FW2" }, Ui.Run(() => deviceClass.FirmwareList.Select(f => f.Name).ToArray()));
+            Assert.Contains(Ui.Dialogs.Skip(dialogs), d => d.StartsWith("MessageBoxForm"));
+            Assert.Null(Ui.Run(() => Tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).FirstOrDefault(n => n.Text == "FW1")));
+        }
+
+        [Fact]
+        public void ImportedFirmwareReplacesTheOlderVersionAndTakesItsDevices()
+        {
+            DeviceClass deviceClass = NewProject("FW1");
+            Firmware old = Firmware(deviceClass, "FW1");
+            DeviceInstance device = Ui.Run(() => old.CreateDeviceInstance("Dev", old.DefaultDataSetup));
+
+            // A newer FW1 whose A2L names its device class, with a default setup of its own
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string setupFile = Path.Combine(folder, "Newer.matcex");
+            Ui.Run(delegate
+            {
+                MemoryStream stream = new MemoryStream();
+                Exporter.ToStream(old.DefaultDataSetup.Clone(), stream);
+                System.IO.File.WriteAllBytes(setupFile, stream.ToArray());
+            });
+            string newer = Path.Combine(folder, "FW1.mata2l");
+            MakeFirmware(newer, "ecu.a2l", setupFile);
+
+            bool imported = false;
+            Ui.Answer = form =>
+            {
+                if (form is DeviceClassCreateDialog && !imported)
+                {
+                    imported = true;
+                    Control<Button>(form, "btnImport").PerformClick();
+                    Control<Button>(form, "btnOk").PerformClick();
+                    return true;
+                }
+                return File(form, newer) || Confirm(form);
+            };
+            Ui.Run(() => Menu(Node<TreeNodeDeviceClass>(deviceClass), "tsmAddFirmware"));
+
+            Firmware current = Firmware(deviceClass, "FW1");
+            Assert.NotSame(old, current);
+            Assert.Equal(new[] { "FW1" }, Ui.Run(() => deviceClass.FirmwareList.Select(f => f.Name).ToArray()));
+            Assert.Same(current, Ui.Run(() => device.Firmware));
+            Ui.WaitFor(() => current.A2LFileLoaded);
+            Assert.Equal("Newer", Ui.Run(() => current.DefaultDataSetup.Name));
+            Assert.Equal(System.IO.File.ReadAllBytes(newer), System.IO.File.ReadAllBytes(
+                Path.Combine(App.Properties.Settings.Current.FirmwareRepository, TestRepository.DeviceClass, "FW1.mata2l")));
+        }
+        [Fact]
+        public void DeviceInstancesAreCreatedRetargetedActivatedRenamedAndDeleted()
+        {
+            DeviceClass deviceClass = NewProject("FW1", "FW2");
+            Firmware fw1 = Firmware(deviceClass, "FW1"), fw2 = Firmware(deviceClass, "FW2");
+            Project project = Ui.Run(() => deviceClass.Project);
+
+            Ui.Answer = form => Name(form, "Dev 1");
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(fw1.DefaultDataSetup), "tsmCompleteSetupCreateInstance"));
+            Ui.Answer = form => Name(form, "Dev 2");
+            Ui.Run(() => Menu(Node<TreeNodeFirmware>(fw2), "tsmFirmwareCreateDevice"));
+            DeviceInstance dev1 = Ui.Run(() => project.DeviceInstances.Find(d => d.Name == "Dev 1"));
+            DeviceInstance dev2 = Ui.Run(() => project.DeviceInstances.Find(d => d.Name == "Dev 2"));
+            Assert.Same(fw1, Ui.Run(() => dev1.Firmware));
+            Assert.Same(fw2, Ui.Run(() => dev2.Firmware));
+            Assert.Equal(5, Ui.Run(() => dev1.DataSetup.Items.Count));
+
+            // Another firmware from the menu, and back by dragging the firmware onto the device
+            Ui.Run(() => ((DataSetupItemDouble)dev1.DataSetup.Find("MaxSpeed")).Value = 20);
+            Ui.Answer = Confirm;
+            Ui.Run(() => Menu(Node<TreeNodeDeviceInstance>(dev1), "tsmDeviceInstanceChangeFirmware", "FW2"));
+            Assert.Same(fw2, Ui.Run(() => dev1.Firmware));
+            Assert.Same(fw2, Ui.Run(() => dev1.DataSetup.Firmware));
+            Assert.Equal(20, Ui.Run(() => ((DataSetupItemDouble)dev1.DataSetup.Find("MaxSpeed")).Value));
+            Assert.Equal(DragDropEffects.Link, Ui.Run(() => Drag(Node<TreeNodeFirmware>(fw1), Node<TreeNodeDeviceInstance>(dev1))));
+            Assert.Same(fw1, Ui.Run(() => dev1.Firmware));
+
+            // Activated, the device is the current data provider of the workbook
+            Ui.Run(() => Menu(Node<TreeNodeDeviceInstance>(dev1), "tsmDeviceInstanceActivate"));
+            Ui.WaitFor(() => dev1.DataProvider != null && MATPlugin.PlugIn.CurrentDataProvider.IDataProvider == dev1.DataProvider);
+            Assert.True(Ui.Run(() => MenuShows(Node<TreeNodeDeviceInstance>(dev1), "tsmDeviceInstanceActivate") &&
+                ((ToolStripMenuItem)Dock.DeviceInstanceMenuStrip.Items["tsmDeviceInstanceActivate"]).Checked));
+            Ui.Run(() => Menu(Node<TreeNodeDeviceInstance>(dev1), "tsmDeviceInstanceActivate"));
+            Ui.WaitFor(() => dev1.DataProvider == null);
+
+            // Names with a path separator or of another device are refused
+            int dialogs = Ui.Dialogs.Count;
+            Ui.Run(() => Rename(Node<TreeNodeDeviceInstance>(dev1), "Dev/1"));
+            Ui.Run(() => Rename(Node<TreeNodeDeviceInstance>(dev1), "Dev 2"));
+            Assert.Equal(2, Ui.Dialogs.Skip(dialogs).Count(d => d.StartsWith("MessageBoxForm")));
+            Ui.Run(() => Rename(Node<TreeNodeDeviceInstance>(dev1), "Bench"));
+            Assert.Equal(new[] { "Bench", "Dev 2" }, Ui.Run(() => project.DeviceInstances.Select(d => d.Name).OrderBy(n => n).ToArray()));
+
+            // Deleting asks first; undo brings the device back
+            Ui.Answer = form => { form.DialogResult = DialogResult.Cancel; return true; };
+            Ui.Run(() => Menu(Node<TreeNodeDeviceInstance>(dev2), "mnuDelete"));
+            Assert.Equal(2, Ui.Run(() => project.DeviceInstances.Count));
+            Ui.Answer = Confirm;
+            Ui.Run(() => Menu(Node<TreeNodeDeviceInstance>(dev2), "mnuDelete"));
+            Assert.Equal(new[] { "Bench" }, Ui.Run(() => project.DeviceInstances.Select(d => d.Name).ToArray()));
+            Ui.Run(() => Ui.Window.Document.CommandStack.Undo(0));
+            Assert.Equal(2, Ui.Run(() => project.DeviceInstances.Count));
+            Assert.NotNull(Ui.Run(() => Node<TreeNodeDeviceInstance>(dev2)));
+        }
+    }
+}
