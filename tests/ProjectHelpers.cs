@@ -209,6 +209,72 @@ namespace MAT.Tests
         }
 
         /// <summary>
+        /// Picks the item's node of the given type in a target dialog and presses OK
+        /// </summary>
+        public static bool Target<T>(Form form, object item) where T : TreeNodeBaseClass
+        {
+            if (!(form is SelectTargetDialog))
+                return false;
+            TreeView tree = Control<TreeView>(form, "tvwOverview");
+            tree.SelectedNode = All(tree.Nodes).OfType<T>().First(node => node.DataObject == item);
+            return Ok(form);
+        }
+
+        /// <summary>
+        /// The compare grid of a data setup dialog
+        /// </summary>
+        public static MATDataSetupCompareControl Grid(Form form)
+        {
+            return Control<MATDataSetupCompareControl>(form, "dgwMain");
+        }
+
+        /// <summary>
+        /// The rows shown, by label
+        /// </summary>
+        public static CompareItem[] Rows(MATDataSetupCompareControl grid)
+        {
+            return grid.DataGrid.Rows.Cast<DataGridViewRow>().Select(row => (CompareItem)row.Tag).ToArray();
+        }
+
+        static DataGridViewRow Row(MATDataSetupCompareControl grid, string label)
+        {
+            return grid.DataGrid.Rows.Cast<DataGridViewRow>().First(row => ((CompareItem)row.Tag).Path == label);
+        }
+
+        /// <summary>
+        /// Clicks the action cell of the label's row
+        /// </summary>
+        public static void ClickAction(MATDataSetupCompareControl grid, string label)
+        {
+            DataGridViewCell cell = Row(grid, label).Cells["colAction"];
+            grid.DataGrid.CurrentCell = cell;
+            Call(grid.DataGrid, "OnCellClick", new DataGridViewCellEventArgs(cell.ColumnIndex, cell.RowIndex));
+        }
+
+        /// <summary>
+        /// Types a value into the label's source or destination cell; the licence check when the
+        /// edit begins is passed by
+        /// </summary>
+        public static void Type(MATDataSetupCompareControl grid, string label, string text, bool dest = false)
+        {
+            DataGridViewCell cell = Row(grid, label).Cells[dest ? "colDestValue" : "colSourceValue"];
+            cell.Value = text;
+            Call(grid.DataGrid, "OnCellEndEdit", new DataGridViewCellEventArgs(cell.ColumnIndex, cell.RowIndex));
+        }
+
+        /// <summary>
+        /// Clicks a button of the grid's tool bar, or types into its search box
+        /// </summary>
+        public static void Tool(MATDataSetupCompareControl grid, string name, string text = null)
+        {
+            ToolStripItem item = Control<ToolStrip>(grid.FindForm(), "toolStrip1").Items[name];
+            if (text != null)
+                item.Text = text;
+            else
+                item.PerformClick();
+        }
+
+        /// <summary>
         /// Presses the dialog's OK button
         /// </summary>
         public static bool Ok(Form form)

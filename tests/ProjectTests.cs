@@ -171,5 +171,135 @@ namespace MAT.Tests
             Assert.Equal(2, Ui.Run(() => project.DeviceInstances.Count));
             Assert.NotNull(Ui.Run(() => Node<TreeNodeDeviceInstance>(dev2)));
         }
+        /// <summary>
+        /// A setup "Tuned" of FW1, copied from its default setup and edited to a speed limit of 12.5
+        /// </summary>
+        static FullDataSetup Tuned(Firmware firmware)
+        {
+            Ui.Answer = form => Target<TreeNodeFirmware>(form, firmware) || Name(form, "Tuned") || (form is DataSetupCompareDialog && Ok(form));
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(firmware.DefaultDataSetup), "tsmCopyCompleteSetup"));
+            FullDataSetup tuned = Ui.Run(() => firmware.FullSetups.Find(s => s.Name == "Tuned"));
+            Ui.Answer = form =>
+            {
+                if (!(form is DataSetupEditDialog))
+                    return false;
+                Type(Grid(form), "MaxSpeed", "12.5");
+                return Ok(form);
+            };
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "tsmEditCompleteSetup"));
+            return tuned;
+        }
+
+        static double Value(DataSetup setup, string label)
+        {
+            return Ui.Run(() => ((DataSetupItemDouble)setup.Find(label)).Value);
+        }
+
+        [Fact]
+        public void FullSetupIsCopiedEditedShownAndCopiedToADevice()
+        {
+            DeviceClass deviceClass = NewProject("FW1");
+            Firmware fw1 = Firmware(deviceClass, "FW1");
+            DeviceInstance device = Ui.Run(() => fw1.CreateDeviceInstance("Dev", fw1.DefaultDataSetup));
+
+            FullDataSetup tuned = Tuned(fw1);
+            Assert.False(Ui.Run(() => tuned.IsDefault));
+            Assert.Equal(12.5, Value(tuned, "MaxSpeed"));
+            Assert.Equal(0, Value(fw1.DefaultDataSetup, "MaxSpeed"));
+            Assert.Equal("Edit complete setup", Ui.Run(() => Ui.Window.Document.CommandStack.UndoCommand().Description));
+
+            string[] shown = null;
+            Ui.Answer = form =>
+            {
+                if (!(form is DataSetupViewDialog))
+                    return false;
+                shown = Rows(Grid(form)).Select(row => row.SourceName + "=" + row.SourceText).ToArray();
+                return Ok(form);
+            };
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "tsmShowCompleteSetup"));
+            Assert.Contains("MaxSpeed=12.5", shown);
+            Assert.Equal(5, shown.Length);
+
+            // Copied to the device through the merge dialog, which shows the device's values first
+            string[] merged = null;
+            Ui.Answer = form =>
+            {
+                if (Target<TreeNodeDeviceInstance>(form, device))
+                    return true;
+                if (!(form is DataSetupCompareDialog))
+                    return false;
+                merged = Rows(Grid(form)).Where(row => row.CompareResult != eCompareResult.Equal)
+                    .Select(row => row.SourceName + ":" + row.SourceText + ">" + row.DestText).ToArray();
+                return Ok(form);
+            };
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "tsmCopyCompleteSetup"));
+            Assert.Equal(new[] { "MaxSpeed:0.0>12.5" }, merged);
+            Assert.Equal(12.5, Value(device.DataSetup, "MaxSpeed"));
+            Ui.Run(() => Ui.Window.Document.CommandStack.Undo(0));
+            Assert.Equal(0, Value(device.DataSetup, "MaxSpeed"));
+        }
+        [Fact]
+        public void ComparedSetupsAreFilteredSearchedAndMergedInOneUndoStep()
+        {
+            DeviceClass deviceClass = NewProject("FW1");
+            Firmware fw1 = Firmware(deviceClass, "FW1");
+            DeviceInstance device = Ui.Run(() => fw1.CreateDeviceInstance("Dev", fw1.DefaultDataSetup));
+            FullDataSetup tuned = Tuned(fw1);
+            Ui.Run(() => ((DataSetupItemArray)tuned.Find("Curve")).SetValue(2, 7));
+            Ui.Run(() => ((DataSetupItemArray)device.DataSetup.Find("Curve")).SetValue(0, 9));
+
+            string[] different = null, found = null;
+            Ui.Answer = form =>
+            {
+                if (Target<TreeNodeFullDataSetupReference>(form, device.DataSetup))
+                    return true;
+                if (!(form is DataSetupCompareDialog))
+                    return false;
+                MATDataSetupCompareControl grid = Grid(form);
+                Tool(grid, "tsbShowDiffValues");
+                different = Rows(grid).Select(row => row.Path).ToArray();
+                Tool(grid, "tseSearch", "max");
+                found = Rows(grid).Select(row => row.Path).ToArray();
+                // Tuned's speed limit goes to the device, applied at once
+                ClickAction(grid, "MaxSpeed");
+                ClickAction(grid, "MaxSpeed");
+                Control<Button>(form, "btnApply").PerformClick();
+                // The device's curve comes to Tuned, on OK
+                Tool(grid, "tseSearch", "");
+                ClickAction(grid, "Curve");
+                return Ok(form);
+            };
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "tsmCompareCompleteSetup"));
+            Assert.Equal(new[] { "Curve", "MaxSpeed" }, different);
+            Assert.Equal(new[] { "MaxSpeed" }, found);
+            Assert.Equal(12.5, Value(device.DataSetup, "MaxSpeed"));
+            Assert.Equal(Ui.Run(() => ((DataSetupItemArray)device.DataSetup.Find("Curve")).Values),
+                Ui.Run(() => ((DataSetupItemArray)tuned.Find("Curve")).Values));
+
+            Ui.Run(() => Ui.Window.Document.CommandStack.Undo(0));
+            Assert.Equal(0, Value(device.DataSetup, "MaxSpeed"));
+            Assert.Equal(7, Ui.Run(() => ((DataSetupItemArray)tuned.Find("Curve")).GetValue(2)));
+            Assert.Equal(0, Ui.Run(() => ((DataSetupItemArray)tuned.Find("Curve")).GetValue(0)));
+        }
+        [Fact]
+        public void CopiedSetupIsPastedIntoTheSetupFolderOfAnotherFirmware()
+        {
+            DeviceClass deviceClass = NewProject("FW1", "FW2");
+            Firmware fw1 = Firmware(deviceClass, "FW1"), fw2 = Firmware(deviceClass, "FW2");
+            FullDataSetup tuned = Tuned(fw1);
+
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "mnuCopy"));
+            int dialogs = Ui.Dialogs.Count;
+            Ui.Answer = form => Name(form, "Tuned for FW2") || (form is DataSetupCompareDialog && Ok(form));
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetupFolder>(fw2), "mnuPaste"));
+            Assert.Equal(new[] { "DataSetupCompareDialog", "NameChangeDialog" }, Ui.Dialogs.Skip(dialogs).Select(d => d.Split(':')[0]).ToArray());
+            FullDataSetup copy = Ui.Run(() => fw2.FullSetups.Find(s => s.Name == "Tuned for FW2"));
+            Assert.Equal(12.5, Value(copy, "MaxSpeed"));
+            Assert.Same(fw2, Ui.Run(() => copy.Firmware));
+            Assert.NotNull(Ui.Run(() => Node<TreeNodeFullDataSetup>(copy)));
+
+            Ui.Run(() => Ui.Window.Document.CommandStack.Undo(0));
+            Assert.Equal(1, Ui.Run(() => fw2.FullSetups.Count));
+        }
     }
 }

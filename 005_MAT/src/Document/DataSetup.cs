@@ -68,12 +68,15 @@ namespace MAT.Document
             {
                 DataSetupItemArray dataSetupItemArray = source as DataSetupItemArray;
 
-                BeginChanges();
-                mValues = new double[dataSetupItemArray.mValues.Length];
-                dataSetupItemArray.mValues.CopyTo(this.mValues, 0);
-                this.LogMessage(String.Format(App.Properties.Resources.strCopyArray, source.Name));
-                mDirty = true;
-                CommitChanges();
+                using (CreateCommandStackFrame(@"Values", mValues))
+                {
+                    BeginChanges();
+                    mValues = new double[dataSetupItemArray.mValues.Length];
+                    dataSetupItemArray.mValues.CopyTo(this.mValues, 0);
+                    this.LogMessage(String.Format(App.Properties.Resources.strCopyArray, source.Name));
+                    mDirty = true;
+                    CommitChanges();
+                }
             }
 
             return true;
@@ -643,7 +646,10 @@ namespace MAT.Document
                 return false;
             }
 
-            InternalSetValue((source as DataSetupItemAscii).Text);
+            using (CreateCommandStackFrame(@"Text", mText))
+            {
+                InternalSetValue((source as DataSetupItemAscii).Text);
+            }
             return true;
         }
 
@@ -794,7 +800,10 @@ namespace MAT.Document
                 return false;
             }
 
-            this.InternalSetValue((source as DataSetupItemDouble).Value);
+            using (CreateCommandStackFrame(@"Value", mValue))
+            {
+                this.InternalSetValue((source as DataSetupItemDouble).Value);
+            }
             return true;
         }
 

@@ -330,8 +330,9 @@ namespace MAT.GuiLayer
         {
           this.SetNodeSelectionFlag(node);
 
-          // Disposes any bold font from an earlier pass before a new one may be created.
-          if (node.NodeFont != null)
+          // Disposes any bold font from an earlier pass before a new one may be created. Mono
+          // hands back the tree's own font for a node without one; that one is not disposed.
+          if (node.NodeFont != null && node.NodeFont != node.TreeView.Font)
           {
             node.NodeFont.Dispose();
             node.NodeFont = null;

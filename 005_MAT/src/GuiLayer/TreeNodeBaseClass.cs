@@ -249,7 +249,8 @@ namespace MAT.GuiLayer
 
         public static void ClearNodes(TreeNodeCollection nodes)
         {
-            foreach (TreeNode node in nodes)
+            // A disposed node removes itself, so the nodes are taken first
+            foreach (TreeNode node in nodes.Cast<TreeNode>().ToArray())
             {
                 if (node is IDisposable)
                 {
@@ -267,7 +268,7 @@ namespace MAT.GuiLayer
 
         public virtual void Dispose()
         {
-            foreach (TreeNode node in Nodes)
+            foreach (TreeNode node in Nodes.Cast<TreeNode>().ToArray())
             {
                 TreeNodeBaseClass child = node as TreeNodeBaseClass;
                 if (child != null)

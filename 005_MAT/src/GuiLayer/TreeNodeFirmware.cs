@@ -206,6 +206,21 @@ namespace MAT.GuiLayer
         #endregion
 
         #region Overrides
+        /// <summary>
+        /// The setup folders are disposed also while they are not shown
+        /// </summary>
+        public override void Dispose()
+        {
+            if (mCategoryFullSetups != null)
+            {
+                mCategoryFullSetups.Dispose();
+            }
+            if (mCategoryPartSetups != null)
+            {
+                mCategoryPartSetups.Dispose();
+            }
+            base.Dispose();
+        }
         public override bool DoDrag(ClipboardData data, ref DragDropEffects allowedEffect)
         {
             if (mItem.Parent is DeviceInstance)

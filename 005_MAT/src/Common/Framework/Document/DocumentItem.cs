@@ -314,7 +314,7 @@ namespace Common.Framework.Document
             List<IDocumentItem> items = new List<IDocumentItem>();
             foreach (PropertyInfo property in GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
             {
-                if (!typeof(IDocumentItem).IsAssignableFrom(property.PropertyType) || property.GetIndexParameters().Length > 0 ||
+                if (!typeof(IDocumentItem).IsAssignableFrom(property.PropertyType) || !property.CanWrite || property.GetIndexParameters().Length > 0 ||
                     property.IsDefined(typeof(XmlIgnoreAttribute), true) || property.IsDefined(typeof(XmlReferenceAttribute), true))
                     continue;
                 DocumentItem item = property.GetValue(this, null) as DocumentItem;
