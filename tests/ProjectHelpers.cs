@@ -279,7 +279,7 @@ namespace MAT.Tests
         /// </summary>
         public static bool Ok(Form form)
         {
-            ((Button)form.AcceptButton).PerformClick();
+            ((Button)form.AcceptButton ?? Control<Button>(form, "btnOK")).PerformClick();
             return true;
         }
 

@@ -301,5 +301,94 @@ namespace MAT.Tests
             Ui.Run(() => Ui.Window.Document.CommandStack.Undo(0));
             Assert.Equal(1, Ui.Run(() => fw2.FullSetups.Count));
         }
+        /// <summary>
+        /// Answers the partial setup dialog: the labels named go to the partial setup, on OK
+        /// </summary>
+        static Func<Form, bool> Take(string name, params string[] labels)
+        {
+            return form =>
+            {
+                if (Name(form, name))
+                    return true;
+                if (!(form is CreatePartialSetupDialog))
+                    return false;
+                foreach (string label in labels)
+                    ClickAction(Grid(form), label);
+                return Ok(form);
+            };
+        }
+
+        [Fact]
+        public void PartialSetupIsCreatedEditedLinkedAppliedComparedAndUnlinked()
+        {
+            DeviceClass deviceClass = NewProject("FW1");
+            Firmware fw1 = Firmware(deviceClass, "FW1");
+            DeviceInstance device = Ui.Run(() => fw1.CreateDeviceInstance("Dev", fw1.DefaultDataSetup));
+            FullDataSetup tuned = Tuned(fw1);
+
+            Ui.Answer = Take("Speed", "MaxSpeed");
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "tsmCreatePartialSetup"));
+            PartialDataSetup speed = Ui.Run(() => fw1.PartialSetups.Single());
+            Assert.Equal("Speed", Ui.Run(() => speed.Name));
+            Assert.Equal(12.5, Value(speed, "MaxSpeed"));
+
+            Ui.Answer = Take(null, "Curve");
+            Ui.Run(() => Menu(Node<TreeNodePartialDataSetup>(speed), "tsmEditPartialDataSetup"));
+            Assert.Equal(new[] { "Curve", "MaxSpeed" }, Ui.Run(() => speed.Items.Select(i => i.Name).OrderBy(n => n).ToArray()));
+            Assert.Equal("Change data setup", Ui.Run(() => Ui.Window.Document.CommandStack.UndoCommand().Description));
+
+            // Dropped on the device, the partial setup is linked to it; only there it can be applied
+            Assert.Equal(DragDropEffects.Link, Ui.Run(() => Drag(Node<TreeNodePartialDataSetup>(speed), Node<TreeNodeDeviceInstance>(device))));
+            Assert.Contains(speed, Ui.Run(() => device.PartialSetups.ToArray()));
+            Assert.False(Ui.Run(() => MenuShows(Node<TreeNodePartialDataSetup>(speed), "tsmApplyPartialDataSetup")));
+            Assert.True(Ui.Run(() => MenuShows(Node<TreeNodePartialDataSetupReference>(speed), "tsmApplyPartialDataSetup")));
+
+            string[] differences = null;
+            Ui.Answer = form =>
+            {
+                differences = Rows(Grid(form)).Where(row => row.CompareResult != eCompareResult.MissingLeft).Select(row => row.Path).ToArray();
+                return false;
+            };
+            Ui.Run(() => Menu(Node<TreeNodePartialDataSetupReference>(speed), "tsmShowDiffPartialDataSetup"));
+            Assert.Equal(new[] { "MaxSpeed" }, differences);
+
+            Ui.Answer = form => form is DataSetupCompareDialog && Ok(form);
+            Ui.Run(() => Menu(Node<TreeNodePartialDataSetupReference>(speed), "tsmApplyPartialDataSetup"));
+            Assert.Equal(12.5, Value(device.DataSetup, "MaxSpeed"));
+
+            Ui.Run(() => Menu(Node<TreeNodePartialDataSetupReference>(speed), "mnuDelete"));
+            Assert.Empty(Ui.Run(() => device.PartialSetups.ToArray()));
+            Assert.Contains(speed, Ui.Run(() => fw1.PartialSetups.ToArray()));
+        }
+        [Fact]
+        public void PartialSetupTakesPastedItemsAndValuesCopiedFromAnother()
+        {
+            DeviceClass deviceClass = NewProject("FW1");
+            Firmware fw1 = Firmware(deviceClass, "FW1");
+            FullDataSetup tuned = Tuned(fw1);
+            Ui.Answer = Take("Speed", "MaxSpeed");
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "tsmCreatePartialSetup"));
+            Ui.Answer = Take("Curve", "Curve");
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(fw1.DefaultDataSetup), "tsmCreatePartialSetup"));
+            PartialDataSetup speed = Ui.Run(() => fw1.PartialSetups.Find(p => p.Name == "Speed"));
+            PartialDataSetup curve = Ui.Run(() => fw1.PartialSetups.Find(p => p.Name == "Curve"));
+
+            // A setup item on the clipboard is pasted into a partial setup
+            Ui.Run(delegate
+            {
+                Common.Framework.ClipboardData.CurrentCopyData.Add(tuned.Find("MaxSpeed"));
+                Common.Framework.ClipboardData.CurrentCopyData.SetToClipboard();
+                Common.Framework.ClipboardData.CurrentCopyData.Clear();
+            });
+            Ui.Run(() => Menu(Node<TreeNodePartialDataSetup>(curve), "mnuPaste"));
+            Assert.Equal(12.5, Value(curve, "MaxSpeed"));
+
+            // Copied to another partial setup, the values of the labels both hold go over
+            Ui.Run(() => ((DataSetupItemDouble)speed.Find("MaxSpeed")).Value = 30);
+            Ui.Answer = form => Target<TreeNodePartialDataSetup>(form, curve) || (form is DataSetupCompareDialog && Ok(form));
+            Ui.Run(() => Menu(Node<TreeNodePartialDataSetup>(speed), "tsmPartialSetupCopy"));
+            Assert.Equal(30, Value(curve, "MaxSpeed"));
+            Assert.Equal(new[] { "Curve", "MaxSpeed" }, Ui.Run(() => curve.Items.Select(i => i.Name).OrderBy(n => n).ToArray()));
+        }
     }
 }

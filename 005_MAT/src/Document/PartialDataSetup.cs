@@ -47,6 +47,21 @@ namespace MAT.Document
          return typeof(DataSetupItem).IsAssignableFrom(pasteType);
       }
 
+      /// <summary>
+      /// A pasted item is added, or gives its value to the item of the same name
+      /// </summary>
+      public override Boolean Paste(object pasteChild)
+      {
+         IDataSetupItem item = pasteChild as IDataSetupItem;
+         IDataSetupItem existing = Find(item.Name);
+         if (existing != null)
+         {
+            return existing.AssignFrom(item);
+         }
+         Items.Add(item);
+         return true;
+      }
+
 
       object COM.IPartialDataSetup.Items { [System.Diagnostics.DebuggerNonUserCode] get { return this.Items.ToArray (); } }
       COM.IFirmware COM.IPartialDataSetup.Firmware { [System.Diagnostics.DebuggerNonUserCode] get { return this.Firmware; } }
