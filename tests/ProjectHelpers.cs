@@ -275,6 +275,20 @@ namespace MAT.Tests
         }
 
         /// <summary>
+        /// Chooses the folder in a folder dialog and presses OK
+        /// </summary>
+        public static bool Folder(Form form, string path)
+        {
+            FieldInfo owner = form.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic);
+            FolderBrowserDialog dialog = owner == null ? null : owner.GetValue(form) as FolderBrowserDialog;
+            if (dialog == null)
+                return false;
+            dialog.SelectedPath = path;
+            form.DialogResult = DialogResult.OK;
+            return true;
+        }
+
+        /// <summary>
         /// Presses the dialog's OK button
         /// </summary>
         public static bool Ok(Form form)

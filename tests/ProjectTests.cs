@@ -390,5 +390,152 @@ namespace MAT.Tests
             Assert.Equal(30, Value(curve, "MaxSpeed"));
             Assert.Equal(new[] { "Curve", "MaxSpeed" }, Ui.Run(() => curve.Items.Select(i => i.Name).OrderBy(n => n).ToArray()));
         }
+        [Fact]
+        public void CharacteristicValuesAreCheckedQuantisedLoggedAndUndone()
+        {
+            DeviceClass deviceClass = NewProject("FW1");
+            Firmware fw1 = Firmware(deviceClass, "FW1");
+            DeviceInstance device = Ui.Run(() => fw1.CreateDeviceInstance("Dev", fw1.DefaultDataSetup));
+            FullDataSetup setup = Ui.Run(() => device.DataSetup);
+            DataSetupItemDouble speed = Ui.Run(() => (DataSetupItemDouble)setup.Find("MaxSpeed"));
+            DataSetupItemArray curve = Ui.Run(() => (DataSetupItemArray)setup.Find("Curve"));
+            DataSetupItemAscii serial = Ui.Run(() => (DataSetupItemAscii)setup.Find("Ident_Serial"));
+            Common.Framework.CommandStack.CommandStack undo = Ui.Run(() => Ui.Window.Document.CommandStack);
+            int history = Ui.Run(() => device.Items.Count);
+
+            // Scalars: quantised to the 0.1 km/h steps of the conversion, refused beyond the limits
+            Ui.Run(() => speed.Value = 12.34);
+            Assert.Equal(12.3, Value(setup, "MaxSpeed"), 6);
+            Ui.Run(() => speed.Value = 250);
+            Assert.Equal(12.3, Value(setup, "MaxSpeed"), 6);
+            Ui.Run(() => ((DataSetupItemDouble)fw1.DefaultDataSetup.Find("MaxSpeed")).Value = 5);
+            Assert.Equal(0, Value(fw1.DefaultDataSetup, "MaxSpeed"));
+
+            // Arrays: one element through its text, all of them at once; each undone alone
+            Ui.Run(() => curve.SetText(1, "5"));
+            Ui.Run(() => curve.SetText(2, "1001"));
+            Assert.Equal(new double[] { 0, 5, 0, 0 }, Ui.Run(() => curve.Values.ToArray()));
+            Ui.Run(() => curve.Values = new double[] { 1, 2, 3, 4 });
+            Ui.Run(() => curve.Text = "9;8;7;6");
+            Assert.Equal(new double[] { 9, 8, 7, 6 }, Ui.Run(() => curve.Values.ToArray()));
+            Ui.Run(() => undo.Undo(0));
+            Assert.Equal(new double[] { 1, 2, 3, 4 }, Ui.Run(() => curve.Values.ToArray()));
+            Ui.Run(() => undo.Undo(0));
+            Assert.Equal(new double[] { 0, 5, 0, 0 }, Ui.Run(() => curve.Values.ToArray()));
+
+            // Text: cut to the eight characters of the characteristic
+            Ui.Run(() => serial.Text = "SN-0042-LONG");
+            Assert.Equal("SN-0042-", Ui.Run(() => serial.Text));
+            Ui.Run(() => undo.Undo(0));
+            Assert.Equal("", Ui.Run(() => serial.Text));
+
+            // The changes of the device's setup are in its history
+            Assert.Equal(new[] { "MaxSpeed", "Curve[1]" }, Ui.Run(() => device.Items.Skip(history)
+                .Select(item => item.Tag).OfType<ValueChangedHistoryEntry>().Select(entry => entry.Label).ToArray()));
+        }
+        [Fact]
+        public void UserDefinedLabelsJoinTheDataElementListAndTheSetups()
+        {
+            DeviceClass deviceClass = NewProject("FW1");
+            Firmware fw1 = Firmware(deviceClass, "FW1");
+            DeviceInstance device = Ui.Run(() => fw1.CreateDeviceInstance("Dev", fw1.DefaultDataSetup));
+            Ui.Run(() => Menu(Node<TreeNodeDeviceInstance>(device), "tsmDeviceInstanceActivate"));
+            DataElementList list = Ui.Run(() => (DataElementList)typeof(MainWindowPlugin)
+                .GetField("mDataElementList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(MATPlugin.PlugIn));
+            ListView view = Ui.Run(() => list.Controls.Find("mListView", true).OfType<ListView>().First());
+            ToolStrip tools = Ui.Run(() => list.Controls.Find("toolStrip1", true).OfType<ToolStrip>().First());
+            Func<string[]> shown = () => Ui.Run(() => view.Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(t => t).ToArray());
+            Func<bool> all = () => view.Items.Count > 0 && view.Items.Count == list.DataElements.Count;
+            Ui.WaitFor(all);
+            Assert.Contains("MaxSpeed", shown());
+
+            // The filter keeps the labels whose name or description holds the text
+            Ui.Run(() => tools.Items["mFilterText"].Text = "HOT");
+            Ui.WaitFor(() => view.Items.Count == 1);
+            Assert.Equal(new[] { "Temperature" }, shown());
+            Ui.Run(() => tools.Items["mFilterText"].Text = "");
+            Ui.WaitFor(all);
+
+            // Labels of the user's own (behind the licence check of their buttons)
+            ToolStripDropDownItem add = Ui.Run(() => (ToolStripDropDownItem)tools.Items["AddLabelButton"]);
+            Ui.Run(() => add.DropDownItems["mnuAddCharacteristicValue"].PerformClick());
+            Ui.Run(() => add.DropDownItems["mnuAddMeasurementValue"].PerformClick());
+            Assert.Equal(new[] { "CHARACTERISTIC #1", "measurement #1" }, Ui.Run(() => fw1.UserDefinedLabels.Select(l => l.Name).ToArray()));
+            Assert.Contains("CHARACTERISTIC #1", shown());
+            Assert.Contains("measurement #1", shown());
+
+            UserDefinedLabel label = Ui.Run(() => fw1.UserDefinedLabels[0]);
+            Ui.Run(delegate { label.Offset = 10; label.Factor = 0.5; });
+            DataSetupItemDouble item = Ui.Run(() => (DataSetupItemDouble)device.DataSetup.Find("CHARACTERISTIC #1"));
+            Ui.Run(() => item.Value = 20.3);
+            Assert.Equal(20.5, Value(device.DataSetup, "CHARACTERISTIC #1"));
+            Ui.Run(() => label.AddressAsHex = "20090h");
+            Assert.Equal(0x20090, Ui.Run(() => label.Address));
+            Ui.Run(() => label.AddressAsHex = "<Invalid>");
+            Assert.Equal(0, Ui.Run(() => label.Address));
+
+            Ui.Run(delegate
+            {
+                // The list is shown in the licensed layout only; selecting needs its window
+                GC.KeepAlive(view.Handle);
+                view.SelectedItems.Clear();
+                view.Items.Cast<ListViewItem>().First(i => i.Text == "CHARACTERISTIC #1").Selected = true;
+                typeof(DataElementList).GetMethod("RemoveLabelButton_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(list, new object[] { tools.Items["RemoveLabelButton"], EventArgs.Empty });
+            });
+            Assert.Equal(new[] { "measurement #1" }, Ui.Run(() => fw1.UserDefinedLabels.Select(l => l.Name).ToArray()));
+            Assert.Null(Ui.Run(() => device.DataSetup.Find("CHARACTERISTIC #1")));
+            Assert.DoesNotContain("CHARACTERISTIC #1", shown());
+        }
+        [Fact]
+        public void HistoryShowsTheDeviceEntriesAndLogsThemToTheChosenFolder()
+        {
+            DeviceClass deviceClass = NewProject("FW1");
+            Firmware fw1 = Firmware(deviceClass, "FW1");
+            DeviceInstance device = Ui.Run(() => fw1.CreateDeviceInstance("Dev", fw1.DefaultDataSetup));
+            Ui.Run(() => Menu(Node<TreeNodeDeviceInstance>(device), "tsmDeviceInstanceActivate"));
+            HistoryDockControl history = Ui.Run(() => (HistoryDockControl)typeof(MainWindowPlugin)
+                .GetField("mHistoryDockControl", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(MATPlugin.PlugIn));
+            ListView entries = Ui.Run(() => history.Controls.Find("hvwMessages", true).OfType<ListView>().First());
+            ToolStrip tools = Ui.Run(() => history.Controls.Find("toolStrip1", true).OfType<ToolStrip>().First());
+            Ui.WaitFor(() => history.Caption.EndsWith(" - Dev"));
+
+            Ui.Run(() => ((DataSetupItemDouble)device.DataSetup.Find("MaxSpeed")).Value = 20);
+            Assert.Equal("MaxSpeed", Ui.Run(() => ((ValueChangedHistoryEntry)entries.Items.Cast<ListViewItem>().Last().Tag).Label));
+
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string opened = Path.Combine(folder, "opened");
+            string opener = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(opener);
+            System.IO.File.WriteAllText(Path.Combine(opener, "xdg-open"), "#!/bin/sh\necho \"$1\" > '" + opened + "'\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(opener, "xdg-open")).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            try
+            {
+                Ui.Answer = form => Folder(form, folder);
+                Ui.Run(() => tools.Items["ChoseLocationBtn"].PerformClick());
+                Assert.Equal(folder, App.Properties.Settings.Current.LogFolder);
+
+                // Logged only once logging is started; then the log file is handed to the desktop
+                int dialogs = Ui.Dialogs.Count;
+                Ui.Answer = Confirm;
+                Ui.Run(() => tools.Items["openLogBtn"].PerformClick());
+                Assert.Contains(Ui.Dialogs.Skip(dialogs), d => d.StartsWith("MessageBoxForm"));
+                Ui.Run(() => tools.Items["startStopLoggingBtn"].PerformClick());
+                Assert.True(Ui.Run(() => ((ToolStripButton)tools.Items["startStopLoggingBtn"]).Checked));
+                Ui.Run(() => ((DataSetupItemDouble)device.DataSetup.Find("MaxSpeed")).Value = 30);
+                string log = Path.Combine(folder, "Dev.txt");
+                Assert.Contains("MaxSpeed", System.IO.File.ReadAllText(log));
+
+                Environment.SetEnvironmentVariable("PATH", opener + ":" + path);
+                Ui.Run(() => tools.Items["openLogBtn"].PerformClick());
+                Ui.WaitFor(() => System.IO.File.Exists(opened) && System.IO.File.ReadAllText(opened).Trim() == log);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                HistoryEntry.IsLoggingEnabled = false;
+            }
+        }
     }
 }

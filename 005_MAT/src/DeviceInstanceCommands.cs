@@ -91,9 +91,10 @@ namespace MAT
                 DataProvider dataProvider = domain.DataProviders.Find(provider => provider.Url == url);
                 if (dataProvider == null)
                 {
+                    // Opened once it is in the domain, so that the domain follows its data elements
                     dataProvider = new DataProvider();
-                    dataProvider.Url = url;
                     domain.DataProviders.Add(dataProvider);
+                    dataProvider.Url = url;
                 }
                 domain.CurrentDataProvider = dataProvider;
             }

@@ -172,6 +172,13 @@ namespace MAT.GuiLayer
 			System.Diagnostics.Process proc = new System.Diagnostics.Process();
 			proc.EnableRaisingEvents = false;
 			proc.StartInfo.FileName = path;
+			// Mono opens no document through the shell: the desktop's opener gets the file
+			if(Environment.OSVersion.Platform == PlatformID.Unix)
+			{
+				proc.StartInfo.FileName = "xdg-open";
+				proc.StartInfo.Arguments = "\"" + path + "\"";
+				proc.StartInfo.UseShellExecute = false;
+			}
 			proc.Start();
 		}
 
