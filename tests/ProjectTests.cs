@@ -537,5 +537,89 @@ namespace MAT.Tests
                 HistoryEntry.IsLoggingEnabled = false;
             }
         }
+        [Fact]
+        public void ExportedSetupsAndRecordingSetupsComeBackThroughImport()
+        {
+            DeviceClass deviceClass = NewProject("FW1");
+            Firmware fw1 = Firmware(deviceClass, "FW1");
+            FullDataSetup tuned = Tuned(fw1);
+            Ui.Answer = Take("Speed", "MaxSpeed");
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "tsmCreatePartialSetup"));
+            PartialDataSetup speed = Ui.Run(() => fw1.PartialSetups.Single());
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+
+            Ui.Answer = form => File(form, Path.Combine(folder, "tuned"));
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "mnuExport"));
+            Ui.Answer = form => File(form, Path.Combine(folder, "speed"));
+            Ui.Run(() => Menu(Node<TreeNodePartialDataSetup>(speed), "mnuExport"));
+            Assert.True(System.IO.File.Exists(Path.Combine(folder, "tuned.matcex")));
+            Assert.True(System.IO.File.Exists(Path.Combine(folder, "speed.matpex")));
+
+            // Imported into the firmware's folders under new names
+            Ui.Answer = form => File(form, Path.Combine(folder, "tuned.matcex")) || Name(form, "Imported");
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetupFolder>(fw1), "mnuImport"));
+            FullDataSetup imported = Ui.Run(() => fw1.FullSetups.Find(s => s.Name == "Imported"));
+            Assert.Equal(12.5, Value(imported, "MaxSpeed"));
+            Ui.Answer = form => File(form, Path.Combine(folder, "speed.matpex")) || Name(form, "Speed 2") || (form is CreatePartialSetupDialog && Ok(form));
+            Ui.Run(() => Menu(Node<TreeNodePartialDataSetup>(speed), "mnuImport"));
+            PartialDataSetup speed2 = Ui.Run(() => fw1.PartialSetups.Find(s => s.Name == "Speed 2"));
+            Assert.Equal(12.5, Value(speed2, "MaxSpeed"));
+            Ui.Run(() => Ui.Window.Document.CommandStack.Undo(0));
+            Assert.Null(Ui.Run(() => fw1.PartialSetups.Find(s => s.Name == "Speed 2")));
+
+            // A recording setup of the measurements, the same way
+            Project project = Ui.Run(() => deviceClass.Project);
+            RecordingSetup recording = Ui.Run(delegate
+            {
+                RecordingSetup setup = new RecordingSetup() { Text = "Drive" };
+                project.RecordingSetupFolder.Items.Add(setup);
+                return setup;
+            });
+            Ui.Answer = form => File(form, Path.Combine(folder, "drive"));
+            Ui.Run(() => Ui.Window.DoCommandOn("Export", recording, null));
+            Ui.Run(() => recording.Text = "Old");
+            Ui.Answer = form => File(form, Path.Combine(folder, "drive.matrs"));
+            Ui.Run(() => Ui.Window.DoCommandOn("Import", recording, null));
+            Assert.Equal(new[] { "Drive", "Old" }, Ui.Run(() => project.RecordingSetupFolder.Items.Select(r => r.Text).OrderBy(n => n).ToArray()));
+        }
+
+        [Fact]
+        public void ExplorerRenamesAndDeletesAreUndone()
+        {
+            DeviceClass deviceClass = NewProject("FW1");
+            Firmware fw1 = Firmware(deviceClass, "FW1");
+            FullDataSetup tuned = Tuned(fw1);
+            Common.Framework.CommandStack.CommandStack undo = Ui.Run(() => Ui.Window.Document.CommandStack);
+
+            int dialogs = Ui.Dialogs.Count;
+            Ui.Answer = Confirm;
+            Ui.Run(() => Rename(Node<TreeNodeFullDataSetup>(tuned), "Default Setup"));
+            Assert.Equal(1, Ui.Dialogs.Count - dialogs);
+            Ui.Run(() => Rename(Node<TreeNodeFullDataSetup>(tuned), "Race"));
+            Assert.Equal("Race", Ui.Run(() => tuned.Name));
+            Ui.Run(() => undo.Undo(0));
+            Assert.Equal("Tuned", Ui.Run(() => tuned.Name));
+
+            // The default setup is kept; another setup goes after a question, and comes back
+            dialogs = Ui.Dialogs.Count;
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(fw1.DefaultDataSetup), "mnuDelete"));
+            Assert.Equal(2, Ui.Run(() => fw1.FullSetups.Count));
+            Assert.Equal(dialogs, Ui.Dialogs.Count);
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "mnuDelete"));
+            Assert.Equal(1, Ui.Dialogs.Count - dialogs);
+            Assert.Equal(new[] { "Default Setup" }, Ui.Run(() => fw1.FullSetups.Select(s => s.Name).ToArray()));
+            Ui.Run(() => undo.Undo(0));
+            Assert.Equal(new[] { "Default Setup", "Tuned" }, Ui.Run(() => fw1.FullSetups.Select(s => s.Name).ToArray()));
+            Assert.Equal(12.5, Value(tuned, "MaxSpeed"));
+            Assert.NotNull(Ui.Run(() => Node<TreeNodeFullDataSetup>(tuned)));
+
+            // So does the firmware, with its setups
+            Ui.Run(() => Menu(Node<TreeNodeFirmware>(fw1), "mnuDelete"));
+            Assert.Empty(Ui.Run(() => deviceClass.FirmwareList.ToArray()));
+            Ui.Run(() => undo.Undo(0));
+            Assert.Same(fw1, Ui.Run(() => deviceClass.FirmwareList.Single()));
+            Assert.NotNull(Ui.Run(() => Node<TreeNodeFullDataSetup>(tuned)));
+        }
     }
 }
