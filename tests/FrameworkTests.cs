@@ -27,7 +27,7 @@ namespace MAT.Tests
             {
                 Workbook workbook = FirstWorkbook();
                 Worksheet worksheet = (Worksheet)workbook.Worksheets.Single();
-                string oldText = worksheet.Text;
+                string oldText = worksheet.Text, workbookText = workbook.Text;
                 CommandStack stack = Ui.Window.Document.CommandStack;
 
                 worksheet.Text = "A";
@@ -44,7 +44,7 @@ namespace MAT.Tests
                 Assert.Equal("both", stack.UndoCommand(0).Description);
                 stack.Undo(0);
                 Assert.Equal("A", worksheet.Text);
-                Assert.Equal("Workbook", workbook.Text);
+                Assert.Equal(workbookText, workbook.Text);
                 stack.Redo(0);
                 Assert.Equal("B", worksheet.Text);
                 Assert.Equal("W2", workbook.Text);
@@ -116,8 +116,10 @@ namespace MAT.Tests
                 Assert.Equal("Workbook", LocalizedStore.GetString("MAT.FileType_Workbook"));
                 Assert.Equal("", LocalizedStore.GetString("MAT.NoSuchKey") ?? "");
 
+                ListView messages = Common.LogEntry.SystemLogListView;
                 using (Common.Controls.LogDockControl log = new Common.Controls.LogDockControl())
                 {
+                    Common.LogEntry.SystemLogListView = messages;
                     ColumnHeader column = ((ListView)log.Controls.Find("lvwMessages", true).Single()).Columns[0];
                     string text = column.Text;
                     column.Text = "changed";

@@ -430,7 +430,7 @@ namespace MAT.Tests
             Assert.Equal("", Ui.Run(() => serial.Text));
 
             // The changes of the device's setup are in its history
-            Assert.Equal(new[] { "MaxSpeed", "Curve[1]" }, Ui.Run(() => device.Items.Skip(history)
+            Assert.Equal(new[] { "MaxSpeed", "Curve[2]" }, Ui.Run(() => device.Items.Skip(history)
                 .Select(item => item.Tag).OfType<ValueChangedHistoryEntry>().Select(entry => entry.Label).ToArray()));
         }
         [Fact]

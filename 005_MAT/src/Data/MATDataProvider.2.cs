@@ -351,7 +351,7 @@ namespace MAT.Data
                         }
                         else
                         {
-                            sb.AppendFormat(sb.Length == 0 ? "{0}" : "-{0}", characteristic.DataSetupItem.Text);
+                            sb.AppendFormat(sb.Length == 0 ? "{0}" : "-{0}", characteristic.DataSetupItem.Text.TrimEnd('\0'));
                         }
                         
                         if (compatibleFirmware != null)

@@ -358,7 +358,7 @@ namespace MAT.Document
         /// <returns>Header text.</returns>
         public string GetHeader(int index)
         {
-            return mIfData != null ? mIfData.GetHeader(index) : index.ToString();
+            return A2LMegaCharMeasIfData.GetHeader(mIfData, index);
         }
 
         /// <summary>
