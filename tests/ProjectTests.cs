@@ -43,7 +43,10 @@ namespace MAT.Tests
             DeviceClass deviceClass = NewProject("FW1");
             Firmware fw1 = Firmware(deviceClass, "FW1");
             Assert.Equal(new[] { "Default Setup" }, Ui.Run(() => fw1.FullSetups.Select(s => s.Name + (s.IsDefault ? "" : "?")).ToArray()));
+            // The new default setup takes its items from the A2L without a message
+            int dialogs = Ui.Dialogs.Count;
             Assert.Equal(5, Ui.Run(() => fw1.DefaultDataSetup.Items.Count));
+            Assert.Equal(dialogs, Ui.Dialogs.Count);
 
             // A second firmware whose zip holds its A2L in capitals and a default setup with a tuned speed limit
             string setupFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "Tuned.matcex");
@@ -66,7 +69,7 @@ namespace MAT.Tests
             Assert.Equal(new[] { "Tuned" }, Ui.Run(() => fw2.FullSetups.Select(s => s.Name).ToArray()));
             Assert.Equal(12.5, Ui.Run(() => ((DataSetupItemDouble)fw2.DefaultDataSetup.Find("MaxSpeed")).Value));
 
-            int dialogs = Ui.Dialogs.Count;
+            dialogs = Ui.Dialogs.Count;
             Ui.Answer = Tick("FW1", false);
             Ui.Run(() => Menu(Node<TreeNodeDeviceClass>(deviceClass), "tsmAddFirmware"));
             Assert.Equal(new[] { "FW2" }, Ui.Run(() => deviceClass.FirmwareList.Select(f => f.Name).ToArray()));
@@ -133,6 +136,8 @@ namespace MAT.Tests
             Assert.Same(fw1, Ui.Run(() => dev1.Firmware));
             Assert.Same(fw2, Ui.Run(() => dev2.Firmware));
             Assert.Equal(5, Ui.Run(() => dev1.DataSetup.Items.Count));
+            // The sorted explorer draws each node where a click finds it
+            Assert.True(Ui.Run(() => Tree.Nodes.Cast<TreeNode>().All(node => Tree.GetNodeAt(node.Bounds.X + 2, node.Bounds.Y + 2) == node)));
 
             // Another firmware from the menu, and back by dragging the firmware onto the device
             Ui.Run(() => ((DataSetupItemDouble)dev1.DataSetup.Find("MaxSpeed")).Value = 20);
@@ -561,8 +566,10 @@ namespace MAT.Tests
             Ui.Run(() => Menu(Node<TreeNodeFullDataSetupFolder>(fw1), "mnuImport"));
             FullDataSetup imported = Ui.Run(() => fw1.FullSetups.Find(s => s.Name == "Imported"));
             Assert.Equal(12.5, Value(imported, "MaxSpeed"));
+            int dialogs = Ui.Dialogs.Count;
             Ui.Answer = form => File(form, Path.Combine(folder, "speed.matpex")) || Name(form, "Speed 2") || (form is CreatePartialSetupDialog && Ok(form));
             Ui.Run(() => Menu(Node<TreeNodePartialDataSetup>(speed), "mnuImport"));
+            Assert.Equal(new[] { "CreatePartialSetupDialog", "NameChangeDialog" }, Ui.Dialogs.Skip(dialogs + 1).Select(d => d.Split(':')[0]).ToArray());
             PartialDataSetup speed2 = Ui.Run(() => fw1.PartialSetups.Find(s => s.Name == "Speed 2"));
             Assert.Equal(12.5, Value(speed2, "MaxSpeed"));
             Ui.Run(() => Ui.Window.Document.CommandStack.Undo(0));

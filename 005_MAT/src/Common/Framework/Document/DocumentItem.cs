@@ -147,9 +147,8 @@ namespace Common.Framework.Document
             Creating = true;
             try
             {
-                // OnCreate and the items it creates see this item created already
-                Created = true;
                 OnCreate();
+                Created = true;
             }
             finally
             {
