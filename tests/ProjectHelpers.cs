@@ -263,12 +263,13 @@ namespace MAT.Tests
         }
 
         /// <summary>
-        /// Clicks a button of the grid's tool bar, or types into its search box
+        /// Clicks a button of the grid's tool bar, or types into its search box (if it can be
+        /// clicked into)
         /// </summary>
         public static void Tool(MATDataSetupCompareControl grid, string name, string text = null)
         {
             ToolStripItem item = Control<ToolStrip>(grid.FindForm(), "toolStrip1").Items[name];
-            if (text != null)
+            if (text != null && item.Width > 0)
                 item.Text = text;
             else
                 item.PerformClick();

@@ -455,6 +455,7 @@ namespace MAT.Tests
             Assert.Contains("MaxSpeed", shown());
 
             // The filter keeps the labels whose name or description holds the text
+            Assert.True(Ui.Run(() => tools.Items["mFilterText"].Width) > 0);
             Ui.Run(() => tools.Items["mFilterText"].Text = "HOT");
             Ui.WaitFor(() => view.Items.Count == 1);
             Assert.Equal(new[] { "Temperature" }, shown());

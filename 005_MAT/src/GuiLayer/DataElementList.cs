@@ -58,6 +58,8 @@ namespace MAT.GuiLayer
 
 	    private void InitializeComponent2()
         {
+            // Mono sizes a text box of a tool bar to no width
+            mFilterText.TextBox.MinimumSize = new Size(150, 0);
             mColors = new SelectionColors(this, SelectionColors.eEffects.GradientEffect |  SelectionColors.eEffects.MouseOverEffect);
 
             this.Guid = GUID;

@@ -84,6 +84,8 @@ namespace MAT.GuiLayer
         public MATDataSetupCompareControl()
         {
             InitializeComponent();
+            // Mono sizes a text box of a tool bar to no width
+            tseSearch.TextBox.MinimumSize = new Size(150, 0);
 
             mToolTipContainer.AutoPopDelay = 5000;
             mToolTipContainer.InitialDelay = 500;
