@@ -108,6 +108,9 @@ namespace MAT.Tests
             NodeLabelEditEventArgs e = new NodeLabelEditEventArgs(node, label);
             Call(Dock, "tvwOverview_BeforeLabelEdit", Tree, new NodeLabelEditEventArgs(node));
             Call(Dock, "tvwOverview_AfterLabelEdit", Tree, e);
+            // The tree shows the label unless the edit was cancelled
+            if (!e.CancelEdit)
+                node.Text = label;
             if (node.IsEditing)
                 node.EndEdit(true);
         }

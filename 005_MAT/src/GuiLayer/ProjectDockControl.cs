@@ -375,6 +375,8 @@ namespace MAT.GuiLayer
             {
                 // Allow the next menu to accept this menu as donor
                 ToolStripManager.RevertMerge(this.cmnContextMenu, mMergedMenu);
+                // Mono's tree opens the node's own menu too, which would show once its items are back
+                mMergedMenu.Close();
                 mMergedMenu = null;
             }
         }

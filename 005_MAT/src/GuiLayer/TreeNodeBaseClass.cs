@@ -189,8 +189,9 @@ namespace MAT.GuiLayer
                         // If @strMsgDuplicatedName occurred, the @Name would have been set to something
                         // different than what they chose, so start the edit
                         // again. Need to let this event go, though, before we start
-                        // editing again...
+                        // editing again; the node keeps the name the item has.
 
+                        e.CancelEdit = true;
                         e.Node.BeginEdit();
                     }
                     else
