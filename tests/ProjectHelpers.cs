@@ -245,13 +245,14 @@ namespace MAT.Tests
         }
 
         /// <summary>
-        /// Clicks the action cell of the label's row
+        /// Clicks the action cell of the label's row; as under Mono, the grid tells of the click
+        /// before the selection moves to the cell
         /// </summary>
         public static void ClickAction(MATDataSetupCompareControl grid, string label)
         {
             DataGridViewCell cell = Row(grid, label).Cells["colAction"];
-            grid.DataGrid.CurrentCell = cell;
             Call(grid.DataGrid, "OnCellClick", new DataGridViewCellEventArgs(cell.ColumnIndex, cell.RowIndex));
+            grid.DataGrid.CurrentCell = cell;
         }
 
         /// <summary>

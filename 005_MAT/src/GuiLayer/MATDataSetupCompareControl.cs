@@ -1121,7 +1121,8 @@ namespace MAT.GuiLayer
             {
                 eCompareAction action = GetNextAction(compareItem);
 
-                foreach (CompareItem item in mSelectedItems)
+                // Mono tells of the click before the selection moves to the clicked cell
+                foreach (CompareItem item in mSelectedItems.Contains(compareItem) ? mSelectedItems : new List<CompareItem> { compareItem })
                 {
                     UpdateRow(item, action);
                 }
