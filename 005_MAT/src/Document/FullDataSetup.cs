@@ -195,6 +195,7 @@ namespace MAT.Document
 				mMergeWithDefaultSetup = false;
 
 				bool itemsChanged = false;
+				bool newSetup = mItems.Count == 0;
 				if (firmware.A2LFile.Project != null)
 				{
 					A2LModule module = firmware.A2LFile.Project.Module;
@@ -204,7 +205,7 @@ namespace MAT.Document
 						{
 							bool itemAdded;
 							AddDataSetupItem(element as A2LCharacteristic, null, out itemAdded);
-							if (itemAdded)
+							if (itemAdded && !newSetup)
 							{
 								itemsChanged = true;
 							}

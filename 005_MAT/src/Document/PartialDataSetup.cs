@@ -44,7 +44,22 @@ namespace MAT.Document
       }
       public override Boolean CanPaste(Type pasteType)
       {
-         return pasteType == typeof(DataSetupItem);
+         return typeof(DataSetupItem).IsAssignableFrom(pasteType);
+      }
+
+      /// <summary>
+      /// A pasted item is added, or gives its value to the item of the same name
+      /// </summary>
+      public override Boolean Paste(object pasteChild)
+      {
+         IDataSetupItem item = pasteChild as IDataSetupItem;
+         IDataSetupItem existing = Find(item.Name);
+         if (existing != null)
+         {
+            return existing.AssignFrom(item);
+         }
+         Items.Add(item);
+         return true;
       }
 
 

@@ -162,7 +162,7 @@ namespace MAT.GuiLayer
 				return;
 			}
 
-			string path = string.Format("{0}\\{1}.txt", MATProject.LogFolder, mCurrentDeviceInstance.Name);
+			string path = System.IO.Path.Combine(MATProject.LogFolder, mCurrentDeviceInstance.Name + ".txt");
 
 			if(!System.IO.File.Exists(path))
 			{
@@ -172,6 +172,13 @@ namespace MAT.GuiLayer
 			System.Diagnostics.Process proc = new System.Diagnostics.Process();
 			proc.EnableRaisingEvents = false;
 			proc.StartInfo.FileName = path;
+			// Mono opens no document through the shell: the desktop's opener gets the file
+			if(Environment.OSVersion.Platform == PlatformID.Unix)
+			{
+				proc.StartInfo.FileName = "xdg-open";
+				proc.StartInfo.Arguments = "\"" + path + "\"";
+				proc.StartInfo.UseShellExecute = false;
+			}
 			proc.Start();
 		}
 

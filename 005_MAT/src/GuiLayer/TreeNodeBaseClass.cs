@@ -54,6 +54,7 @@ namespace MAT.GuiLayer
                 TreeView.TreeViewNodeSorter = sorter;
                 TreeView.Sort();
                 TreeView.TreeViewNodeSorter = null;
+                ProjectTreeControl.RecalculateRows(TreeView);
                 TreeView.EndUpdate();
             }
         }
@@ -188,8 +189,9 @@ namespace MAT.GuiLayer
                         // If @strMsgDuplicatedName occurred, the @Name would have been set to something
                         // different than what they chose, so start the edit
                         // again. Need to let this event go, though, before we start
-                        // editing again...
+                        // editing again; the node keeps the name the item has.
 
+                        e.CancelEdit = true;
                         e.Node.BeginEdit();
                     }
                     else
@@ -248,7 +250,8 @@ namespace MAT.GuiLayer
 
         public static void ClearNodes(TreeNodeCollection nodes)
         {
-            foreach (TreeNode node in nodes)
+            // A disposed node removes itself, so the nodes are taken first
+            foreach (TreeNode node in nodes.Cast<TreeNode>().ToArray())
             {
                 if (node is IDisposable)
                 {
@@ -266,7 +269,7 @@ namespace MAT.GuiLayer
 
         public virtual void Dispose()
         {
-            foreach (TreeNode node in Nodes)
+            foreach (TreeNode node in Nodes.Cast<TreeNode>().ToArray())
             {
                 TreeNodeBaseClass child = node as TreeNodeBaseClass;
                 if (child != null)

@@ -206,13 +206,30 @@ namespace MAT.GuiLayer
         #endregion
 
         #region Overrides
+        /// <summary>
+        /// The setup folders are disposed also while they are not shown
+        /// </summary>
+        public override void Dispose()
+        {
+            if (mCategoryFullSetups != null)
+            {
+                mCategoryFullSetups.Dispose();
+            }
+            if (mCategoryPartSetups != null)
+            {
+                mCategoryPartSetups.Dispose();
+            }
+            base.Dispose();
+        }
         public override bool DoDrag(ClipboardData data, ref DragDropEffects allowedEffect)
         {
             if (mItem.Parent is DeviceInstance)
             {
                 allowedEffect = DragDropEffects.None;
             }
-            return base.DoDrag(data, ref allowedEffect);
+            // A firmware is not copied: it is dragged onto a device instance to become its firmware
+            base.DoDrag(data, ref allowedEffect);
+            return allowedEffect != DragDropEffects.None;
         }
         public override void DoDrop(IDataObject dataObject, ClipboardData clipboardData)
         {
