@@ -157,15 +157,12 @@ namespace MAT.Tests
         [Fact]
         public void DisplayIsEditedAndItsConfigurationWrittenIntoTheDisplay()
         {
-            string image = Path.Combine(Path.GetTempPath(), "gdu-" + Guid.NewGuid().ToString("N") + ".h86");
-            File.Copy(TestData.Path("display.h86"), image);
-            Environment.SetEnvironmentVariable("MAT_SIMULATED_ECU", image);
             try
             {
                 Project project = Ui.NewDocument();
                 GaugeHelpers.AddDisplayFirmware(project);
                 // The simulated display is plugged in, found and attached
-                Ui.Run(() => typeof(MAT.Comm.USB.USBDeviceScan).GetMethod("OnDeviceChanged", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { null, null }));
+                DeviceHelpers.Plug("display.h86");
                 Ui.WaitFor(() => project.DeviceInstances.Count > 0 && project.DeviceInstances[0].DataProvider is MATDataProvider
                     && ((MATDataProvider)project.DeviceInstances[0].DataProvider).Connection != null);
                 DisplayDeviceInstance device = Ui.Run(() => (DisplayDeviceInstance)project.DeviceInstances.Single());
@@ -217,9 +214,7 @@ namespace MAT.Tests
             }
             finally
             {
-                // The display is unplugged again
-                Environment.SetEnvironmentVariable("MAT_SIMULATED_ECU", null);
-                Ui.Run(() => typeof(MAT.Comm.USB.USBDeviceScan).GetMethod("OnDeviceChanged", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { null, null }));
+                DeviceHelpers.Unplug();
             }
         }
 

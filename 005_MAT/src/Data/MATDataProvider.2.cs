@@ -16,7 +16,7 @@ using Common.Framework;
 
 namespace MAT.Data
 {
-    public class MATDataProvider : SmartObject, IOnlineDataProvider
+    public class MATDataProvider : SmartObject, IOnlineDataProvider, IRecordingProvider
     {
         private bool mDisposed = false;
         private int mProgressStepSize = -1;
@@ -351,7 +351,7 @@ namespace MAT.Data
                         }
                         else
                         {
-                            sb.AppendFormat(sb.Length == 0 ? "{0}" : "-{0}", characteristic.DataSetupItem.Text);
+                            sb.AppendFormat(sb.Length == 0 ? "{0}" : "-{0}", characteristic.DataSetupItem.Text.TrimEnd('\0'));
                         }
                         
                         if (compatibleFirmware != null)
@@ -677,7 +677,7 @@ namespace MAT.Data
                     {
                         if (characteristic.RecordLayout.FncValues.IndexMode == eA2LIndexMode.RowDir || characteristic.RecordLayout.FncValues.IndexMode == eA2LIndexMode.ColumnDir)
                         {
-                            if (characteristic.RecordLayout.FncValues.AddrType == eA2LAddrType.PBYTE)
+                            if (characteristic.RecordLayout.FncValues.AddrType == eA2LAddrType.Direct)
                             {
                                 element = new MATCharacteristicAscii(this);
                             }

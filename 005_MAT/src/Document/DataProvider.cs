@@ -235,7 +235,6 @@ namespace MAT.Document
 
         void OpenDataProvider()
         {
-            // Also while being created: OnCreate opens the provider before Created is set
             if ( ( Created || Creating ) && Url != null )
             {
                 if ( mDataProvider.IDataProvider != null )

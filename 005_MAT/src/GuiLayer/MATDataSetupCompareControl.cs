@@ -84,6 +84,8 @@ namespace MAT.GuiLayer
         public MATDataSetupCompareControl()
         {
             InitializeComponent();
+            // Mono sizes a text box of a tool bar to no width
+            tseSearch.TextBox.MinimumSize = new Size(150, 0);
 
             mToolTipContainer.AutoPopDelay = 5000;
             mToolTipContainer.InitialDelay = 500;
@@ -1119,7 +1121,8 @@ namespace MAT.GuiLayer
             {
                 eCompareAction action = GetNextAction(compareItem);
 
-                foreach (CompareItem item in mSelectedItems)
+                // Mono tells of the click before the selection moves to the clicked cell
+                foreach (CompareItem item in mSelectedItems.Contains(compareItem) ? mSelectedItems : new List<CompareItem> { compareItem })
                 {
                     UpdateRow(item, action);
                 }
