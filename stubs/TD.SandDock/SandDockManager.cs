@@ -474,6 +474,13 @@ namespace TD.SandDock
                 return;
             }
             bool selected = mDocumentTabs.SelectedTab == page;
+            // Mono's TabControl keeps its old selected index while a page is removed, so moving the
+            // focus out of the removed page would read past the pages: the focus leaves it first.
+            ContainerControl container = mDocumentTabs.GetContainerControl() as ContainerControl;
+            if (container != null && page.Contains(container.ActiveControl))
+            {
+                container.ActiveControl = mDocumentTabs;
+            }
             mDocumentTabs.TabPages.Remove(page);
             int count = mDocumentTabs.TabPages.Count;
             if (selected && count > 0)

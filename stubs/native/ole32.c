@@ -4,7 +4,8 @@
  * 004_Common/src/COM/COMNative.cs: CoRegisterClassObject, CoResumeClassObjects, CoRevokeClassObject.
  * It keeps a table of the registered class objects (class ID, context, flags, interface pointer,
  * suspended or active), holds one reference on each through IUnknown::AddRef and gives it back
- * through IUnknown::Release on revoke. No client can activate anything through it.
+ * through IUnknown::Release on revoke. A client in the same process gets an active class object
+ * through CoGetClassObject, as COM hands it to a client; nothing starts a server.
  */
 #include <stdint.h>
 #include <stdlib.h>
@@ -21,6 +22,7 @@
 #define E_INVALIDARG    ((int32_t)0x80070057)
 #define E_OUTOFMEMORY   ((int32_t)0x8007000E)
 #define CO_E_OBJNOTREG  ((int32_t)0x800401FB)
+#define REGDB_E_CLASSNOTREG ((int32_t)0x80040154)
 
 #define REGCLS_SUSPENDED 4
 
@@ -131,4 +133,28 @@ int32_t CoRevokeClassObject(uint32_t dwRegister)
 		return CO_E_OBJNOTREG;
 	unk->lpVtbl->Release(unk);
 	return S_OK;
+}
+
+int32_t CoGetClassObject(const GUID *rclsid, uint32_t dwClsContext, void *pvReserved, const GUID *riid, void **ppv)
+{
+	int32_t hr = REGDB_E_CLASSNOTREG;
+	size_t i;
+
+	if (ppv != NULL)
+		*ppv = NULL;
+	if (rclsid == NULL || riid == NULL || ppv == NULL)
+		return E_INVALIDARG;
+
+	// Under the lock, so that a revoke cannot release the object meanwhile.
+	pthread_mutex_lock(&lock);
+	for (i = 0; i < count; i++)
+	{
+		if (table[i].active && (table[i].context & dwClsContext) != 0 && memcmp(&table[i].clsid, rclsid, sizeof(GUID)) == 0)
+		{
+			hr = table[i].unk->lpVtbl->QueryInterface(table[i].unk, riid, ppv);
+			break;
+		}
+	}
+	pthread_mutex_unlock(&lock);
+	return hr;
 }

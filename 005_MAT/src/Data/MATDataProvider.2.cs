@@ -661,7 +661,7 @@ namespace MAT.Data
                     {
                         if (characteristic.RecordLayout.FncValues.IndexMode == eA2LIndexMode.RowDir || characteristic.RecordLayout.FncValues.IndexMode == eA2LIndexMode.ColumnDir)
                         {
-                            if (characteristic.RecordLayout.FncValues.AddrType == eA2LAddrType.PBYTE)
+                            if (characteristic.RecordLayout.FncValues.AddrType == eA2LAddrType.Direct)
                             {
                                 element = new MATCharacteristicDouble(this);
                             }
@@ -673,7 +673,7 @@ namespace MAT.Data
                     {
                         if (characteristic.RecordLayout.FncValues.IndexMode == eA2LIndexMode.RowDir || characteristic.RecordLayout.FncValues.IndexMode == eA2LIndexMode.ColumnDir)
                         {
-                            if (characteristic.RecordLayout.FncValues.AddrType == eA2LAddrType.PBYTE)
+                            if (characteristic.RecordLayout.FncValues.AddrType == eA2LAddrType.Direct)
                             {
                                 element = new MATCharacteristicAscii(this);
                             }
@@ -685,7 +685,7 @@ namespace MAT.Data
                     {
                         if (characteristic.RecordLayout.FncValues.IndexMode == eA2LIndexMode.RowDir || characteristic.RecordLayout.FncValues.IndexMode == eA2LIndexMode.ColumnDir)
                         {
-                            if (characteristic.RecordLayout.FncValues.AddrType == eA2LAddrType.PBYTE)
+                            if (characteristic.RecordLayout.FncValues.AddrType == eA2LAddrType.Direct)
                             {
                                 element = new MATCharacteristicArray(this);
                             }

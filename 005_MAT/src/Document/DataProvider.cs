@@ -235,7 +235,7 @@ namespace MAT.Document
 
         void OpenDataProvider()
         {
-            if ( Created && Url != null )
+            if ( ( Created || Creating ) && Url != null )
             {
                 if ( mDataProvider.IDataProvider != null )
                     mDataProvider.IDataProvider.Opened -= IDataProvider_Opened;

@@ -355,7 +355,7 @@ namespace MAT.Document
         /// <returns>Header text.</returns>
         public string GetHeader(int index)
         {
-            return mIfData.GetHeader(index);
+            return A2LMegaCharMeasIfData.GetHeader(mIfData, index);
         }
 
         /// <summary>
