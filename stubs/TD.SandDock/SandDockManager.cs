@@ -474,12 +474,15 @@ namespace TD.SandDock
                 return;
             }
             bool selected = mDocumentTabs.SelectedTab == page;
-            // Mono's TabControl keeps its old selected index while a page is removed, so moving the
-            // focus out of the removed page would read past the pages: the focus leaves it first.
-            ContainerControl container = mDocumentTabs.GetContainerControl() as ContainerControl;
-            if (container != null && page.Contains(container.ActiveControl))
+            // Mono's TabControl reads a stale selection when the focus is in the page that goes,
+            // so another page is selected first, or the focus leaves the last one.
+            if (selected && mDocumentTabs.TabPages.Count > 1)
             {
-                container.ActiveControl = mDocumentTabs;
+                mDocumentTabs.SelectedIndex = index == 0 ? 1 : index - 1;
+            }
+            else if (selected)
+            {
+                mDocumentTabs.SelectedIndex = -1;
             }
             mDocumentTabs.TabPages.Remove(page);
             int count = mDocumentTabs.TabPages.Count;
