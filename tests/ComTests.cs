@@ -3,14 +3,20 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MAT.COM;
+using MAT.Data;
 using MAT.Document;
 using Microsoft.Win32;
 using Xunit;
 
 namespace MAT.Tests
 {
-    public class ComTests
+    public class ComTests : IDisposable
     {
+        public void Dispose()
+        {
+            DeviceHelpers.Unplug();
+        }
+
         [Fact]
         public void TheFactoryRegisteredAtStartRefusesWithoutTheLicence()
         {
@@ -109,6 +115,38 @@ namespace MAT.Tests
                 speed.Value = 70;
                 Assert.Single(reported);
             });
+        }
+    
+        [Fact]
+        public void TheActiveInstanceGoesOnlineAndItsLabelsAreReadAndWrittenOnTheUnit()
+        {
+            MATDataProvider provider = DeviceHelpers.Attach("unit.hex");
+            IApplication app = ComClient.Application;
+            List<string> asked = new List<string>();
+            ComClient.Advise(app, "DialogOpening", new MAT.COM.Application.DialogOpeningEventHandler(
+                (IApplication sender, string name, ref bool show, ref MAT.COM.DialogResult result) =>
+                {
+                    asked.Add(name);
+                    show = false;
+                    result = MAT.COM.DialogResult.Yes;
+                }));
+            IDeviceInstance device = Ui.Run(() => app.ActiveDeviceInstance);
+            List<double> speeds = new List<double>();
+            Ui.Run(() =>
+            {
+                LabelObserver observer = device.GetLabel("EngineSpeed").CreateObserver();
+                observer.ValueChanged += label => speeds.Add(((ILabelDouble)label).Value);
+                observer.Enabled = true;
+                device.Online = true;
+            });
+            Assert.Equal(new[] { "DataSetupOnConnect" }, asked);
+            Assert.Equal(MAT.Data.eConnectionStatus.Online, Ui.Run(() => device.ConnectionStatus));
+            Assert.Equal(10.0, Ui.Run(() => ((ILabelDouble)device.GetLabel("MaxSpeed")).Value));
+            Ui.WaitFor(() => speeds.Contains(300.0));
+            Ui.Run(() => ((ILabelDouble)device.GetLabel("MaxSpeed")).Value = 17.5);
+            Assert.Equal(new byte[] { 175, 0 }, DeviceHelpers.Memory(provider, 0x20010, 2));
+            Ui.Run(() => device.Online = false);
+            Assert.False(Ui.Run(() => device.Online));
         }
     }
 }
