@@ -57,6 +57,8 @@ namespace MAT.Tests
                 shown.WaitOne(60000);
                 if (failure != null)
                     throw new Exception("The main window failed: " + failure, failure);
+                // The message loop ends before the test domain unloads; a UI thread left in it can hold the unload.
+                AppDomain.CurrentDomain.DomainUnload += delegate { Stop(thread); };
             }
             // A new project posts the device class dialog; it is cancelled before any test runs.
             WaitFor(() => Dialogs.Count > 0);
@@ -76,6 +78,22 @@ namespace MAT.Tests
             });
             WaitFor(() => Dialogs.Count > dialogs && !System.Windows.Forms.Application.OpenForms.Cast<Form>().Any(f => f.Modal && f.Visible));
             return Run(() => (MAT.Document.Project)Window.Document.GetSection(typeof(MAT.Document.Project)));
+        }
+
+        static void Stop(Thread thread)
+        {
+            try
+            {
+                mWindow.BeginInvoke((MethodInvoker)delegate
+                {
+                    mWindow.Document.CommandStack.ResetModified();
+                    System.Windows.Forms.Application.ExitThread();
+                });
+                thread.Join(10000);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         public static void Run(Action action)
