@@ -249,6 +249,45 @@ namespace MAT.Tests
         }
 
         [Fact]
+        public void DisplayPagesAndMessagesAreExportedAndImportedInTheEditor()
+        {
+            Project project = Ui.NewDocument();
+            DisplayFirmware firmware = GaugeHelpers.AddDisplayFirmware(project);
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Display display = null;
+            DisplayWorkbookControl editor = null;
+            Ui.Run(delegate
+            {
+                display = ((DisplayDeviceInstance)firmware.CreateDeviceInstance("GDU", firmware.DefaultDataSetup)).Display;
+                DisplayCommands.Show(display);
+                editor = (DisplayWorkbookControl)VisualizerStore.Get(display.DisplayWorkbook);
+                GaugeHelpers.Button(editor, "btnMessageAdd").PerformClick();
+                display.Pages[0].Name = "Exported";
+                GaugeHelpers.Find<CheckedListBox>(editor, "ctlPages").SelectedIndex = 0;
+                GaugeHelpers.Find<CheckedListBox>(editor, "ctlMessages").SelectedIndex = 0;
+            });
+            int pages = Ui.Run(() => display.Pages.Count);
+            foreach (string kind in new[] { "Page", "Message" })
+            {
+                Ui.Answer = form => ProjectHelpers.File(form, Path.Combine(folder, kind));
+                Ui.Run(() => GaugeHelpers.Button(editor, "btn" + kind + "Export").PerformClick());
+                string file = Directory.GetFiles(folder, kind + ".*").Single();
+                Ui.Answer = form => ProjectHelpers.File(form, file);
+                Ui.Run(() => GaugeHelpers.Button(editor, "btn" + kind + "Import").PerformClick());
+                Ui.Answer = null;
+            }
+            Ui.Run(delegate
+            {
+                Assert.Equal(pages + 1, display.Pages.Count);
+                Assert.Equal(2, display.Pages.Count(page => page.Name == "Exported"));
+                Assert.Equal(2, display.Messages.Count);
+                // the imported message is the one shown
+                Assert.Same(display.Messages.Last(), GaugeHelpers.Find<CheckedListBox>(editor, "ctlMessages").CheckedItems.Cast<object>().Single());
+            });
+        }
+
+        [Fact]
         public void DisplayFirmwareWithoutDisplayDataBuildsItsSetup()
         {
             Project project = Ui.NewDocument();
