@@ -63,10 +63,10 @@ namespace MAT.Tests
         /// Joins a handler to an event of a COM class by name, as COM's connection points do for a
         /// client's sink (the events are not public to .NET callers)
         /// </summary>
-        public static void Advise(object source, string eventName, Delegate handler)
+        public static void Advise(object source, string eventName, Delegate handler, bool advise = true)
         {
             EventInfo info = source.GetType().GetEvent(eventName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            info.GetAddMethod(true).Invoke(source, new object[] { handler });
+            (advise ? info.GetAddMethod(true) : info.GetRemoveMethod(true)).Invoke(source, new object[] { handler });
         }
 
         /// <summary>

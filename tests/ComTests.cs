@@ -123,30 +123,39 @@ namespace MAT.Tests
             MATDataProvider provider = DeviceHelpers.Attach("unit.hex");
             IApplication app = ComClient.Application;
             List<string> asked = new List<string>();
-            ComClient.Advise(app, "DialogOpening", new MAT.COM.Application.DialogOpeningEventHandler(
+            MAT.COM.Application.DialogOpeningEventHandler answer =
                 (IApplication sender, string name, ref bool show, ref MAT.COM.DialogResult result) =>
                 {
                     asked.Add(name);
                     show = false;
                     result = MAT.COM.DialogResult.Yes;
-                }));
-            IDeviceInstance device = Ui.Run(() => app.ActiveDeviceInstance);
-            List<double> speeds = new List<double>();
-            Ui.Run(() =>
+                };
+            ComClient.Advise(app, "DialogOpening", answer);
+            try
             {
-                LabelObserver observer = device.GetLabel("EngineSpeed").CreateObserver();
-                observer.ValueChanged += label => speeds.Add(((ILabelDouble)label).Value);
-                observer.Enabled = true;
-                device.Online = true;
-            });
-            Assert.Equal(new[] { "DataSetupOnConnect" }, asked);
-            Assert.Equal(MAT.Data.eConnectionStatus.Online, Ui.Run(() => device.ConnectionStatus));
-            Assert.Equal(10.0, Ui.Run(() => ((ILabelDouble)device.GetLabel("MaxSpeed")).Value));
-            Ui.WaitFor(() => speeds.Contains(300.0));
-            Ui.Run(() => ((ILabelDouble)device.GetLabel("MaxSpeed")).Value = 17.5);
-            Assert.Equal(new byte[] { 175, 0 }, DeviceHelpers.Memory(provider, 0x20010, 2));
-            Ui.Run(() => device.Online = false);
-            Assert.False(Ui.Run(() => device.Online));
+                IDeviceInstance device = Ui.Run(() => app.ActiveDeviceInstance);
+                List<double> speeds = new List<double>();
+                Ui.Run(() =>
+                {
+                    LabelObserver observer = device.GetLabel("EngineSpeed").CreateObserver();
+                    observer.ValueChanged += label => speeds.Add(((ILabelDouble)label).Value);
+                    observer.Enabled = true;
+                    device.Online = true;
+                });
+                Assert.Equal(new[] { "DataSetupOnConnect" }, asked);
+                Assert.Equal(MAT.Data.eConnectionStatus.Online, Ui.Run(() => device.ConnectionStatus));
+                Assert.Equal(10.0, Ui.Run(() => ((ILabelDouble)device.GetLabel("MaxSpeed")).Value));
+                Ui.WaitFor(() => speeds.Contains(300.0));
+                Ui.Run(() => ((ILabelDouble)device.GetLabel("MaxSpeed")).Value = 17.5);
+                Assert.Equal(new byte[] { 175, 0 }, DeviceHelpers.Memory(provider, 0x20010, 2));
+                Ui.Run(() => device.Online = false);
+                Assert.False(Ui.Run(() => device.Online));
+            }
+            finally
+            {
+                // the client goes; later dialogs are the user's again
+                ComClient.Advise(app, "DialogOpening", answer, false);
+            }
         }
     }
 }
