@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using MAT.Data;
 using MAT.Document;
@@ -34,6 +35,30 @@ namespace MAT.Tests
                 Assert.Equal(eConnectionStatus.Available, provider.ConnectionStatus);
                 Assert.True(DeviceHelpers.Item("btnToggleOnline").Enabled);
             });
+        }
+
+        [Fact]
+        public void UnitPluggedBeforeTheProjectOpensIsAttachedAsItOpens()
+        {
+            TestRepository.Make(new[] { "FW1" });
+            TestRepository.AddToProject(Ui.NewDocument());
+            string file = Path.Combine(Path.GetTempPath(), "unit-" + Guid.NewGuid().ToString("N") + ".matdoc");
+            Ui.Run(() => Ui.Window.Document.SaveAs(file));
+            DeviceHelpers.Plug("unit.hex");
+            // the unit joins the open project first, which is then not saved; the firmware's A2L file
+            // still loads while the unit is identified in the opened one
+            Ui.Answer = form => { form.DialogResult = System.Windows.Forms.DialogResult.No; return true; };
+            try
+            {
+                Assert.True(Ui.Run(() => Ui.Window.OpenDocument(file)));
+            }
+            finally
+            {
+                Ui.Answer = null;
+            }
+            Project project = Ui.Run(() => (Project)Ui.Window.Document.GetSection(typeof(Project)));
+            Ui.WaitFor(() => project.DeviceInstances.Any(unit => unit.DataProvider is MATDataProvider
+                && ((MATDataProvider)unit.DataProvider).Connection != null));
         }
 
         [Fact]

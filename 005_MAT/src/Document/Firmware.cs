@@ -96,7 +96,9 @@ namespace MAT.Document
 
 		public bool IsConnectionSupported(MAT.Comm.IConnection connection)
 		{
-			if (A2LFile.Project == null)
+			// null while the A2L file still loads (e.g. a unit found as the document opens)
+			A2LFile a2lFile = A2LFile;
+			if (a2lFile == null || a2lFile.Project == null)
 			{
 				return false;
 			}
