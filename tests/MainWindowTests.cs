@@ -105,6 +105,21 @@ namespace MAT.Tests
         }
 
         [Fact]
+        public void ToolWindowsMenuClosesAndOpensThePlugInsWindows()
+        {
+            Ui.Run(delegate
+            {
+                System.Windows.Forms.ToolStripMenuItem information = Item<System.Windows.Forms.ToolStripMenuItem>("mnuShowInformationWindow");
+                TD.SandDock.DockableWindow window = (TD.SandDock.DockableWindow)information.Tag;
+                Assert.True(window.IsOpen);
+                information.PerformClick();
+                Assert.False(window.IsOpen);
+                information.PerformClick();
+                Assert.True(window.IsOpen);
+            });
+        }
+
+        [Fact]
         public void ReadOnlyFilterButtonFiltersTheProperties()
         {
             Ui.Run(delegate

@@ -998,6 +998,13 @@ namespace App
         {
             if (bMerge)
             {
+                // Mono reports a click on a merged item to the menu item it came from
+                foreach (ToolStripItem item in Menu.Items)
+                {
+                    ToolStripMenuItem toolWindows = item is ToolStripMenuItem ? ((ToolStripMenuItem)item).DropDownItems[this.mnuToolWindows.Name] as ToolStripMenuItem : null;
+                    if (toolWindows != null)
+                        toolWindows.DropDownItemClicked += this.mnuToolWindows_DropDownItemClicked;
+                }
                 this.mMergedMenus.Add(Menu);
                 ToolStripManager.Merge(Menu, this.MainMenuStrip);
             }
