@@ -249,17 +249,19 @@ namespace MAT.Tests
         }
 
         [Fact]
-        public void DisplayPagesAndMessagesAreExportedAndImportedInTheEditor()
+        public void DisplaysPagesAndMessagesAreExportedAndImported()
         {
             Project project = Ui.NewDocument();
             DisplayFirmware firmware = GaugeHelpers.AddDisplayFirmware(project);
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
+            DisplayDeviceInstance device = null;
             Display display = null;
             DisplayWorkbookControl editor = null;
             Ui.Run(delegate
             {
-                display = ((DisplayDeviceInstance)firmware.CreateDeviceInstance("GDU", firmware.DefaultDataSetup)).Display;
+                device = (DisplayDeviceInstance)firmware.CreateDeviceInstance("GDU", firmware.DefaultDataSetup);
+                display = device.Display;
                 DisplayCommands.Show(display);
                 editor = (DisplayWorkbookControl)VisualizerStore.Get(display.DisplayWorkbook);
                 GaugeHelpers.Button(editor, "btnMessageAdd").PerformClick();
@@ -284,6 +286,18 @@ namespace MAT.Tests
                 Assert.Equal(2, display.Messages.Count);
                 // the imported message is the one shown
                 Assert.Same(display.Messages.Last(), GaugeHelpers.Find<CheckedListBox>(editor, "ctlMessages").CheckedItems.Cast<object>().Single());
+            });
+
+            // The whole display, imported into the display instance in place of its own
+            Ui.Answer = form => ProjectHelpers.File(form, Path.Combine(folder, "Display"));
+            Ui.Run(() => Ui.Window.DoCommandOn("Export", display, null));
+            Ui.Answer = form => ProjectHelpers.File(form, Directory.GetFiles(folder, "Display.*").Single());
+            Ui.Run(() => Ui.Window.DoCommandOn("Import", device, null));
+            Ui.Answer = null;
+            Ui.Run(delegate
+            {
+                Assert.NotSame(display, device.Display);
+                Assert.Equal(display.Pages.Select(page => page.Name), device.Display.Pages.Select(page => page.Name));
             });
         }
 
