@@ -217,7 +217,7 @@ namespace MAT.Tests
             string[] shown = null;
             Ui.Answer = form =>
             {
-                if (!(form is DataSetupViewDialog))
+                if (form.GetType() != typeof(DataSetupViewDialog))
                     return false;
                 shown = Rows(Grid(form)).Select(row => row.SourceName + "=" + row.SourceText).ToArray();
                 return Ok(form);

@@ -1,6 +1,7 @@
 /*
  * Stands in for the missing dialog that shows a data setup (DataSetupCommands.Show): the setup's
  * items in the compare control, as its only, read-only side (SourceView), with an OK button.
+ * DataSetupEditDialog is this dialog with an editable side and a Cancel button.
  */
 using System;
 using System.Drawing;
@@ -10,9 +11,9 @@ namespace MAT.GuiLayer
 {
     public class DataSetupViewDialog : Form
     {
-        private MATDataSetupCompareControl dgwMain;
-        private Panel panButton;
-        private Button btnOK;
+        protected MATDataSetupCompareControl dgwMain;
+        protected Panel panButton;
+        protected Button btnOK;
 
         public DataSetupViewDialog()
         {
