@@ -160,5 +160,34 @@ namespace MAT.Tests
                 Assert.Equal("Worksheet 1", results.Items.Cast<System.Windows.Forms.ListViewItem>().Single().Text);
             });
         }
+
+        [Fact]
+        public void LicenceImportOfAFileWithoutLicencesShowsTheRestartNoticeOnce()
+        {
+            Common.Framework.Licensing.LicenseManager.Initialize(Path.Combine(Path.GetTempPath(), "import-" + System.Guid.NewGuid().ToString("N") + ".matlic"));
+            int dialogs = Ui.Dialogs.Count;
+            Ui.Answer = form =>
+            {
+                if (form is Common.Framework.Licensing.LicenseManagerDialog)
+                {
+                    ProjectHelpers.Control<System.Windows.Forms.Button>(form, "btnImport").PerformClick();
+                    ProjectHelpers.Control<System.Windows.Forms.Button>(form, "btnRemove").PerformClick();
+                    return false;
+                }
+                return ProjectHelpers.File(form, TestData.Path("ecu.a2l")) || ProjectHelpers.Confirm(form);
+            };
+            try
+            {
+                Ui.Run(() => Item<System.Windows.Forms.ToolStripMenuItem>("mnuLicensing").PerformClick());
+            }
+            finally
+            {
+                Ui.Answer = null;
+                Common.Framework.Licensing.LicenseManager.Initialize(Path.Combine(Path.GetTempPath(), "absent.matlic"));
+            }
+            string[] shown = Ui.Dialogs.Skip(dialogs).ToArray();
+            Assert.Equal(1, shown.Count(d => d.StartsWith("MessageBoxForm")));
+            Assert.DoesNotContain(shown, d => d.StartsWith("answer failed"));
+        }
     }
 }
