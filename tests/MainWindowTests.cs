@@ -120,6 +120,28 @@ namespace MAT.Tests
         }
 
         [Fact]
+        public void LanguageMenuSwitchesToGermanAndBackToEnglish()
+        {
+            Ui.Run(delegate
+            {
+                System.Windows.Forms.ToolStripMenuItem file = Item<System.Windows.Forms.ToolStripMenuItem>("mnuFile");
+                try
+                {
+                    Item<System.Windows.Forms.ToolStripMenuItem>("mnuLangGerman").PerformClick();
+                    Assert.Equal("&Datei", file.Text);
+                    Assert.Equal("Dokument x geöffnet", string.Format(App.Properties.Resources.strDocumentOpened, "x"));
+                }
+                finally
+                {
+                    Item<System.Windows.Forms.ToolStripMenuItem>("mnuLangEnglish").PerformClick();
+                    Ui.Window.Document.CommandStack.ResetModified();
+                }
+                Assert.Equal("&File", file.Text);
+                Assert.Equal("Document x opened", string.Format(App.Properties.Resources.strDocumentOpened, "x"));
+            });
+        }
+
+        [Fact]
         public void ReadOnlyFilterButtonFiltersTheProperties()
         {
             Ui.Run(delegate
