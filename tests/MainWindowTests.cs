@@ -125,10 +125,12 @@ namespace MAT.Tests
             Ui.Run(delegate
             {
                 System.Windows.Forms.ToolStripMenuItem file = Item<System.Windows.Forms.ToolStripMenuItem>("mnuFile");
+                TD.SandDock.DockableWindow information = (TD.SandDock.DockableWindow)Item<System.Windows.Forms.ToolStripMenuItem>("mnuShowInformationWindow").Tag;
                 try
                 {
                     Item<System.Windows.Forms.ToolStripMenuItem>("mnuLangGerman").PerformClick();
                     Assert.Equal("&Datei", file.Text);
+                    Assert.Equal("Informationen", information.Text);
                     Assert.Equal("Dokument x geöffnet", string.Format(App.Properties.Resources.strDocumentOpened, "x"));
                 }
                 finally
@@ -137,6 +139,7 @@ namespace MAT.Tests
                     Ui.Window.Document.CommandStack.ResetModified();
                 }
                 Assert.Equal("&File", file.Text);
+                Assert.Equal("Information", information.Text);
                 Assert.Equal("Document x opened", string.Format(App.Properties.Resources.strDocumentOpened, "x"));
             });
         }

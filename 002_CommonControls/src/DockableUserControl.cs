@@ -46,12 +46,17 @@ namespace Common.Controls
 		public string Caption
 		{
 			get { return Text; }
-			set
-			{
-				Text = value;
-				if (mDockableWindow != null)
-					mDockableWindow.Text = value;
-			}
+			set { Text = value; }
+		}
+
+		/// <summary>
+		/// The caption follows the text, also when a culture switch applies the resources again
+		/// </summary>
+		protected override void OnTextChanged(EventArgs e)
+		{
+			base.OnTextChanged(e);
+			if (mDockableWindow != null)
+				mDockableWindow.Text = Text;
 		}
 
 		[Browsable(false)]
