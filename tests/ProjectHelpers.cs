@@ -120,9 +120,11 @@ namespace MAT.Tests
             ProjectTreeControl tree = Tree;
             // The explorer becomes the selection of the main window when it gets the focus
             Call(Dock, "OnEnter", EventArgs.Empty);
-            Rectangle bounds = node.Bounds;
-            Call(Dock, "tvwProjects_NodeMouseClick", tree,
-                new TreeNodeMouseClickEventArgs(node, MouseButtons.Right, 1, bounds.X + 2, bounds.Y + 2));
+            // The right button goes down and up on the node, brought into view, as the tree gets it from the display
+            node.EnsureVisible();
+            IntPtr at = (IntPtr)((node.Bounds.Y + 2) << 16 | (node.Bounds.X + 2));
+            Call(tree, "WndProc", Message.Create(tree.Handle, 0x204, (IntPtr)2, at));
+            Call(tree, "WndProc", Message.Create(tree.Handle, 0x205, IntPtr.Zero, at));
             return (ContextMenuStrip)typeof(ProjectDockControl)
                 .GetField("cmnContextMenu", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Dock);
         }

@@ -365,6 +365,10 @@ namespace MAT.Tests
             Ui.Run(() => Menu(Node<TreeNodePartialDataSetupReference>(speed), "mnuDelete"));
             Assert.Empty(Ui.Run(() => device.PartialSetups.ToArray()));
             Assert.Contains(speed, Ui.Run(() => fw1.PartialSetups.ToArray()));
+            // Right-clicked after the unlink, the partial setup's menu opens with no error shown
+            int dialogs = Ui.Dialogs.Count;
+            Assert.False(Ui.Run(() => MenuShows(Node<TreeNodePartialDataSetup>(speed), "tsmApplyPartialDataSetup")));
+            Assert.Empty(Ui.Dialogs.Skip(dialogs));
         }
         [Fact]
         public void PartialSetupTakesPastedItemsAndValuesCopiedFromAnother()

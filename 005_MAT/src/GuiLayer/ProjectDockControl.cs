@@ -296,6 +296,18 @@ namespace MAT.GuiLayer
             }
         }
 
+        private void tvwOverview_MouseDown(object sender, MouseEventArgs e)
+        {
+            // The tree opens the node's own menu, or this control's, before NodeMouseClick: they act on the node under the mouse too
+            TreeNode node = tvwOverview.GetNodeAt(e.Location);
+            if (e.Button == MouseButtons.Right && node != null)
+            {
+                cmnContextMenu.Tag = node;
+                if (node.ContextMenuStrip != null)
+                    node.ContextMenuStrip.Tag = node;
+            }
+        }
+
         private TreeNode GetTreeNode(Object sender)
         {
             Control parentControl;
@@ -1141,6 +1153,7 @@ namespace MAT.GuiLayer
         this.tvwOverview.ItemDrag += new System.Windows.Forms.ItemDragEventHandler(this.tvwProjects_ItemDrag);
         this.tvwOverview.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.tvwProjects_AfterSelect);
         this.tvwOverview.NodeMouseClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.tvwProjects_NodeMouseClick);
+        this.tvwOverview.MouseDown += new System.Windows.Forms.MouseEventHandler(this.tvwOverview_MouseDown);
         this.tvwOverview.NodeMouseDoubleClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.tvwOverview_NodeMouseDoubleClick);
         this.tvwOverview.DragDrop += new System.Windows.Forms.DragEventHandler(this.tvwProjects_DragDrop);
         this.tvwOverview.DragOver += new System.Windows.Forms.DragEventHandler(this.tvwProjects_DragOver);
