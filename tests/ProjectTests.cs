@@ -369,6 +369,11 @@ namespace MAT.Tests
             int dialogs = Ui.Dialogs.Count;
             Assert.False(Ui.Run(() => MenuShows(Node<TreeNodePartialDataSetup>(speed), "tsmApplyPartialDataSetup")));
             Assert.Empty(Ui.Dialogs.Skip(dialogs));
+
+            // Dropped on a complete setup, the partial setup's values go into it through the merge dialog
+            Ui.Answer = form => form is DataSetupCompareDialog && Ok(form);
+            Assert.Equal(DragDropEffects.Copy, Ui.Run(() => Drag(Node<TreeNodePartialDataSetup>(speed), Node<TreeNodeFullDataSetup>(fw1.DefaultDataSetup))));
+            Assert.Equal(12.5, Value(fw1.DefaultDataSetup, "MaxSpeed"));
         }
         [Fact]
         public void PartialSetupTakesPastedItemsAndValuesCopiedFromAnother()

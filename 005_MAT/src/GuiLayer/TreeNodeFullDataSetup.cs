@@ -54,6 +54,16 @@ namespace MAT.GuiLayer
             base.DoDrop(dataObject, clipboardData);
         }
 
+        public override void OnDragOver(DragEventArgs e, ClipboardData clipboardData)
+        {
+            if (e.Data.GetDataPresent(typeof(FullDataSetup)) || e.Data.GetDataPresent(typeof(PartialDataSetup)))
+            {
+                e.Effect = DragDropEffects.Copy;
+                return;
+            }
+            base.OnDragOver(e, clipboardData);
+        }
+
 
         #region Overrsides
         protected override void UnregisterEvents()
