@@ -119,6 +119,20 @@ namespace MAT.Tests
             });
         }
 
+        /// <summary>
+        /// The properties the grid shows, and those of its object that the stored filter lets through
+        /// </summary>
+        static void AssertGridShowsTheFilteredProperties()
+        {
+            System.Windows.Forms.PropertyGrid grid = All(Ui.Window).OfType<System.Windows.Forms.PropertyGrid>().Single();
+            System.Windows.Forms.GridItem root = grid.SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            string[] shown = root.GridItems.Cast<System.Windows.Forms.GridItem>().SelectMany(c => c.GridItems.Cast<System.Windows.Forms.GridItem>()).Select(i => i.Label).OrderBy(l => l).ToArray();
+            System.Attribute[] filter = { new Common.RuntimePropertyAttribute(Ui.Window.PropertyGridFilter) };
+            Assert.Equal(System.ComponentModel.TypeDescriptor.GetProperties(grid.SelectedObject, filter).Cast<System.ComponentModel.PropertyDescriptor>().Select(p => p.DisplayName).OrderBy(l => l), shown);
+        }
+
         [Fact]
         public void ReadOnlyFilterButtonFiltersTheProperties()
         {
@@ -126,8 +140,10 @@ namespace MAT.Tests
             {
                 System.Windows.Forms.ToolStripButton readOnly = Item<System.Windows.Forms.ToolStripButton>("showReadOnlyProperties");
                 bool before = (Ui.Window.PropertyGridFilter & Common.RuntimePropertyKind.ReadOnly) != 0;
+                AssertGridShowsTheFilteredProperties();
                 readOnly.PerformClick();
                 Assert.NotEqual(before, (Ui.Window.PropertyGridFilter & Common.RuntimePropertyKind.ReadOnly) != 0);
+                AssertGridShowsTheFilteredProperties();
                 readOnly.PerformClick();
             });
         }

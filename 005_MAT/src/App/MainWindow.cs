@@ -1296,7 +1296,10 @@ namespace App
         {
             Attribute[] attributes = new Attribute[] { new RuntimePropertyAttribute(Settings.PropertyGridFilter) };
 
+            // Mono's grid drops attributes set before it has read its own, and shows them only once refreshed
+            AttributeCollection current = this.cPropertyGrid.BrowsableAttributes;
             this.cPropertyGrid.BrowsableAttributes = new AttributeCollection(attributes);
+            this.cPropertyGrid.Refresh();
 
             //toggle show buttons
             foreach (ToolStripItem item in PropertyGridToolStrip.Items)
