@@ -4,6 +4,7 @@
  */
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Forms;
 using TD.SandDock;
 
@@ -69,6 +70,21 @@ namespace Common.Controls
 		public DockableWindow DockableWindow
 		{
 			get { return mDockableWindow; }
+		}
+
+		/// <summary>
+		/// A list laid out while the main window is hidden (a language change, the saved layout set at
+		/// start) has Mono stack its item area over its header row; laid out again in sight, it is restacked
+		/// </summary>
+		protected override void OnVisibleChanged(EventArgs e)
+		{
+			base.OnVisibleChanged(e);
+			if (Visible)
+				foreach (ListView list in Controls.OfType<ListView>())
+				{
+					list.BeginUpdate();
+					list.EndUpdate();
+				}
 		}
 	}
 }
