@@ -365,6 +365,15 @@ namespace MAT.Tests
             Ui.Run(() => Menu(Node<TreeNodePartialDataSetupReference>(speed), "mnuDelete"));
             Assert.Empty(Ui.Run(() => device.PartialSetups.ToArray()));
             Assert.Contains(speed, Ui.Run(() => fw1.PartialSetups.ToArray()));
+            // Right-clicked after the unlink, the partial setup's menu opens with no error shown
+            int dialogs = Ui.Dialogs.Count;
+            Assert.False(Ui.Run(() => MenuShows(Node<TreeNodePartialDataSetup>(speed), "tsmApplyPartialDataSetup")));
+            Assert.Empty(Ui.Dialogs.Skip(dialogs));
+
+            // Dropped on a complete setup, the partial setup's values go into it through the merge dialog
+            Ui.Answer = form => form is DataSetupCompareDialog && Ok(form);
+            Assert.Equal(DragDropEffects.Copy, Ui.Run(() => Drag(Node<TreeNodePartialDataSetup>(speed), Node<TreeNodeFullDataSetup>(fw1.DefaultDataSetup))));
+            Assert.Equal(12.5, Value(fw1.DefaultDataSetup, "MaxSpeed"));
         }
         [Fact]
         public void PartialSetupTakesPastedItemsAndValuesCopiedFromAnother()
