@@ -29,8 +29,12 @@ namespace MAT.Tests
                 GaugeHelpers.MenuItem(Ui.Window.MainMenuStrip.Items, "mnuNewWorkbook").PerformClick();
                 Workbook workbook = (Workbook)desktop.Workbooks.Last();
                 WorkbookControl control = (WorkbookControl)VisualizerStore.Get(workbook);
-                // Merged into the main menu with the Velverix licence
-                GaugeHelpers.MenuItem(GaugeHelpers.Find<MenuStrip>(control, "menuStrip").Items, "mnuFileNewWorksheet").PerformClick();
+                // What activating the workbook does past the Velverix licence check, after the plug-in's menu
+                MenuStrip menu = GaugeHelpers.Find<MenuStrip>(control, "menuStrip");
+                workbook.Document.MainView.MergeMenu(true, menu);
+                GaugeHelpers.MenuItem(Ui.Window.MainMenuStrip.Items, "mnuFileNewWorksheet").PerformClick();
+                workbook.Document.MainView.MergeMenu(false, menu);
+                Assert.Null(GaugeHelpers.MenuItem(Ui.Window.MainMenuStrip.Items, "mnuFileNewWorksheet"));
                 TabStrip tabs = GaugeHelpers.Find<TabStrip>(control, "tabStrip");
                 Assert.Equal(new[] { "Worksheet 1", "Worksheet 2" }, tabs.Items.Cast<ToolStripItem>().Select(tab => tab.Text));
 

@@ -275,6 +275,11 @@ namespace App
         private List<MenuStrip> mMergedMenus = new List<MenuStrip>();
 
         /// <summary>
+        /// What moves back the items of a menu that ToolStripManager did not merge (see MoveMenuItems).
+        /// </summary>
+        private Dictionary<MenuStrip, Action> mMovedMenus = new Dictionary<MenuStrip, Action>();
+
+        /// <summary>
         /// Plug-ins registered with the view; the culture switch walks them to relocalise controls
         /// or notify ILocalizable ones.
         /// </summary>
@@ -1006,13 +1011,49 @@ namespace App
                         toolWindows.DropDownItemClicked += this.mnuToolWindows_DropDownItemClicked;
                 }
                 this.mMergedMenus.Add(Menu);
-                ToolStripManager.Merge(Menu, this.MainMenuStrip);
+                // Mono merges a strip with one other only: a second menu's items are moved in
+                if (!ToolStripManager.Merge(Menu, this.MainMenuStrip))
+                    this.mMovedMenus[Menu] = MoveMenuItems(Menu.Items, this.MainMenuStrip.Items);
             }
             else
             {
                 this.mMergedMenus.Remove(Menu);
                 ToolStripManager.RevertMerge(this.MainMenuStrip, Menu);
+                Action moveBack;
+                if (this.mMovedMenus.TryGetValue(Menu, out moveBack) && this.mMovedMenus.Remove(Menu))
+                    moveBack();
             }
+        }
+
+        /// <summary>
+        /// Moves source's items into target as ToolStripManager.Merge does: a MatchOnly item moves its
+        /// drop-down items into the item of the same Text, Insert puts an item at its MergeIndex, the
+        /// others are appended. Returns what moves them back, the last moved first.
+        /// </summary>
+        private static Action MoveMenuItems(ToolStripItemCollection source, ToolStripItemCollection target)
+        {
+            Action moveBack = delegate { };
+            ToolStripItem[] items = new ToolStripItem[source.Count];
+            source.CopyTo(items, 0);
+            foreach (ToolStripItem item in items)
+            {
+                ToolStripItem match = null;
+                foreach (ToolStripItem targetItem in target)
+                    if (targetItem.Text == item.Text)
+                        match = targetItem;
+                if (item.MergeAction == MergeAction.MatchOnly)
+                {
+                    if (match is ToolStripMenuItem)
+                        moveBack = MoveMenuItems(((ToolStripMenuItem)item).DropDownItems, ((ToolStripMenuItem)match).DropDownItems) + moveBack;
+                }
+                else
+                {
+                    int index = source.IndexOf(item);
+                    target.Insert(item.MergeAction == MergeAction.Insert ? Math.Min(item.MergeIndex, target.Count) : target.Count, item);
+                    moveBack = (Action)delegate { source.Insert(index, item); } + moveBack;
+                }
+            }
+            return moveBack;
         }
 
         #region Property Grid
