@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -286,6 +287,37 @@ namespace MAT.Tests
             Assert.Equal(0, Value(device.DataSetup, "MaxSpeed"));
             Assert.Equal(7, Ui.Run(() => ((DataSetupItemArray)tuned.Find("Curve")).GetValue(2)));
             Assert.Equal(0, Ui.Run(() => ((DataSetupItemArray)tuned.Find("Curve")).GetValue(0)));
+        }
+        [Fact]
+        public void ActionClickLeavesTheRowClickedBefore()
+        {
+            DeviceClass deviceClass = NewProject("FW1");
+            Firmware fw1 = Firmware(deviceClass, "FW1");
+            DeviceInstance device = Ui.Run(() => fw1.CreateDeviceInstance("Dev", fw1.DefaultDataSetup));
+            FullDataSetup tuned = Tuned(fw1);
+            Ui.Run(() => ((DataSetupItemArray)device.DataSetup.Find("Curve")).SetValue(0, 9));
+            eCompareAction[] before = null, after = null;
+            Ui.Answer = form =>
+            {
+                if (Target<TreeNodeFullDataSetupReference>(form, device.DataSetup))
+                    return true;
+                if (!(form is DataSetupCompareDialog))
+                    return false;
+                MATDataSetupCompareControl grid = Grid(form);
+                Tool(grid, "tsbShowDiffValues");
+                // Clicks with the mouse on the action cells of MaxSpeed, Curve, MaxSpeed
+                foreach (int row in new[] { 1, 0, 1 })
+                {
+                    before = after;
+                    Rectangle cell = grid.DataGrid.GetCellDisplayRectangle(grid.DataGrid.Columns["colAction"].Index, row, false);
+                    GaugeHelpers.Drag(grid.DataGrid, cell.Location + new Size(5, 5), cell.Location + new Size(5, 5));
+                    after = Rows(grid).Select(item => item.Action).ToArray();
+                }
+                return Ok(form);
+            };
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "tsmCompareCompleteSetup"));
+            Assert.Equal(before[0], after[0]);
+            Assert.NotEqual(before[1], after[1]);
         }
         [Fact]
         public void CopiedSetupIsPastedIntoTheSetupFolderOfAnotherFirmware()

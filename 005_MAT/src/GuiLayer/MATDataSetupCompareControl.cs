@@ -1142,7 +1142,7 @@ namespace MAT.GuiLayer
 
         private void dgwMain_SelectionChanged(object sender, EventArgs e)
         {
-            if (dgwMain.SelectedCells.Count == 1 &&
+            if (dgwMain.SelectedCells.Count == 1 && mSelectedItems.Count == 1 &&
                 mSelectedItems.Contains(dgwMain.Rows[dgwMain.SelectedCells[0].RowIndex].Tag as CompareItem))
             {
                 return;
