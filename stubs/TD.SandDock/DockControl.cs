@@ -132,7 +132,6 @@ namespace TD.SandDock
     /// <summary>
     /// A tool window. It starts closed unless a DockContainer holds it (designer-placed windows start open);
     /// it docks at the side named by its layout entry or, without one, by DockLocation (default Right).
-    /// Escape inside the window closes it.
     /// </summary>
     public class DockableWindow : DockControl
     {
@@ -170,16 +169,6 @@ namespace TD.SandDock
         public bool IsFloating
         {
             get { return false; }
-        }
-
-        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
-        {
-            if (keyData == Keys.Escape && mOpen && mManager != null)
-            {
-                Close();
-                return true;
-            }
-            return base.ProcessCmdKey(ref msg, keyData);
         }
     }
 
