@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Common.Controls;
@@ -303,6 +304,35 @@ namespace MAT.Tests
                 Assert.NotSame(display, device.Display);
                 Assert.Equal(display.Pages.Select(page => page.Name), device.Display.Pages.Select(page => page.Name));
             });
+        }
+
+        [Fact]
+        public void AFileThatIsNoPageIsReportedAndTheUserGoesOn()
+        {
+            Project project = Ui.NewDocument();
+            DisplayFirmware firmware = GaugeHelpers.AddDisplayFirmware(project);
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".matdpx");
+            File.WriteAllText(file, "not a page");
+            DisplayWorkbookControl editor = Ui.Run(delegate
+            {
+                Display display = ((DisplayDeviceInstance)firmware.CreateDeviceInstance("GDU", firmware.DefaultDataSetup)).Display;
+                DisplayCommands.Show(display);
+                return (DisplayWorkbookControl)VisualizerStore.Get(display.DisplayWorkbook);
+            });
+            // Main starts the handler; past what Initialize reads of the entry assembly, which the test host lacks
+            Ui.Run(() => typeof(Common.Debugging.DumpWriter).GetMethod("InitializeExceptionHandler", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null));
+            int dialogs = Ui.Dialogs.Count;
+            Ui.Answer = form => ProjectHelpers.File(form, file) || ProjectHelpers.Confirm(form);
+            // The message loop hands an error of a click's handler to OnThreadException
+            Ui.Run(delegate
+            {
+                try { GaugeHelpers.Button(editor, "btnPageImport").PerformClick(); }
+                catch (Exception ex) { Application.OnThreadException(ex); }
+            });
+            Ui.Answer = null;
+            // The program's message, answered to go on
+            Assert.Equal(new[] { "DialogForm", "MessageBoxForm" }, Ui.Dialogs.Skip(dialogs).Select(d => d.Split(':')[0]));
+            Assert.True(Ui.Run(() => Ui.Window.Visible && !editor.IsDisposed));
         }
 
         [Fact]

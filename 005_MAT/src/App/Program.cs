@@ -1,10 +1,13 @@
 using System;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Common.Framework;
 using Common.Framework.Localisation;
 
 [assembly: InternalsVisibleTo("MAT.Tests")]
+// Read by DumpWriter.Initialize for its dump file names; the same as the product version the program had
+[assembly: AssemblyFileVersion("0.0.0.0")]
 
 namespace App
 {
@@ -40,6 +43,8 @@ namespace App
                 }
             }
 
+            // The program's own handler of errors that nothing catches
+            Common.Debugging.DumpWriter.Initialize();
             System.Windows.Forms.Application.EnableVisualStyles();
             System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
             Splasher.Show(typeof(SplashForm));
