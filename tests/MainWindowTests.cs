@@ -139,12 +139,14 @@ namespace MAT.Tests
             Ui.Run(delegate
             {
                 System.Windows.Forms.ToolStripMenuItem file = Item<System.Windows.Forms.ToolStripMenuItem>("mnuFile");
-                TD.SandDock.DockableWindow information = (TD.SandDock.DockableWindow)Item<System.Windows.Forms.ToolStripMenuItem>("mnuShowInformationWindow").Tag;
+                System.Windows.Forms.ToolStripMenuItem informationItem = Item<System.Windows.Forms.ToolStripMenuItem>("mnuShowInformationWindow");
+                TD.SandDock.DockableWindow information = (TD.SandDock.DockableWindow)informationItem.Tag;
                 try
                 {
                     Item<System.Windows.Forms.ToolStripMenuItem>("mnuLangGerman").PerformClick();
                     Assert.Equal("&Datei", file.Text);
                     Assert.Equal("Informationen", information.Text);
+                    Assert.Equal("&Informationen", informationItem.Text);
                     Assert.Equal("Dokument x geöffnet", string.Format(App.Properties.Resources.strDocumentOpened, "x"));
                 }
                 finally
@@ -154,6 +156,7 @@ namespace MAT.Tests
                 }
                 Assert.Equal("&File", file.Text);
                 Assert.Equal("Information", information.Text);
+                Assert.Equal("&Information", informationItem.Text);
                 Assert.Equal("Document x opened", string.Format(App.Properties.Resources.strDocumentOpened, "x"));
             });
         }

@@ -275,7 +275,7 @@ namespace App
         private List<MenuStrip> mMergedMenus = new List<MenuStrip>();
 
         /// <summary>
-        /// What moves back the items of a menu that ToolStripManager did not merge (see MoveMenuItems).
+        /// What moves back the items of each merged menu (see MoveMenuItems).
         /// </summary>
         private Dictionary<MenuStrip, Action> mMovedMenus = new Dictionary<MenuStrip, Action>();
 
@@ -527,7 +527,7 @@ namespace App
                         {
                             // Unmerging first lets ApplyCulture work on the main menu's own items;
                             // the plug-in menus are merged back further down in the same order.
-                            ToolStripManager.RevertMerge((ToolStrip)this.MainMenuStrip, menu);
+                            this.mMovedMenus[menu]();
                         }
 
                         #region Change language
@@ -566,7 +566,7 @@ namespace App
                         // merge menu again
                         foreach (MenuStrip menu in mMergedMenus)
                         {
-                            ToolStripManager.Merge(menu, this.MainMenuStrip);
+                            this.mMovedMenus[menu] = MoveMenuItems(menu.Items, this.MainMenuStrip.Items);
                         }
 
                         // restore docked windows
@@ -1003,25 +1003,15 @@ namespace App
         {
             if (bMerge)
             {
-                // Mono reports a click on a merged item to the menu item it came from
-                foreach (ToolStripItem item in Menu.Items)
-                {
-                    ToolStripMenuItem toolWindows = item is ToolStripMenuItem ? ((ToolStripMenuItem)item).DropDownItems[this.mnuToolWindows.Name] as ToolStripMenuItem : null;
-                    if (toolWindows != null)
-                        toolWindows.DropDownItemClicked += this.mnuToolWindows_DropDownItemClicked;
-                }
                 this.mMergedMenus.Add(Menu);
-                // Mono merges a strip with one other only: a second menu's items are moved in
-                if (!ToolStripManager.Merge(Menu, this.MainMenuStrip))
-                    this.mMovedMenus[Menu] = MoveMenuItems(Menu.Items, this.MainMenuStrip.Items);
+                // Mono merges a strip with one other only and reverts one level deep: the items are moved in
+                this.mMovedMenus[Menu] = MoveMenuItems(Menu.Items, this.MainMenuStrip.Items);
             }
             else
             {
                 this.mMergedMenus.Remove(Menu);
-                ToolStripManager.RevertMerge(this.MainMenuStrip, Menu);
-                Action moveBack;
-                if (this.mMovedMenus.TryGetValue(Menu, out moveBack) && this.mMovedMenus.Remove(Menu))
-                    moveBack();
+                this.mMovedMenus[Menu]();
+                this.mMovedMenus.Remove(Menu);
             }
         }
 
