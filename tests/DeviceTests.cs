@@ -40,13 +40,20 @@ namespace MAT.Tests
         [Fact]
         public void UnitPluggedBeforeTheProjectOpensIsAttachedAsItOpens()
         {
-            TestRepository.Make(new[] { "FW1" });
-            TestRepository.AddToProject(Ui.NewDocument());
+            DeviceHelpers.Attach("unit.hex");
             string file = Path.Combine(Path.GetTempPath(), "unit-" + Guid.NewGuid().ToString("N") + ".matdoc");
             Ui.Run(() => Ui.Window.Document.SaveAs(file));
+            // opened while the document before holds the unit, then as in a program just started:
+            // an empty project, the unit plugged and found by no firmware
+            OpenWithTheUnit(file);
+            Ui.NewDocument();
             DeviceHelpers.Plug("unit.hex");
-            // the unit joins the open project first, which is then not saved; the firmware's A2L file
-            // still loads while the unit is identified in the opened one
+            OpenWithTheUnit(file);
+        }
+
+        static void OpenWithTheUnit(string file)
+        {
+            // as File > Open calls it; the document before is not saved
             Ui.Answer = form => { form.DialogResult = System.Windows.Forms.DialogResult.No; return true; };
             try
             {
@@ -56,9 +63,11 @@ namespace MAT.Tests
             {
                 Ui.Answer = null;
             }
-            Project project = Ui.Run(() => (Project)Ui.Window.Document.GetSection(typeof(Project)));
-            Ui.WaitFor(() => project.DeviceInstances.Any(unit => unit.DataProvider is MATDataProvider
-                && ((MATDataProvider)unit.DataProvider).Connection != null));
+            DeviceInstance unit = Ui.Run(() => ((Project)Ui.Window.Document.GetSection(typeof(Project))).DeviceInstances.Single());
+            Ui.WaitFor(() => MATProject.MATPlugin.CurrentDeviceInstance == unit && unit.DataProvider is MATDataProvider
+                && ((MATDataProvider)unit.DataProvider).Connection != null);
+            Assert.Equal("FW1.0", Ui.Run(() => unit.FirmwareIdent));
+            Assert.Equal(new byte[] { 100, 0 }, DeviceHelpers.Memory((MATDataProvider)unit.DataProvider, 0x20010, 2));
         }
 
         [Fact]

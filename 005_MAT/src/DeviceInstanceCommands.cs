@@ -96,6 +96,11 @@ namespace MAT
                     domain.DataProviders.Add(dataProvider);
                     dataProvider.Url = url;
                 }
+                else if (dataProvider.IDataProvider == null)
+                {
+                    // opened with the document before its instance's firmware was loaded
+                    dataProvider.Open(url);
+                }
                 domain.CurrentDataProvider = dataProvider;
             }
             else
