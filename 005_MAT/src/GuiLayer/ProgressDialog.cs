@@ -80,7 +80,9 @@ namespace MAT.GuiLayer
         /// <summary>
         /// Thread must be set and started. If the work ends within 200 ms, nothing is shown.
         /// Otherwise one UpdateProgress call refreshes Progress. The dialog then opens unless
-        /// progress is already 30 or more and the thread finishes within another 1200 ms.
+        /// the work has ended meanwhile (a handler may have closed, that is disposed, the dialog
+        /// not yet shown), or progress is already 30 or more and the thread finishes within
+        /// another 1200 ms.
         /// </summary>
         public void ShowDialogAuto()
         {
@@ -94,7 +96,7 @@ namespace MAT.GuiLayer
                 this.UpdateProgress(this, EventArgs.Empty);
             }
 
-            if (this.mProgressBar.Value < 30 || !this.mThread.Join(1200))
+            if (this.mThread.IsAlive && (this.mProgressBar.Value < 30 || !this.mThread.Join(1200)))
             {
                 this.ShowDialog();
             }
