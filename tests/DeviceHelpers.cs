@@ -43,13 +43,21 @@ namespace MAT.Tests
             return provider == null ? null : provider.Connection;
         }
 
+        static string mImage;
+
         /// <summary>Plugs in a unit whose memory is a copy of the image (the unit plugged before goes)</summary>
         public static void Plug(string image)
         {
-            string path = Path.Combine(Path.GetTempPath(), "mat-ecu-" + Guid.NewGuid().ToString("N") + ".hex");
-            File.Copy(TestData.Path(image), path);
-            Environment.SetEnvironmentVariable("MAT_SIMULATED_ECU", path);
+            mImage = Path.Combine(Path.GetTempPath(), "mat-ecu-" + Guid.NewGuid().ToString("N") + ".hex");
+            File.Copy(TestData.Path(image), mImage);
+            SwitchOn();
             DeviceChange();
+        }
+
+        /// <summary>The unit plugged last answers again</summary>
+        public static void SwitchOn()
+        {
+            Environment.SetEnvironmentVariable("MAT_SIMULATED_ECU", mImage);
         }
 
         /// <summary>The unit goes silent; its USB device stays until the next device change</summary>

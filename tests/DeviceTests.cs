@@ -71,7 +71,7 @@ namespace MAT.Tests
         }
 
         [Fact]
-        public void SilentUnitGivesNoDataAndIsReportedLost()
+        public void SilentUnitGivesNoDataIsReportedLostAndIsAttachedAgainWhenItAnswers()
         {
             MATDataProvider provider = DeviceHelpers.Attach("unit.hex");
             DeviceHelpers.Click("btnToggleOnline");
@@ -82,6 +82,14 @@ namespace MAT.Tests
             Ui.WaitFor(() => provider.Connection == null, 10000);
             Assert.Contains(App.Properties.Resources.strConnectionLost, DeviceHelpers.Messages());
             Assert.False(Ui.Run(() => DeviceHelpers.Item("btnToggleOnline").Enabled));
+            // lost while online, it is offline; answering again, it is attached and goes online when asked
+            Assert.Equal(eConnectionStatus.Offline, Ui.Run(() => provider.ConnectionStatus));
+            DeviceHelpers.SwitchOn();
+            Ui.WaitFor(() => provider.Connection != null, 10000);
+            Assert.Equal(eConnectionStatus.Available, Ui.Run(() => provider.ConnectionStatus));
+            DeviceHelpers.Click("btnToggleOnline");
+            Assert.Equal(eConnectionStatus.Online, Ui.Run(() => provider.ConnectionStatus));
+            Assert.Equal(new byte[] { 100, 0 }, DeviceHelpers.Memory(provider, 0x20010, 2));
         }
 
         [Fact]

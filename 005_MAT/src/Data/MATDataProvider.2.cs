@@ -859,7 +859,7 @@ namespace MAT.Data
         {
             if ((mConnectionStatus & eConnectionStatus.Connected) > 0 && mConnection == null)
             {
-                mConnectionStatus &= ~eConnectionStatus.Connected;
+                mConnectionStatus &= ~(eConnectionStatus.Connected | eConnectionStatus.Measure);
             }
 
             OnStatusUpdate(new StatusChangedEventArgs(ConnectionStatus));
