@@ -245,6 +245,24 @@ namespace MAT.Tests
             Ui.Run(() => Ui.Window.Document.CommandStack.Undo(0));
             Assert.Equal(0, Value(device.DataSetup, "MaxSpeed"));
         }
+        /// <summary>
+        /// Compares the setup with the device's setup through the explorer's Compare with..., shows
+        /// different values only and hands the dialog and its grid to the step, which answers it
+        /// </summary>
+        static void CompareWithDevice(FullDataSetup setup, DeviceInstance device, Func<Form, MATDataSetupCompareControl, bool> step)
+        {
+            Ui.Answer = form =>
+            {
+                if (Target<TreeNodeFullDataSetupReference>(form, device.DataSetup))
+                    return true;
+                if (!(form is DataSetupCompareDialog))
+                    return false;
+                MATDataSetupCompareControl grid = Grid(form);
+                Tool(grid, "tsbShowDiffValues");
+                return step(form, grid);
+            };
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(setup), "tsmCompareCompleteSetup"));
+        }
         [Fact]
         public void ComparedSetupsAreFilteredSearchedAndMergedInOneUndoStep()
         {
@@ -256,14 +274,8 @@ namespace MAT.Tests
             Ui.Run(() => ((DataSetupItemArray)device.DataSetup.Find("Curve")).SetValue(0, 9));
 
             string[] different = null, found = null;
-            Ui.Answer = form =>
+            CompareWithDevice(tuned, device, (form, grid) =>
             {
-                if (Target<TreeNodeFullDataSetupReference>(form, device.DataSetup))
-                    return true;
-                if (!(form is DataSetupCompareDialog))
-                    return false;
-                MATDataSetupCompareControl grid = Grid(form);
-                Tool(grid, "tsbShowDiffValues");
                 different = Rows(grid).Select(row => row.Path).ToArray();
                 Tool(grid, "tseSearch", "max");
                 found = Rows(grid).Select(row => row.Path).ToArray();
@@ -275,8 +287,7 @@ namespace MAT.Tests
                 Tool(grid, "tseSearch", "");
                 ClickAction(grid, "Curve");
                 return Ok(form);
-            };
-            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "tsmCompareCompleteSetup"));
+            });
             Assert.Equal(new[] { "Curve", "MaxSpeed" }, different);
             Assert.Equal(new[] { "MaxSpeed" }, found);
             Assert.Equal(12.5, Value(device.DataSetup, "MaxSpeed"));
@@ -297,14 +308,8 @@ namespace MAT.Tests
             FullDataSetup tuned = Tuned(fw1);
             Ui.Run(() => ((DataSetupItemArray)device.DataSetup.Find("Curve")).SetValue(0, 9));
             eCompareAction[] before = null, after = null;
-            Ui.Answer = form =>
+            CompareWithDevice(tuned, device, (form, grid) =>
             {
-                if (Target<TreeNodeFullDataSetupReference>(form, device.DataSetup))
-                    return true;
-                if (!(form is DataSetupCompareDialog))
-                    return false;
-                MATDataSetupCompareControl grid = Grid(form);
-                Tool(grid, "tsbShowDiffValues");
                 // Clicks with the mouse on the action cells of MaxSpeed, Curve, MaxSpeed
                 foreach (int row in new[] { 1, 0, 1 })
                 {
@@ -314,8 +319,7 @@ namespace MAT.Tests
                     after = Rows(grid).Select(item => item.Action).ToArray();
                 }
                 return Ok(form);
-            };
-            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "tsmCompareCompleteSetup"));
+            });
             Assert.Equal(before[0], after[0]);
             Assert.NotEqual(before[1], after[1]);
         }
