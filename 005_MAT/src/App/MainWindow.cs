@@ -1027,12 +1027,12 @@ namespace App
             source.CopyTo(items, 0);
             foreach (ToolStripItem item in items)
             {
-                ToolStripItem match = null;
-                foreach (ToolStripItem targetItem in target)
-                    if (targetItem.Text == item.Text)
-                        match = targetItem;
                 if (item.MergeAction == MergeAction.MatchOnly)
                 {
+                    ToolStripItem match = null;
+                    foreach (ToolStripItem targetItem in target)
+                        if (targetItem.Text == item.Text)
+                            match = targetItem;
                     if (match is ToolStripMenuItem)
                         moveBack = MoveMenuItems(((ToolStripMenuItem)item).DropDownItems, ((ToolStripMenuItem)match).DropDownItems) + moveBack;
                 }
