@@ -71,6 +71,19 @@ namespace MAT.Tests
         }
 
         [Fact]
+        public void UndoBringsBackTheClosedWorkbookThatHeldTheUnit()
+        {
+            DeviceHelpers.Attach("unit.hex");
+            DesktopSection desktop = Ui.Run(() => (DesktopSection)Ui.Window.Document.GetSection(typeof(DesktopSection)));
+            Workbook workbook = Ui.Run(() => (Workbook)desktop.Workbooks.Single());
+            Ui.Run(() => ((MAT.GuiLayer.WorkbookControl)Common.Framework.Document.VisualizerStore.Get(workbook)).TabbedDocument.Close());
+            // time for the detector, every 2 s, to identify the unit that no workbook holds now
+            System.Threading.Thread.Sleep(4500);
+            Ui.Run(() => GaugeHelpers.MenuItem(Ui.Window.MainMenuStrip.Items, "mnuUndo").PerformClick());
+            Assert.Contains(workbook, Ui.Run(() => desktop.Workbooks.Cast<Workbook>().ToArray()));
+        }
+
+        [Fact]
         public void SilentUnitGivesNoDataIsReportedLostAndIsAttachedAgainWhenItAnswers()
         {
             MATDataProvider provider = DeviceHelpers.Attach("unit.hex");

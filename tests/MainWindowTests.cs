@@ -136,11 +136,14 @@ namespace MAT.Tests
         [Fact]
         public void LanguageMenuSwitchesToGermanAndBackToEnglish()
         {
+            Firmware firmware = ProjectHelpers.Firmware(ProjectHelpers.NewProject("FW1"), "FW1");
             Ui.Run(delegate
             {
                 System.Windows.Forms.ToolStripMenuItem file = Item<System.Windows.Forms.ToolStripMenuItem>("mnuFile");
                 System.Windows.Forms.ToolStripMenuItem informationItem = Item<System.Windows.Forms.ToolStripMenuItem>("mnuShowInformationWindow");
                 TD.SandDock.DockableWindow information = (TD.SandDock.DockableWindow)informationItem.Tag;
+                System.Windows.Forms.TreeNode completeSetups = ProjectHelpers.Node<MAT.GuiLayer.TreeNodeFirmware>(firmware).Nodes.OfType<MAT.GuiLayer.TreeNodeFullDataSetupFolder>().Single();
+                Common.Controls.IToolListItem value = GaugeHelpers.Toolbox().Single(item => item.Text == "Value");
                 try
                 {
                     Item<System.Windows.Forms.ToolStripMenuItem>("mnuLangGerman").PerformClick();
@@ -148,6 +151,8 @@ namespace MAT.Tests
                     Assert.Equal("Informationen", information.Text);
                     Assert.Equal("&Informationen", informationItem.Text);
                     Assert.Equal("Dokument x geöffnet", string.Format(App.Properties.Resources.strDocumentOpened, "x"));
+                    Assert.Equal("Gesamtdatensätze", completeSetups.Text);
+                    Assert.Equal("Wert", value.Text);
                 }
                 finally
                 {
@@ -158,6 +163,8 @@ namespace MAT.Tests
                 Assert.Equal("Information", information.Text);
                 Assert.Equal("&Information", informationItem.Text);
                 Assert.Equal("Document x opened", string.Format(App.Properties.Resources.strDocumentOpened, "x"));
+                Assert.Equal("Complete setups", completeSetups.Text);
+                Assert.Equal("Value", value.Text);
             });
         }
 

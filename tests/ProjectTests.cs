@@ -158,11 +158,12 @@ namespace MAT.Tests
             Ui.Run(() => Menu(Node<TreeNodeDeviceInstance>(dev1), "tsmDeviceInstanceActivate"));
             Ui.WaitFor(() => dev1.DataProvider == null);
 
-            // Names with a path separator or of another device are refused
+            // Empty names, names with a path separator or of another device are refused
             int dialogs = Ui.Dialogs.Count;
+            Ui.Run(() => Rename(Node<TreeNodeDeviceInstance>(dev1), ""));
             Ui.Run(() => Rename(Node<TreeNodeDeviceInstance>(dev1), "Dev/1"));
             Ui.Run(() => Rename(Node<TreeNodeDeviceInstance>(dev1), "Dev 2"));
-            Assert.Equal(2, Ui.Dialogs.Skip(dialogs).Count(d => d.StartsWith("MessageBoxForm")));
+            Assert.Equal(3, Ui.Dialogs.Skip(dialogs).Count(d => d.StartsWith("MessageBoxForm")));
             Assert.Equal("Dev 1", Ui.Run(() => Node<TreeNodeDeviceInstance>(dev1).Text));
             Ui.Run(() => Rename(Node<TreeNodeDeviceInstance>(dev1), "Bench"));
             Assert.Equal(new[] { "Bench", "Dev 2" }, Ui.Run(() => project.DeviceInstances.Select(d => d.Name).OrderBy(n => n).ToArray()));

@@ -1205,8 +1205,8 @@ namespace MAT
 
         /// <summary>
         /// Re-localizes after a culture switch: category text comes from the category Name, which
-        /// holds the alias, and each item whose Tag holds its ToolListItemAttribute localizes
-        /// itself.
+        /// holds the alias, and each item localizes itself through the ToolListItemAttribute
+        /// kept on it.
         /// </summary>
         void ILocalizable.CultureChanged()
         {
@@ -1215,7 +1215,7 @@ namespace MAT
                 navigationCategory.Text = LocalizedStore.GetString(navigationCategory.Name);
                 foreach (Control control in navigationCategory.Controls[0].Controls)
                 {
-                    ToolListItemAttribute tlia = control.Tag as ToolListItemAttribute;
+                    ToolListItemAttribute tlia = (control as IToolListItem).Attribute;
                     if (tlia != null)
                         tlia.Localize(control);
                 }

@@ -323,6 +323,8 @@ namespace MAT.Data
             try
             {
                 HistoryEntry.OnLogging += handler;
+                // The reads and restores below are the program's own, not undo steps
+                mDataSetup.Document.CommandStack.Enabled = false;
                 // Create data elements for the labels to verify
                 CreateCharacteristics(arrLabels); 
                 foreach (string strLabel in arrLabels)
@@ -378,6 +380,7 @@ namespace MAT.Data
             {
                 // Also when a label fails: otherwise the handler stays and throws on every change
                 HistoryEntry.OnLogging -= handler;
+                mDataSetup.Document.CommandStack.Enabled = true;
             }
             return bFailed == false ? sb.ToString() : string.Empty;
 

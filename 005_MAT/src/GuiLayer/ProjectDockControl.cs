@@ -425,6 +425,22 @@ namespace MAT.GuiLayer
             Culture.ApplyCulture(this.cmnCompleteSetup, resources);
             Culture.ApplyCulture(this.cmnPartialDataSetup, resources);
             Culture.ApplyCulture(this.cmnFirmware, resources);
+            CultureChanged(tvwOverview.Nodes);
+        }
+
+        /// <summary>
+        /// Hands the culture switch on to the tree's nodes that implement ILocalizable.
+        /// </summary>
+        static void CultureChanged(TreeNodeCollection nodes)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                if (node is ILocalizable)
+                {
+                    (node as ILocalizable).CultureChanged();
+                }
+                CultureChanged(node.Nodes);
+            }
         }
 
         #endregion

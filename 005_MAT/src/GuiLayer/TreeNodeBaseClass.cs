@@ -175,6 +175,7 @@ namespace MAT.GuiLayer
                 {
                     MessageBox.Show(Resources.msgEmtpyNamesForbidden, "Warning");
                     document.Name = document.Name;
+                    e.CancelEdit = true;
                     e.Node.BeginEdit();
                     return;
                 }
