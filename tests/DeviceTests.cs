@@ -76,11 +76,17 @@ namespace MAT.Tests
             DeviceHelpers.Attach("unit.hex");
             DesktopSection desktop = Ui.Run(() => (DesktopSection)Ui.Window.Document.GetSection(typeof(DesktopSection)));
             Workbook workbook = Ui.Run(() => (Workbook)desktop.Workbooks.Single());
-            Ui.Run(() => ((MAT.GuiLayer.WorkbookControl)Common.Framework.Document.VisualizerStore.Get(workbook)).TabbedDocument.Close());
-            // time for the detector, every 2 s, to identify the unit that no workbook holds now
-            System.Threading.Thread.Sleep(4500);
-            Ui.Run(() => GaugeHelpers.MenuItem(Ui.Window.MainMenuStrip.Items, "mnuUndo").PerformClick());
-            Assert.Contains(workbook, Ui.Run(() => desktop.Workbooks.Cast<Workbook>().ToArray()));
+            for (int round = 0; round < 2; round++)
+            {
+                // the second time beside a new workbook, which the unit moves to
+                if (round == 1)
+                    Ui.Run(() => GaugeHelpers.MenuItem(Ui.Window.MainMenuStrip.Items, "mnuNewWorkbook").PerformClick());
+                Ui.Run(() => ((MAT.GuiLayer.WorkbookControl)Common.Framework.Document.VisualizerStore.Get(workbook)).TabbedDocument.Close());
+                // time for the detector, every 2 s, to identify the unit that the workbook held
+                System.Threading.Thread.Sleep(4500);
+                Ui.Run(() => GaugeHelpers.MenuItem(Ui.Window.MainMenuStrip.Items, "mnuUndo").PerformClick());
+                Assert.Contains(workbook, Ui.Run(() => desktop.Workbooks.Cast<Workbook>().ToArray()));
+            }
         }
 
         [Fact]

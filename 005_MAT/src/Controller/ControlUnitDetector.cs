@@ -277,7 +277,10 @@ namespace MAT.Controller
           {
             // ensure that we also connect the attached data provider
             mIgnoreDataProviderChanges++;
+            // the attach to the workbook is the program's own, not an undo step
+            PlugIn.DocumentSection.Document.CommandStack.Enabled = false;
             DeviceInstanceCommands.SetActive(match, true);
+            PlugIn.DocumentSection.Document.CommandStack.Enabled = true;
             somethingReallyNew = true;
             mIgnoreDataProviderChanges--;
           }
