@@ -40,7 +40,9 @@ namespace MAT.Tests
         [Fact]
         public void UnitPluggedBeforeTheProjectOpensIsAttachedAsItOpens()
         {
-            DeviceHelpers.Attach("unit.hex");
+            MATDataProvider provider = DeviceHelpers.Attach("unit.hex");
+            // renamed before saving: its workbook's data source follows the name
+            Ui.Run(() => provider.DeviceInstance.Name = "Rig A");
             string file = Path.Combine(Path.GetTempPath(), "unit-" + Guid.NewGuid().ToString("N") + ".matdoc");
             Ui.Run(() => Ui.Window.Document.SaveAs(file));
             // opened while the document before holds the unit, then as in a program just started:
@@ -67,6 +69,7 @@ namespace MAT.Tests
             Ui.WaitFor(() => MATProject.MATPlugin.CurrentDeviceInstance == unit && unit.DataProvider is MATDataProvider
                 && ((MATDataProvider)unit.DataProvider).Connection != null);
             Assert.Equal("FW1.0", Ui.Run(() => unit.FirmwareIdent));
+            Assert.Same(unit.DataProvider, Ui.Run(() => ((Workbook)DesktopSection.Instance.Workbooks.Single()).DataProviders.Single().IDataProvider));
             Assert.Equal(new byte[] { 100, 0 }, DeviceHelpers.Memory((MATDataProvider)unit.DataProvider, 0x20010, 2));
         }
 
@@ -87,6 +90,33 @@ namespace MAT.Tests
                 Ui.Run(() => GaugeHelpers.MenuItem(Ui.Window.MainMenuStrip.Items, "mnuUndo").PerformClick());
                 Assert.Contains(workbook, Ui.Run(() => desktop.Workbooks.Cast<Workbook>().ToArray()));
             }
+        }
+
+        [Fact]
+        public void UndoAfterTheUnitIsFirstAttachedUndoesTheUsersChangeAndKeepsItsDevice()
+        {
+            TestRepository.Make(new[] { "FW1" });
+            Project project = Ui.NewDocument();
+            TestRepository.AddToProject(project);
+            Worksheet sheet = Ui.Run(() => (Worksheet)((Workbook)DesktopSection.Instance.Workbooks[0]).Worksheets[0]);
+            Ui.Run(() => sheet.Text = "Sheet B");
+            DeviceHelpers.Plug("unit.hex");
+            Ui.WaitFor(() => project.DeviceInstances.Any(unit => unit.DataProvider is MATDataProvider && ((MATDataProvider)unit.DataProvider).Connection != null));
+            Ui.Run(() => GaugeHelpers.MenuItem(Ui.Window.MainMenuStrip.Items, "mnuUndo").PerformClick());
+            Assert.Equal("Worksheet 1", Ui.Run(() => sheet.Text));
+            MATDataProvider provider = Ui.Run(() => (MATDataProvider)project.DeviceInstances.Single().DataProvider);
+            DeviceHelpers.Click("btnToggleOnline");
+            Assert.Equal(eConnectionStatus.Online, Ui.Run(() => provider.ConnectionStatus));
+
+            // offline, every step undone down to the adding of the firmware, which leaves the device: the unit,
+            // silent and answering again, finds no firmware in the project and makes no second device
+            DeviceHelpers.Click("btnToggleOnline");
+            Ui.Run(delegate { while (Ui.Window.Document.CommandStack.CanUndo) Ui.Window.Document.CommandStack.Undo(0); });
+            DeviceHelpers.SwitchOff();
+            Ui.WaitFor(() => provider.Connection == null, 10000);
+            DeviceHelpers.SwitchOn();
+            System.Threading.Thread.Sleep(4500);
+            Assert.Single(Ui.Run(() => project.DeviceInstances.ToArray()));
         }
 
         [Fact]

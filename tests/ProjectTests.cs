@@ -508,14 +508,17 @@ namespace MAT.Tests
             Assert.Equal(new[] { "Temperature" }, shown());
             Ui.Run(() => tools.Items["mFilterText"].Text = "");
             Ui.WaitFor(all);
+            // Renamed, the device's labels come again one at a time
+            Ui.Run(() => Rename(Node<TreeNodeDeviceInstance>(device), "Rig A"));
+            Ui.WaitFor(all);
 
             // Labels of the user's own (behind the licence check of their buttons)
             ToolStripDropDownItem add = Ui.Run(() => (ToolStripDropDownItem)tools.Items["AddLabelButton"]);
             Ui.Run(() => add.DropDownItems["mnuAddCharacteristicValue"].PerformClick());
             Ui.Run(() => add.DropDownItems["mnuAddMeasurementValue"].PerformClick());
             Assert.Equal(new[] { "CHARACTERISTIC #1", "measurement #1" }, Ui.Run(() => fw1.UserDefinedLabels.Select(l => l.Name).ToArray()));
-            Assert.Contains("CHARACTERISTIC #1", shown());
-            Assert.Contains("measurement #1", shown());
+            Assert.Single(shown(), "CHARACTERISTIC #1");
+            Assert.Single(shown(), "measurement #1");
 
             UserDefinedLabel label = Ui.Run(() => fw1.UserDefinedLabels[0]);
             Ui.Run(delegate { label.Offset = 10; label.Factor = 0.5; });

@@ -167,8 +167,8 @@ namespace MAT.Controller
 
       foreach (DeviceInstance deviceInstance in PlugIn.Project.DeviceInstances)
       {
-        // skip devices that are not yet done
-        if (!deviceInstance.Created) continue;
+        // skip devices that are not yet done, or whose firmware left the project (e.g. its adding undone)
+        if (!deviceInstance.Created || !deviceInstance.Firmware.Created) continue;
 
         // skip firmware that has already been found
         if (firmwareList.Contains(deviceInstance.Firmware)) continue;
@@ -264,6 +264,8 @@ namespace MAT.Controller
           possibleFirmware.Clear();
         }
 
+        // the making of the device and its attach to the workbook are the program's own, not undo steps
+        PlugIn.DocumentSection.Document.CommandStack.Enabled = false;
         if (match == null && possibleFirmware.Count > 0)
         {
           string deviceName = string.Format("{0} #{1}", possibleFirmware[0].DeviceClass.Name, serialNo);
@@ -277,10 +279,7 @@ namespace MAT.Controller
           {
             // ensure that we also connect the attached data provider
             mIgnoreDataProviderChanges++;
-            // the attach to the workbook is the program's own, not an undo step
-            PlugIn.DocumentSection.Document.CommandStack.Enabled = false;
             DeviceInstanceCommands.SetActive(match, true);
-            PlugIn.DocumentSection.Document.CommandStack.Enabled = true;
             somethingReallyNew = true;
             mIgnoreDataProviderChanges--;
           }
@@ -297,6 +296,7 @@ namespace MAT.Controller
             LogEntry.Create(LogEntry.eLogKind.Info, LogEntry.ePriority.Debug, match.Name, string.Format("  {1} Serial: {0}", string.IsNullOrEmpty(match.SerialNo) ? "n/a" : match.SerialNo, '\x2022'));
           }
         }
+        PlugIn.DocumentSection.Document.CommandStack.Enabled = true;
         return; // ok
       }
       else if (!disableLoggingIfNoDevice || deviceDesc.Count > 0) // no valid device found

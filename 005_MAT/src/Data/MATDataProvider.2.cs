@@ -324,7 +324,7 @@ namespace MAT.Data
             {
                 HistoryEntry.OnLogging += handler;
                 // The reads and restores below are the program's own, not undo steps
-                mDataSetup.Document.CommandStack.Enabled = false;
+                if (mDataSetup.Document != null) mDataSetup.Document.CommandStack.Enabled = false;
                 // Create data elements for the labels to verify
                 CreateCharacteristics(arrLabels); 
                 foreach (string strLabel in arrLabels)
@@ -380,7 +380,7 @@ namespace MAT.Data
             {
                 // Also when a label fails: otherwise the handler stays and throws on every change
                 HistoryEntry.OnLogging -= handler;
-                mDataSetup.Document.CommandStack.Enabled = true;
+                if (mDataSetup.Document != null) mDataSetup.Document.CommandStack.Enabled = true;
             }
             return bFailed == false ? sb.ToString() : string.Empty;
 

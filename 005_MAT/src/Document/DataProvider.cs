@@ -251,6 +251,8 @@ namespace MAT.Document
 
         void IDataProvider_Opened(object sender, EventArgs e)
         {
+            // a device's data source opens again under its new name
+            mUrl = mDataProvider.IDataProvider.Url;
             if (DataProviderChanged != null)
                 DataProviderChanged(this, EventArgs.Empty);
 

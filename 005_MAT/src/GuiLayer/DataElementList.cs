@@ -140,6 +140,10 @@ namespace MAT.GuiLayer
                     string[] names = new string[] { string.Empty, string.Empty };
 
                     InitListViewItem(new ListViewItem(names), dataElement);
+                    if (IsDataElementVisible(dataElement))
+                    {
+                        mListView.Items.Add(mAllDataElements[dataElement]);
+                    }
 
                     break;
                 }
@@ -156,6 +160,8 @@ namespace MAT.GuiLayer
                     break;
                 }
             }
+            // the stopped filter run goes on
+            StartFilter();
         }
 
         /// <summary>
