@@ -37,7 +37,7 @@ namespace MAT.Tests
             return Ui.Run(() => (MATDataProvider)project.DeviceInstances.Single().DataProvider);
         }
 
-        static IConnection Connection(DeviceInstance unit)
+        public static IConnection Connection(DeviceInstance unit)
         {
             MATDataProvider provider = unit.DataProvider as MATDataProvider;
             return provider == null ? null : provider.Connection;

@@ -101,7 +101,7 @@ namespace MAT.Tests
             Worksheet sheet = Ui.Run(() => (Worksheet)((Workbook)DesktopSection.Instance.Workbooks[0]).Worksheets[0]);
             Ui.Run(() => sheet.Text = "Sheet B");
             DeviceHelpers.Plug("unit.hex");
-            Ui.WaitFor(() => project.DeviceInstances.Any(unit => unit.DataProvider is MATDataProvider && ((MATDataProvider)unit.DataProvider).Connection != null));
+            Ui.WaitFor(() => project.DeviceInstances.Any(unit => DeviceHelpers.Connection(unit) != null));
             Ui.Run(() => GaugeHelpers.MenuItem(Ui.Window.MainMenuStrip.Items, "mnuUndo").PerformClick());
             Assert.Equal("Worksheet 1", Ui.Run(() => sheet.Text));
             MATDataProvider provider = Ui.Run(() => (MATDataProvider)project.DeviceInstances.Single().DataProvider);

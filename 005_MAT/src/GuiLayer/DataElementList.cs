@@ -139,10 +139,11 @@ namespace MAT.GuiLayer
                 {
                     string[] names = new string[] { string.Empty, string.Empty };
 
-                    InitListViewItem(new ListViewItem(names), dataElement);
+                    ListViewItem item = new ListViewItem(names);
+                    InitListViewItem(item, dataElement);
                     if (IsDataElementVisible(dataElement))
                     {
-                        mListView.Items.Add(mAllDataElements[dataElement]);
+                        mListView.Items.Add(item);
                     }
 
                     break;
