@@ -20,6 +20,7 @@ namespace Common.Controls
 			// Clearing GridControl first unhooks the Disposed and Scroll handlers before the
 			// bitmaps are released.
 			GridControl = null;
+			GridController = null;
 			DisposeBitmaps();
 
 			base.Dispose (disposing);
@@ -168,7 +169,8 @@ namespace Common.Controls
 		{
 			// The grid and selection frame are drawn relative to the scroll position, so both must
 			// be refreshed after every scroll.
-			mGridController.UpdateSelectionFrame(null);
+			if (mGridController != null)
+				mGridController.UpdateSelectionFrame(null);
 			this.Control.Invalidate();
 		}
 		private System.Windows.Forms.Control Control
