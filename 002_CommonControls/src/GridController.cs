@@ -96,7 +96,7 @@ namespace Common.Controls
                     mOwner.Disposed -= new EventHandler(Owner_Disposed);
                     GridOwnerControl.SelectedItemsChanged -= new EventHandler<SmartListEventArgs>(Owner_SelectedItemsChanged);
 
-                    mSelectionFrame.Dispose();
+                    mSelectionFrame.Hide();
                 }
 
                 this.mOwner = value;
@@ -737,6 +737,8 @@ namespace Common.Controls
         {
             if (disposing && (components != null))
                 components.Dispose();
+            if (disposing)
+                mSelectionFrame.Dispose();
             base.Dispose(disposing);
         }
         private System.ComponentModel.IContainer components;		
