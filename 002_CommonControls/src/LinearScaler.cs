@@ -88,6 +88,7 @@ namespace Common.Controls
                             mMarkerDivisionTable = new double[] { 0.1, 1.0 };
                             break;
                     }
+                    mMarkerList = null;
                     OnScalerChanged();
                 }
             }
@@ -101,6 +102,7 @@ namespace Common.Controls
                 if (mMarkerDivisionStyle != MarkerDivisionStyleKind.UserDefine)
                     throw new Exception("MarkerDivisionTable can only set if MarkerDivisionStyle is 'UserDefine'");
                 mMarkerDivisionTable = value;
+                mMarkerList = null;
                 OnScalerChanged();
             }
         }
@@ -172,7 +174,7 @@ namespace Common.Controls
             #endregion
 
             #region Calculate base unit
-            double distanceBase = 0;
+            double distanceBase = 1;
             double distanceExp = 0;
             double distancelogFloat = 0;
 
@@ -233,7 +235,7 @@ namespace Common.Controls
             double logicalSubMarkerDistance = logicalDistance / (double)(markerDistances + 1);
 
             List<IScaleMarker> markers = new List<IScaleMarker>();
-            markers.Capacity = markerCount + (markerCount - 1) * markerDistances;//for every main marker there is a submarker
+            markers.Capacity = Math.Max(0, markerCount + (markerCount - 1) * markerDistances);//for every main marker there is a submarker
 
             for (int actmark = 0; actmark < (markerCount + 1); actmark++)
             {
