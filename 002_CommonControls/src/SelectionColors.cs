@@ -281,13 +281,13 @@ namespace Common.Controls
 
         private void Dispose(bool disposing)
         {
+            ListBoxDrawItem = null;
+
             if (!mDisposed)
             {
                 // ReleaseColors sets the flag back to true. Clearing ListBoxDrawItem removes the
                 // DrawItem handler.
                 ReleaseColors();
-
-                ListBoxDrawItem = null;
 
                 if (disposing)
                 {
@@ -309,7 +309,7 @@ namespace Common.Controls
         {
             // After this, a later getter call rebuilds the cache and hooks the events again,
             // because the flag is true once more.
-            Dispose();
+            ReleaseColors();
         }
 
         private void ReleaseColors()
