@@ -196,6 +196,8 @@ namespace Common.Controls
 						{
 							// Proceed with the drag-and-drop, passing in the list item.                    
 							item.DoDragDrop(sender, dropEffect);
+							mDragBoxFromMouseDown = System.Drawing.Rectangle.Empty;
+							item.Invalidate();
 						}
 					}
 					break;
