@@ -105,6 +105,7 @@ namespace Common.Controls
 				pt.Y = pt.Y + (Height - mImage.Height - Padding.Vertical) / 2;
 				e.Graphics.DrawImage(mImage, pt);
 			}
+			fmt.Dispose();
 		}
 
 		protected override void Dispose(bool disposing)
