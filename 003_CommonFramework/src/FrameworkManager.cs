@@ -84,6 +84,9 @@ namespace Common.Framework
                 
                     Assembly MyAssembly = Assembly.Load(AssemblyName);
                     LoadPlugins(MyAssembly);
+                    foreach (IAppPlugin loaded in mPlugins)
+                        if (loaded.GetType().FullName == TypeName)
+                            aPlugin = loaded;
             }
 
             return aPlugin;
@@ -93,7 +96,7 @@ namespace Common.Framework
         {
             foreach (Type aType in assembly.GetExportedTypes())
             {
-                if (typeof(IAppPlugin).IsAssignableFrom(aType))
+                if (typeof(IAppPlugin).IsAssignableFrom(aType) && !aType.IsAbstract)
                 {
                     IAppPlugin aPlugin = (IAppPlugin)assembly.CreateInstance(aType.FullName);
                     if (aPlugin != null && aPlugin.CanLoad())
@@ -207,9 +210,10 @@ namespace Common.Framework
         /// <param name="MainView">The main view that was created.</param>
         public static void OnMainViewCreated(IMainView MainView)
         {
-            if (MainViewCreatedDelegate != null)
+            EventHandler handler = MainViewCreatedDelegate;
+            if (handler != null)
             {
-                MainViewCreatedDelegate (MainView, EventArgs.Empty);
+                handler (MainView, EventArgs.Empty);
             }
         }
 
@@ -259,8 +263,9 @@ namespace Common.Framework
         /// <param name="eventArgs">The <see cref="Common.Framework.DialogOpeningEventArgs"/> instance containing the event data.</param>
         public static void OnDialogShowing(object sender, DialogOpeningEventArgs eventArgs)
         {
-            if (DialogShowingDelegate != null)
-                DialogShowingDelegate (sender, eventArgs);                       
+            EventHandler<DialogOpeningEventArgs> handler = DialogShowingDelegate;
+            if (handler != null)
+                handler (sender, eventArgs);                       
         }
 
         /// <summary>
