@@ -334,7 +334,18 @@ namespace Common.Framework.ImportExport
 			if (property.PropertyType.IsGenericType)
 			{
 				System.Collections.IList list = property.GetValue(parent, null) as System.Collections.IList;
-				list.Add(child);
+				if (list != null)
+				{
+					list.Add(child);
+				}
+				else if (property.PropertyType.IsInstanceOfType(child) && property.CanWrite)
+				{
+					property.SetValue(parent, child, null);
+				}
+				else
+				{
+					return false;
+				}
 			}
 			else
 			{
