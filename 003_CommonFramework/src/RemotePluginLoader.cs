@@ -26,7 +26,7 @@ namespace Common.Framework
 
                 foreach(Type aType in MyAssembly.GetExportedTypes())
                 {
-                    if(typeof(IAppPlugin).IsAssignableFrom(aType))
+                    if(typeof(IAppPlugin).IsAssignableFrom(aType) && !aType.IsAbstract)
                     {
                         IAppPlugin aPlugin = (IAppPlugin)MyAssembly.CreateInstance(aType.FullName);
                         if(aPlugin != null && aPlugin.CanLoad())
