@@ -73,6 +73,11 @@ namespace Common.Framework.Serialisation
         private XmlSerializer mSerializer;
 
         /// <summary>
+        /// Serializers built so far, keyed by the item type and the known types.
+        /// </summary>
+        private static readonly Dictionary<string, XmlSerializer> mSerializerCache = new Dictionary<string, XmlSerializer>();
+
+        /// <summary>
         /// The actual Serialisation method...
         /// </summary>
         /// <param name="item"></param>
@@ -91,7 +96,16 @@ namespace Common.Framework.Serialisation
                 mCurrentWriter = this;
 
                 // create the serializer...
-                mSerializer = new XmlSerializer(item.GetType(), knownTypes.ToArray());
+                string cacheKey = item.GetType().AssemblyQualifiedName + "|" +
+                    string.Join("|", knownTypes.Select(t => t.AssemblyQualifiedName).ToArray());
+                lock (mSerializerCache)
+                {
+                    if (!mSerializerCache.TryGetValue(cacheKey, out mSerializer))
+                    {
+                        mSerializer = new XmlSerializer(item.GetType(), knownTypes.ToArray());
+                        mSerializerCache.Add(cacheKey, mSerializer);
+                    }
+                }
 
                 mSerializer.Serialize(this, item);
             }
