@@ -175,7 +175,7 @@ namespace Common.Framework.Serialisation
 
             foreach (PropertyInfo propertyInfo in mType.GetProperties(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
             {
-                if (propertyInfo.IsDefined(typeof(XmlIgnoreAttribute), false) ||propertyInfo.CanRead == false)
+                if (propertyInfo.IsDefined(typeof(XmlIgnoreAttribute), false) ||propertyInfo.CanRead == false || IsHiddenProperty(mType, propertyInfo))
                     continue;
 
                 ClassPropertyInfo classPropertyInfo = new ClassPropertyInfo(propertyInfo);
@@ -250,6 +250,17 @@ namespace Common.Framework.Serialisation
 
         static bool DefaultDynamicIgnore(PropertyInfo propertyInfo)
         {
+            return false;
+        }
+
+        static bool IsHiddenProperty(Type type, PropertyInfo propertyInfo)
+        {
+            foreach (PropertyInfo other in type.GetProperties(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+            {
+                if (other.Name == propertyInfo.Name && other.DeclaringType != propertyInfo.DeclaringType && other.DeclaringType.IsSubclassOf(propertyInfo.DeclaringType) && !other.IsDefined(typeof(XmlIgnoreAttribute), false))
+                    return true;
+            }
+
             return false;
         }
 
