@@ -204,7 +204,9 @@ namespace Common.Debugging
 					{
 						// construct the exception info structure from system data sources
 						MinidumpExceptionInfo exceptionInfo = new MinidumpExceptionInfo();
-						exceptionInfo.ThreadId = Thread.CurrentThread.ManagedThreadId;
+#pragma warning disable 618
+						exceptionInfo.ThreadId = AppDomain.GetCurrentThreadId();
+#pragma warning restore 618
 						// Pointers of the exception currently being handled on this thread.
 						// Outside an exception handler this is zero, and the dump then records no
 						// exception.
@@ -237,12 +239,14 @@ namespace Common.Debugging
 
 			try
 			{
-				Process dumpUtil = new Process();
-				dumpUtil.StartInfo = new ProcessStartInfo(dumpUtilPath);
-				dumpUtil.StartInfo.ErrorDialog = false;
-				dumpUtil.StartInfo.CreateNoWindow = true;
-				dumpUtil.StartInfo.UseShellExecute = false;
-				dumpUtil.Start();
+				using (Process dumpUtil = new Process())
+				{
+					dumpUtil.StartInfo = new ProcessStartInfo(dumpUtilPath);
+					dumpUtil.StartInfo.ErrorDialog = false;
+					dumpUtil.StartInfo.CreateNoWindow = true;
+					dumpUtil.StartInfo.UseShellExecute = false;
+					dumpUtil.Start();
+				}
 			}
 			catch
 			{
