@@ -43,7 +43,10 @@ namespace Common
 		public static void LogLine(string message, Exception ex)
 		{
 			Lock(null);
-			LogLine(string.Format("{0} {1}", message, ex.Message), "  ");
+			lock (m_SyncObject)
+			{
+				LogLine(string.Format("{0} {1}", message, ex.Message), "  ");
+			}
 			Unlock(null);
 		}
 		
@@ -54,7 +57,7 @@ namespace Common
 			{
 				// Columns: timestamp, thread ID padded to five characters, indentation, direction
 				// marker, then the message.
-				m_TextWriter.WriteLine(string.Format("{0:dd.MM.yyyy hh:mm:ss.ffff} {1,5} {2} {4,2} {3}", DateTime.Now, Thread.CurrentThread.ManagedThreadId, new string(' ', 2*m_LogFileLocks), message, direction));
+				m_TextWriter.WriteLine(string.Format("{0:dd.MM.yyyy HH:mm:ss.ffff} {1,5} {2} {4,2} {3}", DateTime.Now, Thread.CurrentThread.ManagedThreadId, new string(' ', 2*m_LogFileLocks), message, direction));
 				m_TextWriter.Flush();
 			}
 		}
@@ -116,7 +119,7 @@ namespace Common
 				m_LogFileLocks--;
 				if (string.IsNullOrEmpty(message) == false)
 				{
-					m_TextWriter.WriteLine(string.Format("{0:dd.MM.yyyy hh:mm:ss.ffff} {1,5} {2} <- {3}", DateTime.Now, Thread.CurrentThread.ManagedThreadId, new string(' ', 2*m_LogFileLocks), message));
+					m_TextWriter.WriteLine(string.Format("{0:dd.MM.yyyy HH:mm:ss.ffff} {1,5} {2} <- {3}", DateTime.Now, Thread.CurrentThread.ManagedThreadId, new string(' ', 2*m_LogFileLocks), message));
 					m_TextWriter.Flush();
 				}
 				if (m_LogFileLocks == 0)
@@ -161,7 +164,10 @@ namespace Common
 		/// </summary>
 		public void Log(string message)
 		{
-			LogLine(string.Format("{0} {1}", m_Message, message), "  ");
+			lock (m_SyncObject)
+			{
+				LogLine(string.Format("{0} {1}", m_Message, message), "  ");
+			}
 		}
 		#endregion
 	
