@@ -394,6 +394,10 @@ namespace Common
                     RemoveAt(List.Count - 1);
                 }
             }
+            else if (mItemPropertyChanged != null)
+            {
+                ForEach(RemoveEventHandler);
+            }
             base.OnClear();
         }
 
@@ -458,6 +462,11 @@ namespace Common
             // instance that is equal in value still raises both events.
             if (oldValue != newValue)
             {
+                if (mItemPropertyChanged != null)
+                {
+                    RemoveEventHandler((T)oldValue);
+                    AddEventHandler((T)newValue);
+                }
                 if (ItemRemoved != null)
                 {
                     ItemRemoved(this, new SmartListEventArgs(SmartListAction.ItemRemoved, index, oldValue));
