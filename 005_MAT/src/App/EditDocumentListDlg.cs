@@ -177,7 +177,10 @@ namespace App
 
                 string itemString = string.Format("{0} ({1})", filename, filepath);
 
-                e.Graphics.DrawString(itemString, e.Font, new SolidBrush(e.ForeColor), e.Bounds, StringFormat.GenericDefault);
+                using (SolidBrush brush = new SolidBrush(e.ForeColor))
+                {
+                    e.Graphics.DrawString(itemString, e.Font, brush, e.Bounds, StringFormat.GenericDefault);
+                }
             }
 
             e.DrawFocusRectangle();
