@@ -43,8 +43,8 @@ namespace MAT.COM
             if (pUnkOuter != IntPtr.Zero)
                 Marshal.ThrowExceptionForHR(CLASS_E_NOAGGREGATION);
 
-            // Only the T, IDispatch and IUnknown interfaces are supported
-            if (riid == typeof(T).GUID || riid == iDispatch || riid == iUnknown)
+            // Only the T, I, IDispatch and IUnknown interfaces are supported
+            if (riid == typeof(T).GUID || riid == typeof(I).GUID || riid == iDispatch || riid == iUnknown)
             {
                 // If the single hasn't been created yet, create it
                 if (theSingleton == null)
