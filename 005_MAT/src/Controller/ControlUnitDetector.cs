@@ -149,6 +149,7 @@ namespace MAT.Controller
 
     static void DeviceConnections_ItemAdded(object sender, SmartListEventArgs e)
     {
+      if (PlugIn.DocumentSection == null) return;
       var document = PlugIn.DocumentSection.Document;
       if (document == null || document.Creating || !document.Created) return;
       IdentifyDevice(e.Item as IConnection, false);
