@@ -246,7 +246,7 @@ namespace MAT.Data
 
 		public void SetText(int index, string text, IFormatter formatter)
 		{
-			mDataSetupItem.SetText(index, text, this.Formatter);
+			mDataSetupItem.SetText(index, text, formatter);
 		}
 
 		#endregion ILabelArray Members
