@@ -28,7 +28,7 @@ namespace MAT.Data
             {
                 base.A2LCharacteristic = value;
                 int address = mA2LCharacteristic.Address;
-                int size = (int)mA2LCharacteristic.RecordLayout.FncValues.DataType & 0xF;
+                int size = this.Size;
                 mMemoryPage = mDataProvider.GetMemoryPage(address, size);
                 mDataBuffer = new byte[this.Size];
             }
@@ -66,7 +66,7 @@ namespace MAT.Data
         {
             lock (mDataBuffer) {
                 mMemoryPage.CopyData(mA2LCharacteristic.Address, Size, mDataBuffer, 0);
-                mDataSetupItem.Text = Encoding.Default.GetString(mDataBuffer);
+                mDataSetupItem.Text = Encoding.Default.GetString(mDataBuffer).TrimEnd('\0');
             }
         }
     }
