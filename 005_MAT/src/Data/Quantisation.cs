@@ -138,7 +138,7 @@ namespace MAT.Data
           break;
         
         case eA2LDataType.Float:
-          raw = (float) Math.Round( raw );
+          raw = (float) raw;
           break;
           
         case eA2LDataType.Double:
