@@ -13,6 +13,7 @@ namespace MAT
             DataSetupViewDialog dataSetupViewDialog = new DataSetupViewDialog();
             dataSetupViewDialog.DataSetup = dataSetup;
             dataSetupViewDialog.ShowDialog();
+            dataSetupViewDialog.Dispose();
         }
 
         public static void Edit(FullDataSetup dataSetup)
@@ -93,6 +94,11 @@ namespace MAT
                     newDataSetup.Name = ncd.NewName;
                     firmware.FullSetups.Add(newDataSetup as FullDataSetup);
                 }
+                else
+                {
+                    newDataSetup.Destroy();
+                    newDataSetup.Dispose();
+                }
             }
             else
             {
@@ -101,6 +107,11 @@ namespace MAT
                 {
                     newDataSetup.Name = ncd.NewName;
                     firmware.PartialSetups.Add(newDataSetup as PartialDataSetup);
+                }
+                else
+                {
+                    newDataSetup.Destroy();
+                    newDataSetup.Dispose();
                 }
             }
         }
