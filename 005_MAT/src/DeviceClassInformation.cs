@@ -101,8 +101,15 @@ namespace MAT
                 string[] files = Directory.GetFiles(mFullName, "*.mata2l");
                 foreach (string fullname in files)
                 {
-                    FirmwareInformation fi = FirmwareInformation.CreateInstance(fullname);
-                    mA2LFiles.Add(fi);
+                    try
+                    {
+                        FirmwareInformation fi = FirmwareInformation.CreateInstance(fullname);
+                        mA2LFiles.Add(fi);
+                    }
+                    catch (Exception)
+                    {
+                        // ignoriere fehlerhafte Datei, weitere Dateien laden
+                    }
                 }
 
 
