@@ -45,9 +45,10 @@ namespace MAT.Document
             if ( dataSource == null )
                 return null;
 
-            foreach ( DataProvider dataProvider in mAllDataProviders )
-                if ( dataProvider.IDataProvider == dataSource )
-                    return dataProvider;
+            lock ( mAllDataProviders )	//	access shared list
+                foreach ( DataProvider dataProvider in mAllDataProviders )
+                    if ( dataProvider.IDataProvider == dataSource )
+                        return dataProvider;
 
             return null;
         }
@@ -306,11 +307,11 @@ namespace MAT.Document
             IDataProviderDomain domain = FindDomain(referencingObject);
             if (domain == null)
                 return null;
-            Color c = refKey.Length >= 1 ? (Color)new ColorConverter().ConvertFromString(refKey[1].Replace("\"", "")) : Color.Transparent;
-            int i = refKey.Length >= 2 ? int.Parse(refKey[2]) : -1;
-            string u = refKey.Length >= 3 ? refKey[3] : "";
+            Color c = refKey.Length >= 2 ? (Color)new ColorConverter().ConvertFromString(refKey[1].Replace("\"", "")) : Color.Transparent;
+            int i = refKey.Length >= 3 ? int.Parse(refKey[2]) : -1;
+            string u = refKey.Length >= 4 ? refKey[3] : "";
             DataProvider dataProvider = null;
-            if (i < domain.DataProviders.Count)
+            if (i >= 0 && i < domain.DataProviders.Count)
                 dataProvider = domain.DataProviders[i];
             if (dataProvider != null && dataProvider.Color == c)
                 return dataProvider;
@@ -322,7 +323,10 @@ namespace MAT.Document
             {
                 dataProvider = new DataProvider();
                 if (!dataProvider.Open(u))
+                {
+                    dataProvider.Dispose();
                     dataProvider = null;
+                }
             }
 
             if (dataProvider == null)
