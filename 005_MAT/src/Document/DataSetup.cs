@@ -96,7 +96,7 @@ namespace MAT.Document
             BeginChanges();
             for (int i = 0; i < this.Length; i++)
             {
-                InternalSetValue(i, MemoryBuffer.ReadRaw(data, eType, index));
+                InternalSetValue(i, mQuantisation.ToPhysical(MemoryBuffer.ReadRaw(data, eType, index)));
                 index += size;
             }
 
@@ -252,8 +252,11 @@ namespace MAT.Document
                 for (int i = 0; i < Math.Min(s.Length, mValues.Length); i++)
                 {
                     double d;
-                    double.TryParse(s[i], System.Globalization.NumberStyles.Float,
-                        System.Globalization.CultureInfo.InvariantCulture,out d);
+                    if (!double.TryParse(s[i], System.Globalization.NumberStyles.Float,
+                        System.Globalization.CultureInfo.InvariantCulture,out d))
+                    {
+                        continue;
+                    }
                     if (mValues[i] != d)
                     {
                         mValues[i] = d;
