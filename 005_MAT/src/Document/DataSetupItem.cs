@@ -382,6 +382,7 @@ namespace MAT.Document
             }
             catch (NullReferenceException)
             {
+                m_InInitA2LCharacteristic = false;
             }
         }
 
