@@ -284,7 +284,7 @@ namespace MAT.Document
             {
                 try
                 {
-                    if ((mDataElements == null) && (Firmware.A2LFile.Project != null))
+                    if ((mDataElements == null) && (Firmware != null) && (Firmware.A2LFile != null) && (Firmware.A2LFile.Project != null))
                     {
                         A2LMeasurement[] measurements = Firmware.A2LFile.Project.Module.FindAll<A2LMeasurement>();
 
@@ -302,8 +302,9 @@ namespace MAT.Document
                         CreateEcuLabels();
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    LogEntry.Create(LogEntry.eLogKind.Error, 0, App.Properties.Resources.strDisplay, ex.Message);
                 }
                 return mDataElements;
             }
@@ -410,27 +411,29 @@ namespace MAT.Document
 
             public static string SelectA2lFile(string currentFile)
             {
-                OpenFileDialog dialog = new OpenFileDialog();
-                dialog.FileName = currentFile ?? String.Empty;
-                dialog.Filter = App.Properties.Resources.strOpenA2lFileFilter;
-                dialog.DefaultExt = App.Properties.Resources.strOpenA2LFileDefaultExt;
-                dialog.Title = App.Properties.Resources.strOpenA2LFileCaption;
-
-                if (!String.IsNullOrEmpty(dialog.FileName))
+                using (OpenFileDialog dialog = new OpenFileDialog())
                 {
-                    try
+                    dialog.FileName = currentFile ?? String.Empty;
+                    dialog.Filter = App.Properties.Resources.strOpenA2lFileFilter;
+                    dialog.DefaultExt = App.Properties.Resources.strOpenA2LFileDefaultExt;
+                    dialog.Title = App.Properties.Resources.strOpenA2LFileCaption;
+
+                    if (!String.IsNullOrEmpty(dialog.FileName))
                     {
-                        dialog.InitialDirectory = Path.GetDirectoryName(dialog.FileName);
+                        try
+                        {
+                            dialog.InitialDirectory = Path.GetDirectoryName(dialog.FileName);
+                        }
+                        catch
+                        {
+                        }
                     }
-                    catch
-                    {
-                    }
+
+                    if (MATProject.MATPlugin.MainView.ShowFileDialog(dialog) != DialogResult.OK)
+                        return currentFile;
+
+                    return dialog.FileName;
                 }
-
-                if (MATProject.MATPlugin.MainView.ShowFileDialog(dialog) != DialogResult.OK)
-                    return currentFile;
-
-                return dialog.FileName;
             }
         }
 
