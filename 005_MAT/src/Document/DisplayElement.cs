@@ -155,7 +155,7 @@ namespace MAT.Document
 
         [RuntimeProperty]
         [XmlAttribute]
-        [DefaultValue(VerticalAlignmentKind.Center)]
+        [DefaultValue(HorizontalAlignmentKind.Center)]
         [Category("Output")]
         public HorizontalAlignmentKind HorizontalAlignment
         {
