@@ -24,6 +24,7 @@ namespace MAT.Document
             switch (name)
             {
                 case "A2LFile":
+                    mIfDataDisplay = null;
                     RemoveDisplayLabelsFromA2LFile(value as A2LFile);
                     break;
             }
