@@ -205,11 +205,11 @@ namespace MAT.Document
             {
                 bounds.Height = Bounds.Height;
             }
-            if (bounds.Right > Bounds.Right)
+            if (bounds.Right > Bounds.Width)
             {
                 bounds.X = (Bounds.Width - bounds.Width);
             }
-            if (bounds.Bottom > Bounds.Bottom)
+            if (bounds.Bottom > Bounds.Height)
             {
                 bounds.Y = (Bounds.Height - bounds.Height);
             }
