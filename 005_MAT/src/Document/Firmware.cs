@@ -74,7 +74,7 @@ namespace MAT.Document
 
 		public DeviceInstance CreateDeviceInstance(string name, FullDataSetup dataSetup)
 		{
-			A2LMegaModuleIfData ifData = mA2LFile.Project.Module.Find<A2LMegaModuleIfData>();
+			A2LMegaModuleIfData ifData = A2LFile.Project.Module.Find<A2LMegaModuleIfData>();
 			Type instanceType = TypeHelper.GetType(ifData != null ? ifData.DeviceInstanceClassName : "DeviceInstance");
 			ConstructorInfo constructor = instanceType.GetConstructor(new Type[0]);
 			if (constructor == null)
@@ -173,7 +173,7 @@ namespace MAT.Document
 				int index = 1;
 				while (FullSetups.Find(f => f.Name == fullDataSetup.Name) != null)
 				{
-					if (fullDataSetup.Name.Contains("(") && fullDataSetup.Name.Contains(")"))
+					if (fullDataSetup.Name.Contains("(") && fullDataSetup.Name.Contains(")") && fullDataSetup.Name.IndexOf('(') > 0)
 					{
 						fullDataSetup.Name = fullDataSetup.Name.Remove(fullDataSetup.Name.IndexOf('(') - 1);
 					}
@@ -190,7 +190,7 @@ namespace MAT.Document
 				int index = 1;
 				while (PartialSetups.Find(p => p.Name == partialSetup.Name) != null)
 				{
-					if (partialSetup.Name.Contains("(") && partialSetup.Name.Contains(")"))
+					if (partialSetup.Name.Contains("(") && partialSetup.Name.Contains(")") && partialSetup.Name.IndexOf('(') > 0)
 					{
 						partialSetup.Name = partialSetup.Name.Remove(partialSetup.Name.IndexOf('(') - 1);
 					}
@@ -232,11 +232,12 @@ namespace MAT.Document
 
 				Stream stream = FirmwareInformation.OpenA2LStream();
 				mA2LLoader = new A2LLoader();
-				if (mA2LLoader.LoadAsync(stream, new A2LLoader.LoadCompletedCallback(ReadA2LFileCallback)))
+				A2LLoader loader = mA2LLoader;
+				if (loader.LoadAsync(stream, new A2LLoader.LoadCompletedCallback(ReadA2LFileCallback)))
 				{
-					while (mA2LLoader.WaitLoad(100) == null)
+					while (loader.WaitLoad(100) == null)
 					{
-						A2LProject project = mA2LLoader.A2LFile.Project;
+						A2LProject project = loader.A2LFile.Project;
 						if (project != null && project.Find<A2LModule>() != null)
 						{
 							break;
@@ -256,7 +257,7 @@ namespace MAT.Document
 			}
 			finally
 			{
-				if (mA2LLoader == null)
+				if (mA2LLoader == null && mA2LFile == null)
 				{
 					mA2LFile = new A2LFile();
 					OnPropertyChanged("A2LFile", A2LFile);
@@ -331,19 +332,22 @@ namespace MAT.Document
 		{
 			if (list == mUserDefinedLabels && mA2LFile != null)
 			{
-				A2LModule module = A2LFile.Project.Module;
+				A2LModule module = A2LFile.Project == null ? null : A2LFile.Project.Module;
 				UserDefinedLabel label = e.Item as UserDefinedLabel;
 				switch (e.Action)
 				{
 					case SmartListAction.Add:
 						label.InitializeA2LElement();
-						if (label.A2LElement != null)
+						if (label.A2LElement != null && module != null)
 						{
 							module.Children.Add(label.A2LElement);
 						}
 						break;
 					case SmartListAction.Remove:
-						module.Children.Remove(label.A2LElement);
+						if (module != null)
+						{
+							module.Children.Remove(label.A2LElement);
+						}
 						break;
 				}
 			}
