@@ -100,6 +100,7 @@ namespace MAT.Document
             stream.Dispose();
             mResourceContainer.Clear();
             mModified = false;
+            mCulture = null;
         }
 
         private string CurrentCultureName
@@ -112,6 +113,7 @@ namespace MAT.Document
         {
             // Save any prior changes?
             Save();
+            mResourceContainer.Clear();
             mCulture = CurrentCultureName;
             Stream stream = mFirmwareInformation.OpenStream(string.Format("Resources{0}{1}{2}", mCulture == "" ? "" : ".", mCulture, FileExtension));
             if (stream != null)
