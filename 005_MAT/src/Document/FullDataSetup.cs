@@ -196,7 +196,7 @@ namespace MAT.Document
 
 				bool itemsChanged = false;
 				bool newSetup = mItems.Count == 0;
-				if (firmware.A2LFile.Project != null)
+				if (firmware.A2LFile != null && firmware.A2LFile.Project != null)
 				{
 					A2LModule module = firmware.A2LFile.Project.Module;
 					foreach (A2LElement element in module.Children)
