@@ -116,7 +116,10 @@ namespace MAT.Document
 
     public static void ClearDocumentList()
     {
-      mDocumentLogList.Clear();
+      lock (mDocumentLogList)
+      {
+        mDocumentLogList.Clear();
+      }
     }
     
     private static void LogMessageTo(String logFile, String message, String messageType = "", String onlineState = "")
@@ -137,6 +140,7 @@ namespace MAT.Document
 
     private static void mDocument_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
+      lock (mDocumentLogList)
       switch (e.PropertyName)
       {
         case "FullName":
@@ -254,6 +258,8 @@ namespace MAT.Document
           Directory.CreateDirectory (App.Properties.Settings.Current.LogFolder);
         }
 
+        lock (mDocumentLogList)
+        {
         // This is a new instrument startup
         if (mDocument != null && ! mDocumentLogList.ContainsKey (fileName))
         {
@@ -264,6 +270,7 @@ namespace MAT.Document
 
         // Set to "must be saved"
         mDocumentLogList [fileName] = true;
+        }
 
         // Write log message to log file
         LogMessageTo (fileName, logMessage, messageType, onlineState);
@@ -350,12 +357,11 @@ namespace MAT.Document
         return null;
       }
 
-      OnLoggingHandler temp = cn.Clone () as OnLoggingHandler;
+      OnLoggingHandler temp = cn;
       if (temp != null)
       {
         System.ComponentModel.CancelEventArgs e = new System.ComponentModel.CancelEventArgs ();
         temp (this, e);
-        cn = temp;
         return e;
       }
       return null;
@@ -452,6 +458,11 @@ namespace MAT.Document
         }
         e.Graphics.DrawString(wlk, e.Item.Font, br, rcWalk, strFormat);
         rcWalk.X = rcWalk.Right;
+      }
+      strFormat.Dispose();
+      if (br != SystemBrushes.HighlightText)
+      {
+        br.Dispose();
       }
     }
   }
