@@ -132,6 +132,11 @@ namespace MAT.Document
         e.Graphics.DrawString(wlk, e.Item.Font, br, rcWalk, strFormat);
         rcWalk.X = rcWalk.Right;
       }
+      strFormat.Dispose();
+      if (br != SystemBrushes.HighlightText)
+      {
+        br.Dispose();
+      }
     }
   }
 }
