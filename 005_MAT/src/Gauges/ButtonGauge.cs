@@ -61,7 +61,7 @@ namespace MAT.Gauges
 			set
 			{
 				var d = ParseText(value);
-				if (d == mPressedValue)
+				if (d == mPressedValue || (double.IsNaN(d) && double.IsNaN(mPressedValue)))
 				{ return; }
 
 				using (CreateCommandStackFrame("PressedValueText", PressedValueText, "Translate:Change PressedValue"))
@@ -99,7 +99,7 @@ namespace MAT.Gauges
 		public double PressedValue
 		{
 			get
-			{ return double.IsNaN(mPressedValue) ? (Value as IValueGetSetDouble).MaxValue : mPressedValue; }
+			{ return double.IsNaN(mPressedValue) ? (Value is IValueGetSetDouble ? (Value as IValueGetSetDouble).MaxValue : double.NaN) : mPressedValue; }
 		}
 
 		#endregion
@@ -117,7 +117,7 @@ namespace MAT.Gauges
 			set
 			{
 				var d = ParseText(value);
-				if (d == mReleasedValue)
+				if (d == mReleasedValue || (double.IsNaN(d) && double.IsNaN(mReleasedValue)))
 				{ return; }
 
 				using (CreateCommandStackFrame("ReleasedValueText", ReleasedValueText, "strUndoReleasedValueChanged"))
@@ -133,7 +133,7 @@ namespace MAT.Gauges
 		public double ReleasedValue
 		{
 			get
-			{ return double.IsNaN(mReleasedValue) ? (Value as IValueGetSetDouble).MinValue : mReleasedValue; }
+			{ return double.IsNaN(mReleasedValue) ? (Value is IValueGetSetDouble ? (Value as IValueGetSetDouble).MinValue : double.NaN) : mReleasedValue; }
 		}
 
 		#endregion
