@@ -314,15 +314,36 @@ namespace MAT.Gauges
 		{
 			if (DataProvider == null)
 			{ DataProvider = Workbook.CurrentDataProvider; }
+			else
+			{
+				mDataProvider.DataProviderChanged -= DataProvider_DataProviderChanged;
+				mDataProvider.DataProviderChanged += DataProvider_DataProviderChanged;
+				mIDataProvider = mDataProvider.IDataProvider;
+			}
 
 			if (mIDataProvider != null)
-			{ Value = mIDataProvider.DataElements[mLabelName]; }
+			{
+				Value = mIDataProvider.DataElements[mLabelName];
+				mIDataProvider.DataElements.ItemAdded -= DataElements_ItemAdded;
+				mIDataProvider.DataElements.ItemPropertyChanged -= DataElements_ItemPropertyChanged;
+				mIDataProvider.DataElements.ItemAdded += DataElements_ItemAdded;
+				mIDataProvider.DataElements.ItemPropertyChanged += DataElements_ItemPropertyChanged;
+			}
 
 			base.OnCreate();
 		}
 
 		protected override void OnDestroy()
 		{
+			if (mDataProvider != null)
+			{ mDataProvider.DataProviderChanged -= DataProvider_DataProviderChanged; }
+
+			if (mIDataProvider != null)
+			{
+				mIDataProvider.DataElements.ItemAdded -= DataElements_ItemAdded;
+				mIDataProvider.DataElements.ItemPropertyChanged -= DataElements_ItemPropertyChanged;
+			}
+
 			Value = null;
 			base.OnDestroy();
 		}
