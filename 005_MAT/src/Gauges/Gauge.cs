@@ -96,7 +96,7 @@ namespace MAT.Gauges
                     loc.Offset(-pos.X, -Worksheet.ScrollPosition.Y);
                 }
                 loc = ValidateBounds(loc);
-                if (mBounds == loc) return;
+                if (mBounds == ApplyAnchor(loc)) return;
 
                 using (CommandFrame frame = CreateCommandStackFrame("Bounds", ApplyAnchor(mBounds), "Move gauge to previous position"))
                 {
