@@ -318,6 +318,8 @@ namespace MAT.GuiLayer
                 pj = dc.Project;
             }
             
+            if (pj == null) return;
+
             foreach (DeviceClass deviceClass in pj.DeviceClasses)
             {
                 foreach (Firmware firmware in deviceClass.FirmwareList)
@@ -578,13 +580,14 @@ namespace MAT.GuiLayer
                     // If a2l does not contain deviceClassName, prompt for user input
                     if (string.IsNullOrEmpty(deviceClassFolderName))
                     {
-                        SelectDeviceClassDialog dialog = new SelectDeviceClassDialog();
+                        using (SelectDeviceClassDialog dialog = new SelectDeviceClassDialog())
+                        {
+                            // Cancelling the name prompt stops the whole import loop, not just this
+                            // file; files already copied stay in place.
+                            if (dialog.ShowDialog() != DialogResult.OK) break;
 
-                        // Cancelling the name prompt stops the whole import loop, not just this
-                        // file; files already copied stay in place.
-                        if (dialog.ShowDialog() != DialogResult.OK) break;
-
-                        deviceClassFolderName = dialog.DeviceClassName;
+                            deviceClassFolderName = dialog.DeviceClassName;
+                        }
                     }
                 }
 
@@ -706,9 +709,9 @@ namespace MAT.GuiLayer
                 if (stream == null)
                     return;
 
-                // The buffer is read-only and may be longer than the written data; the importer
-                // reads from this in-memory copy of the exported document.
-                var mb  = new MemoryStream(stream.GetBuffer(), false);
+                // The importer reads from a read-only copy of the written part of the exported
+                // document.
+                var mb  = new MemoryStream(stream.ToArray(), false);
                 var fir = Importer.FromStream(dc, mb) as Firmware;
 
                 // Add the firmware
