@@ -109,11 +109,13 @@ namespace MAT.GuiLayer
             {
                 using (Brush brush = new SolidBrush(mDisplayElement.ForeColor.Color))
                 {
-                    StringFormat format = new StringFormat() { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Near, FormatFlags = StringFormatFlags.NoWrap };
-                    RectangleF rect = ClientRectangle;
-                    rect.Inflate(-3, 0);
-                    using (Font f = new Font(Font.FontFamily, mCaptionHeight, GraphicsUnit.Pixel))
-                        pe.Graphics.DrawString(mCaption, f, brush, rect, format);
+                    using (StringFormat format = new StringFormat() { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Near, FormatFlags = StringFormatFlags.NoWrap })
+                    {
+                        RectangleF rect = ClientRectangle;
+                        rect.Inflate(-3, 0);
+                        using (Font f = new Font(Font.FontFamily, mCaptionHeight, GraphicsUnit.Pixel))
+                            pe.Graphics.DrawString(mCaption, f, brush, rect, format);
+                    }
                 }
             }
         }
