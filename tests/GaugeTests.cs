@@ -291,6 +291,10 @@ namespace MAT.Tests
                 Assert.Equal(2, display.Messages.Count);
                 // the imported message is the one shown
                 Assert.Same(display.Messages.Last(), GaugeHelpers.Find<CheckedListBox>(editor, "ctlMessages").CheckedItems.Cast<object>().Single());
+                // checking another page shows it
+                int other = display.Pages.IndexOf(display.Pages.First(page => page != display.SelectedPage));
+                GaugeHelpers.Find<CheckedListBox>(editor, "ctlPages").SetItemChecked(other, true);
+                Assert.Same(display.Pages[other], display.SelectedPage);
             });
 
             // The whole display, imported into the display instance in place of its own

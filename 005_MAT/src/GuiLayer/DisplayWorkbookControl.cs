@@ -575,6 +575,8 @@ namespace MAT.GuiLayer
 
         private void btnPageAdd_Click (object sender, EventArgs e)
         {
+            if (this.mDisplay == null)
+                return;
             this.AddPage (this.mDisplay.Pages, this.ctlPages, "Add display page");
         }
 
@@ -633,8 +635,8 @@ namespace MAT.GuiLayer
                 this.CheckItem (this.mDisplay.Messages, this.ctlMessages, new ItemCheckEventArgs (checkedIndex, CheckState.Checked, CheckState.Unchecked), false);
             }
 
-            if (this.ctlPages.CheckedItems.Count > 0)
-                this.mDisplay.SelectedPage = this.ctlPages.CheckedItems[0] as DisplayPage;
+            if (e.NewValue == CheckState.Checked)
+                this.mDisplay.SelectedPage = this.ctlPages.Items[e.Index] as DisplayPage;
         }
 
         void DisplayPages_ListChanged (object sender, ListChangedEventArgs e)
@@ -666,6 +668,8 @@ namespace MAT.GuiLayer
 
         private void btnMessageAdd_Click(object sender, EventArgs e)
         {
+            if (this.mDisplay == null)
+                return;
             this.AddPage(this.mDisplay.Messages, this.ctlMessages, "Add message  page");
         }
 
