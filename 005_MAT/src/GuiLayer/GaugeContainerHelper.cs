@@ -37,6 +37,12 @@ namespace MAT.GuiLayer
             Control.DragDrop += new DragEventHandler(Control_DragDrop);
             Control.HandleCreated += new EventHandler(Control_HandleCreated);
             Control.Paint += new PaintEventHandler(Control_Paint);
+            Control.Disposed += new EventHandler(Control_Disposed);
+        }
+
+        private void Control_Disposed(object sender, EventArgs e)
+        {
+            ((INotifyPropertyChanged)mPanelGauge).PropertyChanged -= new PropertyChangedEventHandler(mPanelGauge_PropertyChanged);
         }
 
         private void Control_Paint(object sender, PaintEventArgs e)
