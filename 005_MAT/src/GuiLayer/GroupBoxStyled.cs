@@ -183,6 +183,10 @@ namespace MAT.GuiLayer
 
                         Point topLeftGrad = new Point((int)leftBorderPoints[0].X, (int)leftBorderPoints[0].Y);
                         Point topRightGrad = new Point((int)leftBorderPoints[1].X, (int)leftBorderPoints[0].Y);
+                        if (mLeftBorderBrush != null)
+                        {
+                                mLeftBorderBrush.Dispose();
+                        }
                         mLeftBorderBrush = new LinearGradientBrush(topLeftGrad, topRightGrad, mGradientColor_1, mGradientColor_2);
                         g.FillPolygon(mLeftBorderBrush, leftBorderPoints);
 
@@ -198,6 +202,10 @@ namespace MAT.GuiLayer
 
                         topLeftGrad = new Point((int)bottomBorderPoints[0].X, (int)bottomBorderPoints[0].Y);
                         topRightGrad = new Point((int)bottomBorderPoints[0].X, (int)bottomBorderPoints[1].Y);
+                        if (mBottomBorderBrush != null)
+                        {
+                                mBottomBorderBrush.Dispose();
+                        }
                         mBottomBorderBrush = new LinearGradientBrush(topLeftGrad, topRightGrad, mGradientColor_1, mGradientColor_2);
                         g.FillPolygon(mBottomBorderBrush, bottomBorderPoints);
                 }
@@ -217,7 +225,10 @@ namespace MAT.GuiLayer
                         //----------------------------------------------------------------------
                         //draw line from "Text" to right border
                         PointF topLeftText = new PointF(this.Margin.Left * 3, this.Margin.Top);
-                        e.Graphics.DrawString(this.Text, this.Font, new SolidBrush(this.ForeColor), topLeftText);
+                        using (SolidBrush textBrush = new SolidBrush(this.ForeColor))
+                        {
+                                e.Graphics.DrawString(this.Text, this.Font, textBrush, topLeftText);
+                        }
 
                         PointF[] drawVertices = new PointF[10];
                         drawVertices[0] = new PointF(topLeftText.X + textSize.Width, this.Margin.Top + textSize.Height / 2);
@@ -231,7 +242,10 @@ namespace MAT.GuiLayer
                         drawVertices[8] = new PointF(this.Margin.Left, this.Margin.Top + textSize.Height / 2);
                         drawVertices[9] = new PointF(topLeftText.X - this.Margin.Left, this.Margin.Top + textSize.Height / 2);
 
-                        e.Graphics.DrawLines(new Pen(Color.Black), drawVertices);
+                        using (Pen blackPen = new Pen(Color.Black))
+                        {
+                                e.Graphics.DrawLines(blackPen, drawVertices);
+                        }
 
                         drawVertices[0] = new PointF(topLeftText.X + textSize.Width + 1, this.Margin.Top + textSize.Height / 2 + 1);
                         drawVertices[1] = new PointF(this.Width - this.Margin.Right - 1, this.Margin.Top + textSize.Height / 2 + 1);
@@ -244,7 +258,10 @@ namespace MAT.GuiLayer
                         drawVertices[8] = new PointF(this.Margin.Left + 1, this.Margin.Top + textSize.Height / 2 + 1);
                         drawVertices[9] = new PointF(topLeftText.X - this.Margin.Left + 1, this.Margin.Top + textSize.Height / 2 + 1);
 
-                        e.Graphics.DrawLines(new Pen(Color.White), drawVertices);
+                        using (Pen whitePen = new Pen(Color.White))
+                        {
+                                e.Graphics.DrawLines(whitePen, drawVertices);
+                        }
 
                         PaintBorderFilled(e.Graphics);
                 }
@@ -261,6 +278,21 @@ namespace MAT.GuiLayer
                                 if(components != null)
                                 {
                                         components.Dispose();
+                                }
+                                if (backgroundBrush != null)
+                                {
+                                        backgroundBrush.Dispose();
+                                        backgroundBrush = null;
+                                }
+                                if (mLeftBorderBrush != null)
+                                {
+                                        mLeftBorderBrush.Dispose();
+                                        mLeftBorderBrush = null;
+                                }
+                                if (mBottomBorderBrush != null)
+                                {
+                                        mBottomBorderBrush.Dispose();
+                                        mBottomBorderBrush = null;
                                 }
                         }
                         base.Dispose( disposing );
