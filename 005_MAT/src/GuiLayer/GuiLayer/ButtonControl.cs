@@ -188,12 +188,14 @@ namespace MAT.GuiLayer.GuiLayer
                         textLocation.X = (float)Math.Round(textLocation.X) + imgOffset.X;
                         textLocation.Y = (float)Math.Round(textLocation.Y) + imgOffset.Y;
 
-                        e.Graphics.DrawString(this.Text, this.Font, new SolidBrush(this.ForeColor), textLocation);
+                        SolidBrush textBrush = new SolidBrush(this.ForeColor);
+                        e.Graphics.DrawString(this.Text, this.Font, textBrush, textLocation);
 
                         if (mShowHint == true)
                         {
-                                e.Graphics.DrawString(this.Text, this.Font, new SolidBrush(this.ForeColor), mMouseLocation);
+                                e.Graphics.DrawString(mHint, this.Font, textBrush, this.PointToClient(mMouseLocation));
                         }
+                        textBrush.Dispose();
                 }
 
                 public string Hint
@@ -232,6 +234,8 @@ namespace MAT.GuiLayer.GuiLayer
                                 mHintTimerRegistered = false;
                         }
 
+                        mShowHint = false;
+                        this.Invalidate();
                         base.OnMouseLeave (e);
                 }
 
@@ -239,8 +243,8 @@ namespace MAT.GuiLayer.GuiLayer
                 {
                         DateTime compareTime = mHintBegin.AddSeconds(3);
 
-                        //compareTime is later
-                        if (compareTime.Ticks > DateTime.Now.Ticks)
+                        //compareTime has passed
+                        if (compareTime.Ticks <= DateTime.Now.Ticks)
                         {
                                 mShowHint = true;
                                 mHintTimer.Stop();
@@ -250,11 +254,12 @@ namespace MAT.GuiLayer.GuiLayer
 
                 protected override void OnMouseHover(EventArgs e)
                 {
-                        mMouseLocation = Control.MousePosition;
+                        Point hoverLocation = Control.MousePosition;
 			
-                        if (mMouseLocation.Equals(Control.MousePosition) == false)
+                        if (mMouseLocation.Equals(hoverLocation) == false)
                         {
-                                mMouseLocation = Control.MousePosition;
+                                mMouseLocation = hoverLocation;
+                                mHintBegin = DateTime.Now;
                                 mHintTimer.Start();
                         }
 
@@ -295,6 +300,11 @@ namespace MAT.GuiLayer.GuiLayer
                                 {
                                         components.Dispose();
                                 }
+                                if (backgroundBrush != null)
+                                {
+                                        backgroundBrush.Dispose();
+                                }
+                                mHintTimer.Dispose();
                         }
                         base.Dispose( disposing );
                 }
