@@ -291,9 +291,12 @@ namespace MAT.GuiLayer
 
 			// For an opaque unstretched image, the clip becomes the current clip minus
 			// ImageBounds, so the area under the image is not painted and then overdrawn.
-			Region region = new Region(mGauge.ImageBounds);
-			region.Complement(e.Graphics.Clip);
-			e.Graphics.Clip = region;
+			using (Region region = new Region(mGauge.ImageBounds))
+			using (Region clip = e.Graphics.Clip)
+			{
+				region.Complement(clip);
+				e.Graphics.Clip = region;
+			}
 
 			base.OnPaintBackground(e);
 
@@ -615,6 +618,10 @@ namespace MAT.GuiLayer
 				if (this.components != null)
 				{
 					this.components.Dispose();
+				}
+				if (mGauge != null && mGauge.Workbook != null)
+				{
+					mGauge.Workbook.CurrentFirmwareInformationChanged -= new EventHandler(Workbook_CurrentFirmwareInformationChanged);
 				}
 			}
 			base.Dispose(disposing);
