@@ -289,9 +289,9 @@ namespace MAT.GuiLayer
     private void mnuWorkToReferencePage_Click(object sender, EventArgs e)
     {
       IOnlineDataProvider onlineDevice = this.CurrentDataProvider as IOnlineDataProvider;
-      MAT.Document.MessageHistoryEntry.Create(onlineDevice.HistoryLogSource, App.Properties.Resources.strWorkpageToRefpage);
       if (onlineDevice != null)
       {
+        MAT.Document.MessageHistoryEntry.Create(onlineDevice.HistoryLogSource, App.Properties.Resources.strWorkpageToRefpage);
         onlineDevice.MoveWorkToReferencePage();
         MAT.Document.MessageHistoryEntry.Create(onlineDevice.HistoryLogSource, App.Properties.Resources.strCopyDone);
       }
@@ -300,9 +300,9 @@ namespace MAT.GuiLayer
     private void mnuReferenceToWorkPage_Click(object sender, EventArgs e)
     {
       IOnlineDataProvider onlineDevice = this.CurrentDataProvider as IOnlineDataProvider;
-      MAT.Document.MessageHistoryEntry.Create(onlineDevice.HistoryLogSource, App.Properties.Resources.strRefpageToWorkpage);
       if (onlineDevice != null)
       {
+        MAT.Document.MessageHistoryEntry.Create(onlineDevice.HistoryLogSource, App.Properties.Resources.strRefpageToWorkpage);
         onlineDevice.MoveReferenceToWorkPage();
         MAT.Document.MessageHistoryEntry.Create(onlineDevice.HistoryLogSource, App.Properties.Resources.strCopyDone);
       }
@@ -426,6 +426,9 @@ namespace MAT.GuiLayer
 
     protected override void Dispose(bool disposing)
     {
+      if (PlugIn != null)
+        PlugIn.DataProviderDomainChanged -= MainWindowPlugin_DataProviderDomainChanged;
+
       tvwOverview.Dispose();
       this.tvwOverview = null;
 
