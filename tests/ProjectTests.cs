@@ -301,6 +301,22 @@ namespace MAT.Tests
             Assert.Equal(0, Ui.Run(() => ((DataSetupItemArray)tuned.Find("Curve")).GetValue(0)));
         }
         [Fact]
+        public void ValueTypedIntoTheSourceOfACopiedRowIsTheOneMerged()
+        {
+            DeviceClass deviceClass = NewProject("FW1");
+            Firmware fw1 = Firmware(deviceClass, "FW1");
+            DeviceInstance device = Ui.Run(() => fw1.CreateDeviceInstance("Dev", fw1.DefaultDataSetup));
+            FullDataSetup tuned = Tuned(fw1);
+            CompareWithDevice(tuned, device, (form, grid) =>
+            {
+                ClickAction(grid, "MaxSpeed");
+                ClickAction(grid, "MaxSpeed");
+                Type(grid, "MaxSpeed", "20");
+                return Ok(form);
+            });
+            Assert.Equal(20, Value(device.DataSetup, "MaxSpeed"));
+        }
+        [Fact]
         public void ActionClickLeavesTheRowClickedBefore()
         {
             DeviceClass deviceClass = NewProject("FW1");

@@ -217,12 +217,12 @@ namespace MAT.GuiLayer
             eCompareAction allowedDestActions = eCompareAction.None;
 
             // check if all fields should be locked
-            bool readonlyDestFields = ( ( DestItem != null ) && ( WorkingDestItem.DataSetup is FullDataSetup ) && ( ( WorkingDestItem.DataSetup as FullDataSetup ).IsDefault ) );
-            bool readonlySourceFields = ( ( SourceItem != null ) && ( WorkingSourceItem.DataSetup is FullDataSetup ) && ( ( WorkingSourceItem.DataSetup as FullDataSetup ).IsDefault ) );
+            bool readonlyDestFields = ( ( DestItem != null ) && ( ( WorkingDestItem ?? DestItem ).DataSetup is FullDataSetup ) && ( ( ( WorkingDestItem ?? DestItem ).DataSetup as FullDataSetup ).IsDefault ) );
+            bool readonlySourceFields = ( ( SourceItem != null ) && ( ( WorkingSourceItem ?? SourceItem ).DataSetup is FullDataSetup ) && ( ( ( WorkingSourceItem ?? SourceItem ).DataSetup as FullDataSetup ).IsDefault ) );
 
             // check if the items could be deleted (no default items)
-            bool isPartialSrc = ( ( SourceItem != null ) && ( WorkingSourceItem.DataSetup is PartialDataSetup ) );
-            bool isPartialDest = ( ( DestItem != null ) && ( WorkingDestItem.DataSetup is PartialDataSetup ) );
+            bool isPartialSrc = ( ( SourceItem != null ) && ( ( WorkingSourceItem ?? SourceItem ).DataSetup is PartialDataSetup ) );
+            bool isPartialDest = ( ( DestItem != null ) && ( ( WorkingDestItem ?? DestItem ).DataSetup is PartialDataSetup ) );
 
             bool readOnlySource = readonlySourceFields | ((mControl.ViewMode & eDataSetupViewMode.SourceReadOnly) != 0);
             bool readOnlyDestination = readonlyDestFields | ((mControl.ViewMode & eDataSetupViewMode.DestReadOnly) != 0);
@@ -411,9 +411,10 @@ namespace MAT.GuiLayer
                     }
                     finally
                     {
-                        if (Action == eCompareAction.CopyToRight || Action == eCompareAction.ReplaceRight)
+                        if ((Action == eCompareAction.CopyToRight || Action == eCompareAction.ReplaceRight) && WorkingDestItem != null && WorkingSourceItem != null)
                         {
-                            DestText = SourceText;
+                            WorkingDestItem.AssignFrom(WorkingSourceItem);
+                            mDestItemChanged = (DestItem != null) && !DestItem.Equals(WorkingDestItem);
                         }
 
                         mSourceItemChanged = (SourceItem != null) && !SourceItem.Equals(WorkingSourceItem);
@@ -506,6 +507,12 @@ namespace MAT.GuiLayer
                     }
                     finally
                     {
+                        if ((Action == eCompareAction.CopyToLeft || Action == eCompareAction.ReplaceLeft) && WorkingSourceItem != null && WorkingDestItem != null)
+                        {
+                            WorkingSourceItem.AssignFrom(WorkingDestItem);
+                            mSourceItemChanged = (SourceItem != null) && !SourceItem.Equals(WorkingSourceItem);
+                        }
+
                         mDestItemChanged = (DestItem != null) && !DestItem.Equals(WorkingDestItem);
                         UpdateRow();
                     }
