@@ -221,7 +221,7 @@ namespace MAT.GuiLayer
                 if (mDestDataSetup != value)
                 {
                     mDestDataSetup = value;
-                    if (mProject != null && mDestDataSetup.Firmware != null && mDestDataSetup.Firmware.DeviceClass != null)
+                    if (mProject == null && mDestDataSetup.Firmware != null && mDestDataSetup.Firmware.DeviceClass != null)
                     {
                         mProject = mDestDataSetup.Firmware.DeviceClass.Project;
                     }
@@ -234,12 +234,12 @@ namespace MAT.GuiLayer
         {
             get
             {
-                return colDestValue.ReadOnly;
+                return colSourceValue.ReadOnly;
             }
             set
             {
                 // ReadOnly is sometime overwritten to avoid A2L compatibility problems
-                colDestValue.ReadOnly = value;
+                colSourceValue.ReadOnly = value;
             }
         }
 
@@ -252,7 +252,7 @@ namespace MAT.GuiLayer
             set
             {
                 // ReadOnly is sometime overwritten to avoid A2L compatibility problems
-                colDestValue.ReadOnly = true;
+                colDestValue.ReadOnly = value;
             }
         }
 
@@ -668,8 +668,8 @@ namespace MAT.GuiLayer
                 if (mDestDataSetup != null && !string.IsNullOrEmpty(result.SourceName))
                 {
                     FullDataSetup source = mDestDataSetup.Firmware.DefaultDataSetup;
-                    IDataSetupItem existingItem = source.Find(srcItem.Name);
-                    if (existingItem == null || existingItem.A2LCharacteristic == null)
+                    IDataSetupItem existingItem = (source != null) ? source.Find(srcItem.Name) : null;
+                    if (source != null && (existingItem == null || existingItem.A2LCharacteristic == null))
                     {
                         result.SourceIsA2LIncompatible = true;
                     }
@@ -683,8 +683,9 @@ namespace MAT.GuiLayer
                 result.WorkingDestItem = workingDstItem;
                 result.DestIsA2LIncompatible = (dstItem.A2LCharacteristic == null);
                 
-                IDataSetupItem existingItem = mSourceDataSetup.Firmware.DefaultDataSetup.Find(dstItem.Name);
-                if (existingItem == null || existingItem.A2LCharacteristic == null)
+                FullDataSetup sourceDefault = mSourceDataSetup.Firmware.DefaultDataSetup;
+                IDataSetupItem existingItem = (sourceDefault != null) ? sourceDefault.Find(dstItem.Name) : null;
+                if (sourceDefault != null && (existingItem == null || existingItem.A2LCharacteristic == null))
                 {
                     result.DestIsA2LIncompatible = true;
                 }
@@ -713,6 +714,7 @@ namespace MAT.GuiLayer
             }
             mFullData.Clear();
             DataGrid.Rows.Clear();
+            mA2LCompatible = true;
 
             foreach (string name in channelNameList)
             {
