@@ -344,7 +344,11 @@ namespace MAT.GuiLayer
                     childNode = CreateRecordSetupFolderNode(childFolder);
 
                     //add node to tree
-                    tvwMeasurements.Nodes.Add(childNode);
+                    TreeNode parentNode = GetRecordingSetupFolderNode(childFolder.Parent as RecordingSetupFolder);
+                    if (parentNode == null)
+                        tvwMeasurements.Nodes.Add(childNode);
+                    else
+                        parentNode.Nodes.Add(childNode);
                     mRecordingSetupFoldersTreeNodes.Add(childFolder, childNode);
                     
                     //select the chidl folder
@@ -732,6 +736,7 @@ namespace MAT.GuiLayer
 
         private void UnregisterSetupFolderEvents(RecordingSetupFolder setupFolder)
         {
+            setupFolder.BeforeDelete -= new EventHandler<CancelEventArgs>(setupFolder_BeforeDelete);
             setupFolder.ItemListChanged -= new EventHandler<SmartListEventArgs>(RecordingSetupFolder_ItemListChanged);
             setupFolder.ItemPropertyChanged -= new EventHandler<ItemPropertyChangedEventArgs>(RecordingSetupFolder_ItemPropertyChanged);
             setupFolder.FolderListChanged -= new EventHandler<SmartListEventArgs>(RecordingSetupFolder_FolderListChanged);
@@ -791,9 +796,25 @@ namespace MAT.GuiLayer
         {
             // Mono keeps the selected node of the cleared tree
             tvwMeasurements.SelectedNode = null;
+            foreach (RecordingSetupFolder folder in mRecordingSetupFoldersTreeNodes.Keys)
+                UnregisterSetupFolderEvents(folder);
+
+            foreach (IRecordingSetup key in mRecordingSetupTreeNodes.Keys)
+            {
+                RecordingSetup recordSetup = key as RecordingSetup;
+                if (recordSetup == null) continue;
+                recordSetup.RecordingEntries.ListChanged -= new ListChangedEventHandler(RecordingEntries_ListChanged);
+                recordSetup.BeforeDelete -= new EventHandler<CancelEventArgs>(recordingSetup_BeforeDelete);
+                recordSetup.DoSelect -= new EventHandler(RecordingSetup_DoSelect);
+            }
+
+            mRecordingSetupFoldersTreeNodes.Clear();
+            mRecordingSetupTreeNodes.Clear();
+
             tvwMeasurements.Nodes.Clear();
 
-            BuildRecordingSetupTree(tvwMeasurements.Nodes, Project.RecordingSetupFolder);
+            if (Project != null)
+                BuildRecordingSetupTree(tvwMeasurements.Nodes, Project.RecordingSetupFolder);
         }
 
         private void StartMeasurement(eConnectionTarget connectionTarget)
