@@ -75,6 +75,8 @@ namespace MAT.Tests
                 Assert.Equal("{name} {configname}", setup.FileTemplate);
                 Assert.Equal(Path.Combine(folder, provider.DeviceInstance.Name + " " + setup.Text + ".bin"),
                     Find<Label>(Worksheet(setup), "lNamePreview").Text);
+                setup.RecordingEntries.RemoveAt(1);
+                Assert.Single(Find<DataGridView>(Worksheet(setup), "dgwMeasurementScalarLabels").Rows);
             });
         }
 

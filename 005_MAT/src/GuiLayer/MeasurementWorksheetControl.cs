@@ -214,6 +214,10 @@ namespace MAT.GuiLayer
 
 		private void ParseRecordingPattern()
 		{
+			if (this.Setup == null)
+			{
+				return;
+			}
 			edlFolder.Text = this.Setup.FileFolder;
 			this.cmbFileName.SelectedIndex = -1;
             this.cmbFileName.Text = this.Setup.FileTemplate;
@@ -236,14 +240,57 @@ namespace MAT.GuiLayer
 					AddGridRow(this.Setup.RecordingEntries[e.NewIndex]);
 					break;
 				case ListChangedType.ItemChanged:
-					this.dgwMeasurementScalarLabels.Rows[e.OldIndex].Cells[1].Value = this.Setup.RecordingEntries[e.OldIndex].Interval;
-					break;
-				case ListChangedType.ItemDeleted:
-					if (e.OldIndex > -1)
+					if (e.NewIndex > -1)
 					{
-						this.dgwMeasurementScalarLabels.Rows.RemoveAt(e.OldIndex);
+						DataGridViewRow changedRow = FindGridRow(this.Setup.RecordingEntries[e.NewIndex]);
+						if (changedRow != null)
+						{
+							changedRow.Cells[1].Value = this.Setup.RecordingEntries[e.NewIndex].Interval;
+						}
 					}
 					break;
+				case ListChangedType.ItemDeleted:
+					RemoveOrphanRows(this.dgwMeasurementScalarLabels);
+					RemoveOrphanRows(this.dgwMeasureArrayLabels);
+					break;
+			}
+		}
+
+		private DataGridViewRow FindGridRow(object entry)
+		{
+			foreach (DataGridView dgw in new DataGridView[] { this.dgwMeasurementScalarLabels, this.dgwMeasureArrayLabels })
+			{
+				foreach (DataGridViewRow row in dgw.Rows)
+				{
+					if (object.ReferenceEquals(row.Tag, entry))
+					{
+						return row;
+					}
+				}
+			}
+			return null;
+		}
+
+		private bool ContainsEntry(object entry)
+		{
+			foreach (MAT.Document.RecordingEntry item in this.Setup.RecordingEntries)
+			{
+				if (object.ReferenceEquals(item, entry))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		private void RemoveOrphanRows(DataGridView dgw)
+		{
+			for (int index = dgw.Rows.Count - 1; index >= 0; index--)
+			{
+				if (!ContainsEntry(dgw.Rows[index].Tag))
+				{
+					dgw.Rows.RemoveAt(index);
+				}
 			}
 		}
 
@@ -283,7 +330,10 @@ namespace MAT.GuiLayer
 				}
 				for (int index = 0; index < selectedRows.Count; index++)
 				{
-					dgw.Rows.RemoveAt(selectedRows[index].Index);
+					if (selectedRows[index].DataGridView == dgw)
+					{
+						dgw.Rows.RemoveAt(selectedRows[index].Index);
+					}
 				}
 			}
 		}
@@ -413,6 +463,10 @@ namespace MAT.GuiLayer
 
 		private void UpdateFileNamePreview()
 		{
+			if (this.Setup == null)
+			{
+				return;
+			}
             string templateFile = string.Format("file://{0}", System.IO.Path.Combine(edlFolder.Text, cmbFileName.Text));
             string resolvedName = string.Empty;
             if (MATPlugin.PlugIn.CurrentDataProvider != null)
@@ -428,7 +482,7 @@ namespace MAT.GuiLayer
 
         private void UpdateMeasurementSetupFilePattern()
         {
-            if (!mIsCreating)
+            if (!mIsCreating && this.Setup != null)
             {
                 this.Setup.FileFolder = edlFolder.Text;
                 this.Setup.FileTemplate = cmbFileName.Text;
@@ -438,10 +492,12 @@ namespace MAT.GuiLayer
 
 		private void btnSelectFolder_Click(object sender, EventArgs e)
 		{
-			FolderBrowserDialog fd = new FolderBrowserDialog();
-			if (fd.ShowDialog() == DialogResult.OK)
+			using (FolderBrowserDialog fd = new FolderBrowserDialog())
 			{
-				edlFolder.Text = fd.SelectedPath;
+				if (fd.ShowDialog() == DialogResult.OK)
+				{
+					edlFolder.Text = fd.SelectedPath;
+				}
 			}
 		}
 
@@ -451,6 +507,8 @@ namespace MAT.GuiLayer
 			{
 				string wildcard = lbWildcards.SelectedValue.ToString();
 				string currentFileNamePattern = cmbFileName.Text;
+				this.mFileNameSelectionStart = Math.Min(this.mFileNameSelectionStart, currentFileNamePattern.Length);
+				this.mFileNameSelectionLength = Math.Min(this.mFileNameSelectionLength, currentFileNamePattern.Length - this.mFileNameSelectionStart);
 				currentFileNamePattern = currentFileNamePattern.Remove(this.mFileNameSelectionStart, this.mFileNameSelectionLength);
 				currentFileNamePattern = currentFileNamePattern.Insert(this.mFileNameSelectionStart, wildcard);
 				this.cmbFileName.SelectedItem = null;
