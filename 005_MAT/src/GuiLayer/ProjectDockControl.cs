@@ -31,10 +31,16 @@ namespace MAT.GuiLayer
             set
             {
                 if (mProjects != null)
+                {
                     mProjects.ItemAdded -= new EventHandler<SmartListEventArgs>(Projects_ItemChanged);
+                    mProjects.ItemRemoved -= new EventHandler<SmartListEventArgs>(Projects_ItemChanged);
+                }
                 mProjects = value;
                 if (mProjects != null)
+                {
                     mProjects.ItemAdded += new EventHandler<SmartListEventArgs>(Projects_ItemChanged);
+                    mProjects.ItemRemoved += new EventHandler<SmartListEventArgs>(Projects_ItemChanged);
+                }
             }
         }
 
@@ -425,6 +431,8 @@ namespace MAT.GuiLayer
             Culture.ApplyCulture(this.cmnCompleteSetup, resources);
             Culture.ApplyCulture(this.cmnPartialDataSetup, resources);
             Culture.ApplyCulture(this.cmnFirmware, resources);
+            Culture.ApplyCulture(this.cmnDisplays, resources);
+            Culture.ApplyCulture(this.cmnDisplay, resources);
             CultureChanged(tvwOverview.Nodes);
         }
 
