@@ -243,6 +243,7 @@ namespace MAT.GuiLayer
     {
       if (disposing)
       {
+        this.OnProjectChange();
         if (components != null)
         {
           components.Dispose();
