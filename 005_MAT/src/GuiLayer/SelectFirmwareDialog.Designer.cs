@@ -71,6 +71,7 @@ namespace MAT.GuiLayer
             this.btnOK.TabIndex = 1;
             this.btnOK.Text = "&OK";
             this.btnOK.UseVisualStyleBackColor = true;
+            this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             // 
             // btnAbort
             // 
@@ -88,10 +89,13 @@ namespace MAT.GuiLayer
             this.btnAbort.TabIndex = 0;
             this.btnAbort.Text = "&Cancel";
             this.btnAbort.UseVisualStyleBackColor = true;
+            this.btnAbort.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             // 
             // SelectFirmwareDialog
             // 
             this.ClientSize = new System.Drawing.Size(292, 273);
+            this.Controls.Add(this.tvwProject);
+            this.Controls.Add(this.panBottom);
             this.Name = "SelectFirmwareDialog";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.panBottom.ResumeLayout(false);
