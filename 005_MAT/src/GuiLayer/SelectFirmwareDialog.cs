@@ -65,6 +65,7 @@ namespace MAT.GuiLayer
             }
 
             DeviceClassNode.Expand();
+            tvwProject.Nodes.Clear();
             tvwProject.Nodes.Add(DeviceClassNode);
 
             // For example, with an item height of 16 and three firmware nodes, ExtraHeight is 16 +
