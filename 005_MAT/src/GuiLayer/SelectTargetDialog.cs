@@ -30,13 +30,13 @@ namespace MAT.GuiLayer
       public const eSelectableTargets TargetsComparePartialSetup = eSelectableTargets.Firmware | eSelectableTargets.DefaultSetup | eSelectableTargets.CompleteSetup | eSelectableTargets.PartialSetup | eSelectableTargets.DeviceSetup | eSelectableTargets.PartialSetupReference;
 
     /// <summary>
-    /// The Project assignment in the initializer already runs the filtering pass. At that moment
-    /// SelectableTargets still holds its default and SenderSource is not yet set, so later settings
-    /// take effect only when ViewItem changes.
+    /// The Project assignment in the initializer already runs the filtering pass, after SenderSource
+    /// is set. At that moment SelectableTargets still holds its default, so a later mask takes
+    /// effect only when ViewItem changes.
     /// </summary>
     public static SelectTargetDialog Create(Project project, DocumentBase sender)
     {
-      return new SelectTargetDialog() { Project = project, SenderSource = sender };
+      return new SelectTargetDialog() { SenderSource = sender, Project = project };
     }
 
     private eSelectableTargets mSelectableTargets;
@@ -172,7 +172,7 @@ namespace MAT.GuiLayer
       {
         if (this.mListCompleteSetups != value)
         {
-          this.mListCompleteSetups = value = true;
+          this.mListCompleteSetups = value;
         }
       }
     }
