@@ -227,8 +227,8 @@ namespace MAT.GuiLayer
 			{
 				this.backgroundBrush.Dispose();
 			}
-			Point point = VSFormHelpers.GetGradPointLocation(base.Bounds, this.GradientFirstPoint);
-			Point point1 = VSFormHelpers.GetGradPointLocation(base.Bounds, this.GradientSecondPoint);
+			Point point = VSFormHelpers.GetGradPointLocation(base.ClientRectangle, this.GradientFirstPoint);
+			Point point1 = VSFormHelpers.GetGradPointLocation(base.ClientRectangle, this.GradientSecondPoint);
 			this.backgroundBrush = new LinearGradientBrush(point, point1, this.mGradientColor_1, this.mGradientColor_2);
 		}
 
@@ -250,15 +250,15 @@ namespace MAT.GuiLayer
 			}
 			if ((double)this.BorderRadius > 0)
 			{
-				e.Graphics.FillRectangle(System.Drawing.Brushes.Transparent, base.Bounds);
+				e.Graphics.FillRectangle(System.Drawing.Brushes.Transparent, base.ClientRectangle);
 			}
 			else
 			{
-				e.Graphics.FillRectangle(this.backgroundBrush, base.Bounds);
+				e.Graphics.FillRectangle(this.backgroundBrush, base.ClientRectangle);
 			}
 			if (this.BorderStyle == System.Windows.Forms.BorderStyle.FixedSingle)
 			{
-				e.Graphics.DrawRectangle(this.mBorderColorPen, base.Bounds);
+				e.Graphics.DrawRectangle(this.mBorderColorPen, base.ClientRectangle);
 			}
 			if ((double)this.BorderRadius > 0)
 			{
@@ -269,12 +269,13 @@ namespace MAT.GuiLayer
 				graphicsPath.AddArc((float)base.Padding.Left, (float)(base.Height - base.Padding.Vertical), this.mBorderRadius, this.mBorderRadius, 90, 90);
 				graphicsPath.CloseFigure();
 				e.Graphics.FillPath(this.backgroundBrush, graphicsPath);
+				graphicsPath.Dispose();
 			}
 			if (!string.IsNullOrEmpty(this.Text))
 			{
 				System.Drawing.SizeF size = e.Graphics.MeasureString(this.Text, base.Font);
 				System.Drawing.PointF pointF = VSFormHelpers.GetObjectLocation((System.Drawing.SizeF)base.Size, size, this.TextAllign);
-				e.Graphics.DrawString(this.Text, base.Font, new SolidBrush(this.ForeColor), pointF);
+				e.Graphics.DrawString(this.Text, base.Font, this.mForeColorBrush, pointF);
 			}
 		}
 
@@ -283,6 +284,16 @@ namespace MAT.GuiLayer
 			if ((disposing && this.components != null))
 			{
 				this.components.Dispose();
+			}
+			if (disposing)
+			{
+				if (this.backgroundBrush != null)
+				{
+					this.backgroundBrush.Dispose();
+				}
+				this.mBorderColorPen.Dispose();
+				this.mBorderColorHighLightPen.Dispose();
+				this.mForeColorBrush.Dispose();
 			}
 			base.Dispose(disposing);
 		}
