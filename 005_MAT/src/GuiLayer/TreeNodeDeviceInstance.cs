@@ -200,20 +200,25 @@ namespace MAT.GuiLayer
                 dlgCreatePartial.DestDataSetup = partialSetup.Clone() as PartialDataSetup;
                 if (dlgCreatePartial.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    if (new NameChangeDialog()
+                    using (NameChangeDialog dlgName = new NameChangeDialog()
                     {
                         NewName = partialSetup.Name
-                    }.ShowDialog() == DialogResult.OK)
+                    })
                     {
-                        result = true;
-                        partialSetup = dlgCreatePartial.DestDataSetup.Clone() as PartialDataSetup;
-                        mItem.Firmware.PartialSetups.Add(partialSetup);
+                        if (dlgName.ShowDialog() == DialogResult.OK)
+                        {
+                            result = true;
+                            partialSetup = dlgCreatePartial.DestDataSetup.Clone() as PartialDataSetup;
+                            partialSetup.Name = dlgName.NewName;
+                            mItem.Firmware.PartialSetups.Add(partialSetup);
+                        }
                     }
                 }
                 else
                 {
                     result = true;
                 }
+                dlgCreatePartial.Dispose();
                 #endregion
             }
             else
