@@ -59,6 +59,13 @@ namespace MAT.GuiLayer
         }
         private bool eventIsRegistered;
         #region Overrsides
+        protected override void RegisterEvents()
+        {
+            base.RegisterEvents();
+            mItem.BeforePaste += new EventHandler<PasteEventArgs>(mItem_BeforePaste);
+            eventIsRegistered = true;
+        }
+
         protected override void UnregisterEvents()
         {
             if (eventIsRegistered)
