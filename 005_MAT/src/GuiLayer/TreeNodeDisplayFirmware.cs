@@ -67,6 +67,7 @@ namespace MAT.GuiLayer
 
         protected override void CultureChanged()
         {
+            base.CultureChanged();
             if (mCategoryDisplays != null)
             {
                 mCategoryDisplays.Text = App.Properties.Resources.strDefault_DisplaysCaption;
