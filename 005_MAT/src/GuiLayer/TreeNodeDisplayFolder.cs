@@ -52,7 +52,7 @@ namespace MAT.GuiLayer
         /// <param name="clipboardData">clipboard</param>
         public override void OnDragOver(System.Windows.Forms.DragEventArgs e, ClipboardData clipboardData)
         {
-            if (e.Data.GetDataPresent(typeof(FullDataSetup)) || e.Data.GetDataPresent(typeof(TreeNodeFullDataSetupFolder)))
+            if (e.Data.GetDataPresent(typeof(Display)) || e.Data.GetDataPresent(typeof(TreeNodeDisplayFolder)))
             {
                 e.Effect = DragDropEffects.Copy;
                 return;
@@ -80,7 +80,7 @@ namespace MAT.GuiLayer
         /// <param name="clipboardData">clipboard</param>
         public override void DoDrop(IDataObject dataObject, ClipboardData clipboardData)
         {
-            if (dataObject.GetDataPresent(typeof(FullDataSetup)) || dataObject.GetDataPresent(typeof(TreeNodeFullDataSetupFolder)))
+            if (dataObject.GetDataPresent(typeof(Display)) || dataObject.GetDataPresent(typeof(TreeNodeDisplayFolder)))
             {
                 if (clipboardData.Count > 1)
                 {
