@@ -109,6 +109,7 @@ namespace MAT.GuiLayer
                     compareDialog.DestDataSetup = dataObject; 
                     
                     result = compareDialog.ShowDialog();
+                    compareDialog.Dispose();
                     tempSetup.Destroy();
                     tempSetup.Dispose();
                 }
@@ -119,17 +120,19 @@ namespace MAT.GuiLayer
             {
                 if (!massImport)
                 {
-                    NameChangeDialog dialog = new NameChangeDialog();
-                    dialog.NewName = dataObject.Name;
+                    using (NameChangeDialog dialog = new NameChangeDialog())
+                    {
+                        dialog.NewName = dataObject.Name;
 
-                    if (dialog.ShowDialog() == DialogResult.OK)
-                    {
-                        dataObject.Name = dialog.NewName;
-                    }
-                    else
-                    {
-                        e.Cancel = true;
-                        return;
+                        if (dialog.ShowDialog() == DialogResult.OK)
+                        {
+                            dataObject.Name = dialog.NewName;
+                        }
+                        else
+                        {
+                            e.Cancel = true;
+                            return;
+                        }
                     }
                 }
                 // No Cancel here!
