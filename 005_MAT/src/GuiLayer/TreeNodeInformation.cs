@@ -16,7 +16,7 @@ namespace MAT.GuiLayer
             mProperty = dataObject.GetType().GetProperty(propInfo.Name);
             if (mProperty  != null)
             {
-                Text = mProperty.GetValue(dataObject, null).ToString();
+                Text = System.Convert.ToString(mProperty.GetValue(dataObject, null));
                 mDataObject = dataObject;
             }
         }
@@ -25,7 +25,7 @@ namespace MAT.GuiLayer
             mProperty = dataObject.GetType().GetProperty(propName);
             if (mProperty != null)
             {
-                Text = mProperty.GetValue(dataObject, null).ToString();
+                Text = System.Convert.ToString(mProperty.GetValue(dataObject, null));
                 mDataObject = dataObject;
             }
         }
@@ -36,7 +36,7 @@ namespace MAT.GuiLayer
         {
             if (e.PropertyName == mProperty.Name)
             {
-                Text = mProperty.GetValue(mDataObject, null).ToString();
+                Text = System.Convert.ToString(mProperty.GetValue(mDataObject, null));
             }
             else
             {
