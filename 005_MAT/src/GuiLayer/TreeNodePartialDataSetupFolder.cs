@@ -29,7 +29,7 @@ namespace MAT.GuiLayer
         public override void OnDragOver(System.Windows.Forms.DragEventArgs e, Common.Framework.ClipboardData clipboardData)
         {
             if (e.Data.GetDataPresent(typeof(PartialDataSetup))
-                || e.Data.GetDataPresent(typeof(TreeNodeFullDataSetupFolder)))
+                || e.Data.GetDataPresent(typeof(TreeNodePartialDataSetupFolder)))
             {
                 e.Effect = DragDropEffects.Copy;
             }
