@@ -51,7 +51,10 @@ namespace MAT.GuiLayer
             if (mDeviceSetup != null)
             {
                 mDeviceSetup.ValueChanged -= new EventHandler<ValueChangedEventArgs>(mDeviceSetup_ValueChanged);
+                mDeviceSetup.Firmware.PropertyChanged -= new PropertyChangedEventHandler(Firmware_PropertyChanged);
             }
+            // a compare still posted would subscribe to the firmware again
+            mPartialCompareUpdatePosted = false;
             base.Dispose();
         }
 
@@ -119,7 +122,7 @@ namespace MAT.GuiLayer
         {
             if (!mPartialCompareUpdatePosted) return;
             mPartialCompareUpdatePosted = false;
-            if (mPartialCompareUpdating) return;
+            if (mPartialCompareUpdating || DeviceSetup == null) return;
             if (DeviceSetup.Firmware.A2LFileLoaded == false)
             {
                 DeviceSetup.Firmware.PropertyChanged += new PropertyChangedEventHandler(Firmware_PropertyChanged);
