@@ -128,6 +128,7 @@ namespace MAT.GuiLayer
       format.Alignment = StringAlignment.Near;
       using (SolidBrush solidBrush = new SolidBrush(this.ChannelNameColor))
         e.Graphics.DrawString(this.Unit, this.mUnitFont, solidBrush, (RectangleF) this.mUnitBounds, format);
+      format.Dispose();
     }
 
     protected override void OnCalcLayout()
@@ -142,7 +143,10 @@ namespace MAT.GuiLayer
           num = (float) this.Gauge.FontSize / 72f * graphics.DpiY;
         else
           num = Math.Max(1f, (float) (this.edlValue.Parent.ClientRectangle.Height * 37 / 40 - 2 * SystemInformation.Border3DSize.Height));
+        Font oldFont = this.edlValue.Font;
         this.edlValue.Font = new Font("Arial", num, GraphicsUnit.Pixel);
+        if (oldFont != this.edlValue.Parent.Font)
+          oldFont.Dispose();
         Font font1 = new Font("Arial", 100f, GraphicsUnit.Pixel);
         float val1;
         try
@@ -157,6 +161,8 @@ namespace MAT.GuiLayer
             font1.Dispose();
         }
         float em = Math.Max(1f, Math.Min(this.edlValue.Font.Size * 0.7f, val1));
+        if (this.mUnitFont != null)
+          this.mUnitFont.Dispose();
         this.mUnitFont = new Font("Arial", em, GraphicsUnit.Pixel);
         SizeF sizeF = graphics.MeasureString(this.Unit, this.mUnitFont);
         float num1 = (float) this.edlValue.Font.FontFamily.GetCellDescent(FontStyle.Regular) * this.edlValue.Font.Size / (float) this.edlValue.Font.FontFamily.GetEmHeight(FontStyle.Regular);
