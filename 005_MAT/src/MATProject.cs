@@ -91,6 +91,10 @@ namespace MAT
                             stream.Dispose();
                             stream = new MemoryStream(buffer);
                         }
+                        zipFile.Close();
+                        zipFile = null;
+                        fileStream.Dispose();
+                        fileStream = null;
                     }
                     catch (ZipException)
                     {
