@@ -19,34 +19,38 @@ namespace MAT
 
             using (FrameworkManager.CommandStack.CreateFrame(new UndoCommand(App.Properties.Resources.strUndoPartialSetupCreated)))
             {
-                CreatePartialSetupDialog createPartialSetupDialog = new CreatePartialSetupDialog();
-                createPartialSetupDialog.SourceDataSetup = dataSetup;
-
-                PartialDataSetup destDataSetup = new PartialDataSetup();
-                destDataSetup.Name = App.Properties.Resources.strDefault_PartialSetupName;
-                createPartialSetupDialog.DestDataSetup = destDataSetup;
-
-                if (createPartialSetupDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                using (CreatePartialSetupDialog createPartialSetupDialog = new CreatePartialSetupDialog())
                 {
-                    PartialDataSetup newSetup = createPartialSetupDialog.DestDataSetup as PartialDataSetup;
+                    createPartialSetupDialog.SourceDataSetup = dataSetup;
 
-                    NameChangeDialog ncd = new NameChangeDialog();
-                    ncd.NewName = createPartialSetupDialog.DestDataSetup.Name;
-                    if (ncd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    PartialDataSetup destDataSetup = new PartialDataSetup();
+                    destDataSetup.Name = App.Properties.Resources.strDefault_PartialSetupName;
+                    createPartialSetupDialog.DestDataSetup = destDataSetup;
+
+                    if (createPartialSetupDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
-                        return;
-                    }
+                        PartialDataSetup newSetup = createPartialSetupDialog.DestDataSetup as PartialDataSetup;
 
-                    newSetup.Name = ncd.NewName;
-
-                    if (dataSetup.Firmware != null)
-                    {
-                        dataSetup.Firmware.PartialSetups.Add(newSetup);
-
-                        if (dataSetup.Parent is DeviceInstance)
+                        using (NameChangeDialog ncd = new NameChangeDialog())
                         {
-                            DeviceInstance device = dataSetup.Parent as DeviceInstance;
-                            device.PartialSetups.Add(newSetup);
+                            ncd.NewName = createPartialSetupDialog.DestDataSetup.Name;
+                            if (ncd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                            {
+                                return;
+                            }
+
+                            newSetup.Name = ncd.NewName;
+                        }
+
+                        if (dataSetup.Firmware != null)
+                        {
+                            dataSetup.Firmware.PartialSetups.Add(newSetup);
+
+                            if (dataSetup.Parent is DeviceInstance)
+                            {
+                                DeviceInstance device = dataSetup.Parent as DeviceInstance;
+                                device.PartialSetups.Add(newSetup);
+                            }
                         }
                     }
                 }
@@ -62,6 +66,7 @@ namespace MAT
                 createPartialSetupDialog.SourceDataSetup = dataSetup.Firmware.DefaultDataSetup;
                 createPartialSetupDialog.DestDataSetup = dataSetup;
                 createPartialSetupDialog.ShowDialog();
+                createPartialSetupDialog.Dispose();
             }
         }
 
@@ -81,6 +86,7 @@ namespace MAT
             {
                 fullDataSetup.CopyDataFrom(newDataSetup);
             }
+            dataSetupCompareDialog.Dispose();
         }
 
         public static bool CompareTo(PartialDataSetup partialSetup, DataSetup compareSetup)
