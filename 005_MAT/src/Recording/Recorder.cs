@@ -538,12 +538,12 @@ namespace MAT.Recording
 
                     recBuffer.RecordingBlock.DarabFileBlock.SetData(recBuffer.RawBuffer);
 
-                    recBuffer.RecordingBlock.DarabFileBlock.Send();
+                    succeeded = recBuffer.RecordingBlock.DarabFileBlock.Send() && succeeded;
 
                     recBuffer.RecordingBlock.ReleaseRecordingBuffer(recBuffer);
 
                 }
-                while (mSemSaveQueue.WaitOne(0, false));  // Keine Wartezeit
+                while (succeeded && mSemSaveQueue.WaitOne(0, false));  // Keine Wartezeit
             }
 
             // Letzte Vollendete Timestamp zuordnen
