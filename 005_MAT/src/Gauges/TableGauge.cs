@@ -51,6 +51,7 @@ namespace MAT.Gauges
                     {
                         mColumnSizeMode = value;
                         UpdateCellWidths();
+                        OnPropertyChanged("ColumnSizeMode", mColumnSizeMode);
                         OnPropertyChanged("CellWidths", null);
                     }
                 }
