@@ -41,16 +41,22 @@ namespace MAT
         {
             if (mIsClosing)
                 return;
-            if ((!mIsClosed) && (this.Length > 0))
+            try
             {
-                mIsClosing = true;
-                mIsClosed = true;
-                mZipFile.BeginUpdate();
-                mZipFile.Add(this, mFileName);
-                mZipFile.CommitUpdate();
-                mIsClosing = false;
+                if ((!mIsClosed) && (this.Length > 0))
+                {
+                    mIsClosing = true;
+                    mIsClosed = true;
+                    mZipFile.BeginUpdate();
+                    mZipFile.Add(this, mFileName);
+                    mZipFile.CommitUpdate();
+                }
             }
-            base.Close();
+            finally
+            {
+                mIsClosing = false;
+                base.Close();
+            }
         }
 
 
