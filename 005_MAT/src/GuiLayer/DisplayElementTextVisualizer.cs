@@ -68,6 +68,7 @@ namespace MAT.GuiLayer
                 {
                     pe.Graphics.DrawString(Text, fnt, foreBrush, rect, formatString);
                 }
+                formatString.Dispose();
             }
         }
 

@@ -86,6 +86,7 @@ namespace MAT.GuiLayer
 
                     // If there is no valid label, highlight the area
                     SizeF textSize = pe.Graphics.MeasureString(sampleText, fnt, new SizeF(rect.Width, rect.Height), formatString);
+                    formatString.Dispose();
                     if (DisplayElement.Label == null && !String.IsNullOrEmpty(Text))
                     {
                         Point drawPoint = 
