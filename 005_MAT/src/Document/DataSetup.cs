@@ -664,7 +664,7 @@ namespace MAT.Document
         /// <returns>True if the item has changed, otherwise false.</returns>
         public override bool AssignFrom(byte[] data, int index)
         {
-            return InternalSetValue(Encoding.Default.GetString(data, index, this.A2LCharacteristic.Number));
+            return InternalSetValue(Encoding.Default.GetString(data, index, this.A2LCharacteristic.Number).TrimEnd('\0'));
         }
         #endregion
 
