@@ -1,6 +1,6 @@
 /*
  * Stand-in for BmsFileWriter.dll, the measurement file writer behind
- * 005_MAT/src/Recording/Darab/DarabFileWriter.cs and DarabFileBlock.cs. Mono finds it through a
+ * MAT/Recording/Darab/DarabFileWriter.cs and DarabFileBlock.cs. Mono finds it through a
  * dllmap (BmsFileWriter.dll -> libBmsFileWriterStub.so). The real file format is not known; this
  * one keeps the schema and every record sent, in the order sent, so that a test can read them back.
  *

@@ -1,7 +1,7 @@
 /*
  * Stand-in for ole32.dll (COM class registration) on Linux, where there is no COM.
  * Mono finds it through a dllmap (ole32.dll -> libole32stub.so). It serves the three calls of
- * 004_Common/src/COM/COMNative.cs: CoRegisterClassObject, CoResumeClassObjects, CoRevokeClassObject.
+ * Common/COM/COMNative.cs: CoRegisterClassObject, CoResumeClassObjects, CoRevokeClassObject.
  * It keeps a table of the registered class objects (class ID, context, flags, interface pointer,
  * suspended or active), holds one reference on each through IUnknown::AddRef and gives it back
  * through IUnknown::Release on revoke. A client in the same process gets an active class object
