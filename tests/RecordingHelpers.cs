@@ -41,7 +41,7 @@ namespace MAT.Tests
         /// Shows the labels as gauges do, until each has had its first value from the unit. A
         /// recording of labels that are measured already starts without changing the unit's DAQ
         /// lists: reports still under way when the lists change are read in the new layout, where
-        /// a label just added reads 0 (see the report of issue 7).
+        /// a label just added reads 0.
         /// </summary>
         public static void Show(MATDataProvider provider, params string[] labels)
         {
