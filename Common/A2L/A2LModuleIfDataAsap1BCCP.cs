@@ -23,17 +23,13 @@ namespace Common.A2L
     {
       // Parameters
       int mCCPVersion;
-      int mName;
+      int mBlobVersion;
       int mCRO;
       int mDTO;
       int mStationAddress;
       eA2LByteOrder mByteOrder;
       [A2LParameter(0)] public int CCPVersion { get { return mCCPVersion; } set { mCCPVersion = value; } }
-      /// <summary>
-      /// Parameter 1 is stored in the field mName but exposed as BlobVersion; both names refer to
-      /// the same value.
-      /// </summary>
-      [A2LParameter(1)] public int BlobVersion { get { return mName; } set { mName = value; } }
+      [A2LParameter(1)] public int BlobVersion { get { return mBlobVersion; } set { mBlobVersion = value; } }
       [A2LParameter(2)] public int CRO { get { return mCRO; } set { mCRO = value; } }
       [A2LParameter(3)] public int DTO { get { return mDTO; } set { mDTO = value; } }
       [A2LParameter(4)] public int StationAddress { get { return mStationAddress; } set { mStationAddress = value; } }

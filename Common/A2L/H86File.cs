@@ -59,7 +59,7 @@ namespace Common.A2L
       byte[] data = new byte[16];
       int address, extendedAddress = 0;
       bool fileEnds = false;
-      System.Globalization.NumberStyles one = System.Globalization.NumberStyles.HexNumber;
+      System.Globalization.NumberStyles hex = System.Globalization.NumberStyles.HexNumber;
       StreamReader streamReader = new StreamReader(fileStream);
 
       // With no memory layouts, the memory segments are converted into layouts and added to the
@@ -112,22 +112,22 @@ namespace Common.A2L
               byte checkSum = 0;
               // Record layout: ':' count(2) offset(4) type(2) data(count*2) checksum(2). For
               // example ":0200000400FF..." has count 2, offset 0 and type 4.
-              int numBytes = int.Parse(line.Substring(1, 2), one); //1*2 Byte ·hex+: = Data[nn] ­Anzahl
+              int numBytes = int.Parse(line.Substring(1, 2), hex); //1*2 Byte ·hex+: = Data[nn] ­Anzahl
               checkSum += (byte)numBytes;
 
-              int addressOffset = int.Parse(line.Substring(3, 4), one);
+              int addressOffset = int.Parse(line.Substring(3, 4), hex);
               address = extendedAddress + addressOffset; // 3+4*2 Byte  hex = Data[0+nn]...[1+nn]
               checkSum += (byte)(addressOffset >> 8);
               checkSum += (byte)addressOffset;
 
-              int recordType = int.Parse(line.Substring(7, 2), one); // 7+2*2  hex = Data[2+nn]
+              int recordType = int.Parse(line.Substring(7, 2), hex); // 7+2*2  hex = Data[2+nn]
               checkSum += (byte)recordType;
 
               // Data[3+nn]...[2+nn+nn] ist oben enthalten
               byte expectedChecksum = 0;
               // The checksum is read before the length check, so a short line fails here with an
               // exception from Substring and is reported as InvalidFormat by the catch below.
-              expectedChecksum = byte.Parse(line.Substring(9 + numBytes * 2, 2), one); // Data[3+nn+nn]...[4+nn+nn] enthalten
+              expectedChecksum = byte.Parse(line.Substring(9 + numBytes * 2, 2), hex); // Data[3+nn+nn]...[4+nn+nn] enthalten
 
               if (line.Length != 11 + numBytes * 2)
               {
@@ -140,7 +140,7 @@ namespace Common.A2L
                 Array.Resize(ref data, numBytes);
               for (int j = 0; j < numBytes; j++)
               {
-                data[j] = byte.Parse(line.Substring(9 + j * 2, 2), one);
+                data[j] = byte.Parse(line.Substring(9 + j * 2, 2), hex);
                 checkSum += data[j];
               }
 
@@ -260,7 +260,7 @@ namespace Common.A2L
               // Errors that are not H86FileException are wrapped as InvalidFormat, so callers only
               // ever see H86FileException.
               errorOccured = true;
-              LogEntry.Create(LogEntry.eLogKind.Error, 0, "H86-File", "H86-File couldn't be loaded. For detailed information see LogFiles folder");
+              LogEntry.Create(LogEntry.eLogKind.Error, LogEntry.ePriority.Normal, "H86-File", "H86-File couldn't be loaded. For detailed information see LogFiles folder");
               if (ex is H86FileException)
                 throw;
               throw new H86FileException(H86FileException.eErrorCode.InvalidFormat, ex);
@@ -279,7 +279,7 @@ namespace Common.A2L
           // The warning is raised only when unmapped ranges were logged and no error aborted the
           // load.
           if(errorCounted && !errorOccured)
-            LogEntry.Create(LogEntry.eLogKind.Warning, 0, "H86-File", "Loading the H86-File succeeded with warnings. For detailed information see LogFiles folder");          
+            LogEntry.Create(LogEntry.eLogKind.Warning, LogEntry.ePriority.Normal, "H86-File", "Loading the H86-File succeeded with warnings. For detailed information see LogFiles folder");          
         }
         return memoryBuffers.ToArray();
       }

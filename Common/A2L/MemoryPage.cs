@@ -111,7 +111,7 @@ namespace Common.A2L
                     bRet = WriteFloat(address, (float)rawValue);
                     break;
                 case eA2LDataType.FLOAT64_IEEE:
-                    bRet = WriteDouble(address, (double)rawValue);
+                    bRet = WriteDouble(address, rawValue);
                     break;
                 default:
                     bRet = false;

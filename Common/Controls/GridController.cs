@@ -258,13 +258,13 @@ namespace Common.Controls
         {
             this.RemoveGridControl(e.Control as IGridControl);
 
-            IGridItemControl grzCtrl = e.Control as IGridItemControl;
+            IGridItemControl grdCtrl = e.Control as IGridItemControl;
 
-            if (grzCtrl != null)
+            if (grdCtrl != null)
             {
-                if (grzCtrl.GridItem.Selected)
+                if (grdCtrl.GridItem.Selected)
                 {
-                    grzCtrl.GridItem.Selected = false;
+                    grdCtrl.GridItem.Selected = false;
                     UpdateSelectionFrame(null);
                 }
 
@@ -356,7 +356,7 @@ namespace Common.Controls
                         ItemSelected(this,
                             new GridEventArgs(
                                 true, // Clear selection
-                                false, // ShowTheFckingDialog flag is not set
+                                false, // Do not select
                                 null // no target for now
                             ));
                     }
@@ -414,14 +414,14 @@ namespace Common.Controls
                             ItemSelected(this,
                                 new GridEventArgs(
                                     false, // Do not clear selection
-                                    false, // Show dialog is not set
+                                    false, // Deselect the target
                                     grdZone // The target
                                 ));
                         foreach (IGridItemControl grdZone in newly)
                             ItemSelected(this,
                                 new GridEventArgs(
                                     false, // Do not clear selection
-                                    true, // Show dialog is set
+                                    true, // Select the target
                                     grdZone // The target
                                 ));
 
@@ -476,7 +476,7 @@ namespace Common.Controls
                             ItemSelected(this,
                                 new GridEventArgs(
                                     !kb.CtrlKeyDown, // Clear selection if the control key is not down
-                                    true, // ShowTheFckingDialog flag is set
+                                    true, // Select the target
                                     grdCtrl
                                 ));
                     }
@@ -516,7 +516,7 @@ namespace Common.Controls
                             ItemSelected(this,
                                 new GridEventArgs(
                                     false, // Selection is not cleared
-                                    false, // ShowTheFckingDialog flag is not set
+                                    false, // Do not select
                                     grdZone // The target
                                 ));
                     }

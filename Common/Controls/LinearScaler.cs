@@ -166,10 +166,8 @@ namespace Common.Controls
             #region inits
             if (mMarkerDivisionTable == null)
                 throw new Exception("METHOD=\"LinearScaler::CalculateMarkers()\" MESSAGE = \"MarkerDivisionTable is NULL, set a standard or fill userdefined list with items\"");
-            sRange logicalRange = LogicalRange;
             sRange physicalRange = PhysicalRange;
 
-            double logicalDist = logicalRange.Range;
             double physicalDist = physicalRange.Range;
             #endregion
 
@@ -214,13 +212,13 @@ namespace Common.Controls
             // Sub marks per step come from the step's logical length: above 40 gives 9, above 20
             // gives 4, otherwise none. In the example a step of 5 physical is 25 logical, so there
             // are 4 sub marks spaced 25/5 = 5 apart.
-            int markerDistances = 0;
+            int subMarkerCount = 0;
             if (logicalDistance > 40)
-                markerDistances = 9;
+                subMarkerCount = 9;
             else if (logicalDistance > 20)
-                markerDistances = 4;
+                subMarkerCount = 4;
             else
-                markerDistances = 0;
+                subMarkerCount = 0;
 
             #endregion
 
@@ -232,10 +230,10 @@ namespace Common.Controls
             double actualMax = PhysicalMax;
             int markerCount = (int)Math.Ceiling((actualMax - actualMin) / mCalculatedDistance);
 
-            double logicalSubMarkerDistance = logicalDistance / (double)(markerDistances + 1);
+            double logicalSubMarkerDistance = logicalDistance / (subMarkerCount + 1);
 
             List<IScaleMarker> markers = new List<IScaleMarker>();
-            markers.Capacity = Math.Max(0, markerCount + (markerCount - 1) * markerDistances);//for every main marker there is a submarker
+            markers.Capacity = Math.Max(0, markerCount + (markerCount - 1) * subMarkerCount);//for every main marker there is a submarker
 
             for (int actmark = 0; actmark < (markerCount + 1); actmark++)
             {
@@ -258,7 +256,7 @@ namespace Common.Controls
                 }
                 if (actmark < markerCount)
                 {
-                    for (int actsub = 0; actsub < markerDistances; actsub++)
+                    for (int actsub = 0; actsub < subMarkerCount; actsub++)
                     {
                         // Sub marks step in logical units from the main mark's logical value and
                         // are converted back to physical; the last main position gets none.
@@ -271,9 +269,9 @@ namespace Common.Controls
                             subMarker.mPhysicalValue = LogicalToPhysical(subMarker.mLogicalValue);
                             // With nine sub marks the fifth (actsub 4) lies halfway between main
                             // marks and becomes Temporary; all others are Tertiary.
-                            if (markerDistances == 9)
+                            if (subMarkerCount == 9)
                             {
-                                if (actsub == (markerDistances / 2))
+                                if (actsub == (subMarkerCount / 2))
                                     subMarker.MarkerType = ScaleMarkerTypeKind.Temporary;
                                 else
                                     subMarker.MarkerType = ScaleMarkerTypeKind.Tertiary;

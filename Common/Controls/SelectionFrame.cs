@@ -115,11 +115,11 @@ namespace Common.Controls
 					{
 						mSelectionFrameParent = mSelectionFrameParent.Parent;
 					}
-					mSelectionFrameParent.EnabledChanged += new EventHandler(Owner_VisibleChanged);
+					mSelectionFrameParent.EnabledChanged += new EventHandler(FrameParent_EnabledChanged);
 				}
 
 				// An empty rectangle hides the frame. A non-empty one is laid out and shown only
-				// while the parent is enabled; otherwise Owner_VisibleChanged shows it later.
+				// while the parent is enabled; otherwise FrameParent_EnabledChanged shows it later.
 				if (mSelectionBounds.IsEmpty)
 				{
 					this.Visible = false;
@@ -220,12 +220,12 @@ namespace Common.Controls
 		{
 			if (mSelectionFrameParent != null)
 			{
-				mSelectionFrameParent.EnabledChanged -= new EventHandler(Owner_VisibleChanged);
+				mSelectionFrameParent.EnabledChanged -= new EventHandler(FrameParent_EnabledChanged);
 			}
 			base.OnClosed(e);
 		}
 
-		private void Owner_VisibleChanged(object sender, EventArgs e)
+		private void FrameParent_EnabledChanged(object sender, EventArgs e)
 		{
 			// Setting SelectionBounds again reruns the layout and shows the frame at the stored
 			// rectangle.

@@ -152,8 +152,8 @@ namespace Common.Framework
 		/// <summary>
 		/// Perform an export on a specific object
 		/// </summary>
-		/// <param name="objectImport">The Object to export</param>
-		void Export(object objectImport);
+		/// <param name="exportObject">The Object to export</param>
+		void Export(object exportObject);
 
 		/// <summary>
 		/// This is a work around for controls that do not support this behaviour

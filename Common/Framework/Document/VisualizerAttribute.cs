@@ -50,10 +50,10 @@ namespace Common.Framework.Document
             }
             IDisposable newVisualizer = (IDisposable)conInfo.Invoke( new object[] { Item });
             VisualizerStore.Add(Item, newVisualizer);
-            IVisualizer intiable = newVisualizer as IVisualizer;
-            if(intiable != null)
+            IVisualizer visualizer = newVisualizer as IVisualizer;
+            if(visualizer != null)
             {
-                intiable.Create();
+                visualizer.Create();
                 return newVisualizer;
             }
             System.Windows.Forms.Control control = newVisualizer as System.Windows.Forms.Control;

@@ -22,23 +22,23 @@ namespace Common.Framework.ImportExport
         /// <param name="FileName"></param>
         public static System.IO.Stream OpenFile(object sender, object exportObject, string FileName)
         {
-            OpenFileStreamEvent FindXmlFileNameEvent = new OpenFileStreamEvent(exportObject, FileName);
+            OpenFileStreamEvent openFileEvent = new OpenFileStreamEvent(exportObject, FileName);
             if (OnOpenFile != null)
             {
-                OnOpenFile(sender, FindXmlFileNameEvent);
+                OnOpenFile(sender, openFileEvent);
             }
-            if (FindXmlFileNameEvent.Stream == null)
+            if (openFileEvent.Stream == null)
             {
                 if (exportObject != null)
                 {
-                    FindXmlFileNameEvent.Stream = new System.IO.FileStream(FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write);
+                    openFileEvent.Stream = new System.IO.FileStream(FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write);
                 }
                 else
                 {
-                    FindXmlFileNameEvent.Stream = new System.IO.FileStream(FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                    openFileEvent.Stream = new System.IO.FileStream(FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 }
             }
-            return FindXmlFileNameEvent.Stream;
+            return openFileEvent.Stream;
         }
         #endregion
 

@@ -24,7 +24,7 @@ namespace Common.Framework.Localisation
 
         public object GetObject(string resourceName)
         {
-            return mResourceManager.GetObject(resourceName.ToString());
+            return mResourceManager.GetObject(resourceName);
         }
 
         #endregion

@@ -49,32 +49,32 @@ namespace Common.Framework.Serialisation
         {
             object returnValue = null;
 
-            List<Type> mExtraTypes = new List<Type>();
+            List<Type> extraTypes = new List<Type>();
 
             try
             {
                 foreach (TypeHelper.Pair<XmlTypeAttribute> typePair in TypeHelper.ForEachType<XmlTypeAttribute>(false))
                 {
-                    mExtraTypes.Add(typePair.Type);
+                    extraTypes.Add(typePair.Type);
                 }
 
                 mCurrentReader = this;
                 mParents.Push(parent);
                 try
                 {
-                    XmlSerializer xmlSerializer = new XmlSerializer(type, mExtraTypes.ToArray());
+                    XmlSerializer xmlSerializer = new XmlSerializer(type, extraTypes.ToArray());
                     returnValue = xmlSerializer.Deserialize(this);
                 }
                 finally
                 {
                     mParents.Pop();
                     mCurrentReader = null;
-                    mExtraTypes.Clear();
+                    extraTypes.Clear();
                 }
             }
             finally
             {
-                mExtraTypes.Clear();
+                extraTypes.Clear();
                 this.Close();
             }
 
