@@ -116,7 +116,7 @@ namespace MAT.Data
             return bVerified;
         }
 
-        private void mWorkingPage_ValueChanged(object sender, ValueChangedEventArgs e)
+        private void mDataSetup_ValueChanged(object sender, ValueChangedEventArgs e)
         {
             MATCharacteristic ch = DataElements[e.Item.Name] as MATCharacteristic;
             if (ch != null)
@@ -146,7 +146,7 @@ namespace MAT.Data
             mDeviceInstance.DataProvider = null;
             mDeviceInstance.PropertyChanged -= mDeviceInstance_PropertyChanged;
             mDeviceInstance.DisposeVisualizer -= mDeviceInstance_DisposeVisualizer;
-            mDataSetup.ValueChanged -= mWorkingPage_ValueChanged;
+            mDataSetup.ValueChanged -= mDataSetup_ValueChanged;
             mFirmware.UserDefinedLabels.ItemAdded -= UserDefinedLabels_Changed;
             mFirmware.UserDefinedLabels.ItemRemoved -= UserDefinedLabels_Changed;
             // Notify listeners
@@ -169,7 +169,7 @@ namespace MAT.Data
             mDeviceInstance.PropertyChanged += new PropertyChangedEventHandler(mDeviceInstance_PropertyChanged);
             mDeviceInstance.DisposeVisualizer += new EventHandler(mDeviceInstance_DisposeVisualizer);
             // Listen for changes to dataelements
-            mDataSetup.ValueChanged += mWorkingPage_ValueChanged;
+            mDataSetup.ValueChanged += mDataSetup_ValueChanged;
             // Listen for changes to Userdefined Labels
             mFirmware.UserDefinedLabels.ItemAdded += UserDefinedLabels_Changed;
             mFirmware.UserDefinedLabels.ItemRemoved += UserDefinedLabels_Changed;
@@ -398,7 +398,7 @@ namespace MAT.Data
                 // If the EPK address of the module is the same as the EPK address of the selected target module.
                 if (fwModule.ModPar.AddrEPK == mA2LModule.ModPar.AddrEPK)
                 {
-                    // If there is no EPK address, then the module is an older version that didn't have an EPK. Issue #1758.
+                    // If there is no EPK address, then the module is an older version that didn't have an EPK.
                     // If the EPK value is the same as the target module.
                     if (fwModule.ModPar.AddrEPK == 0 || fwModule.ModPar.EPK == mA2LModule.ModPar.EPK)
                     {
@@ -412,7 +412,7 @@ namespace MAT.Data
                     }
                 }
             }
-            // Issue :3458. Even if Megamodule data is not present , it is good to read the Epk and validate that it is matching correctly.
+            // Even if Megamodule data is not present , it is good to read the Epk and validate that it is matching correctly.
             {
                 bool bNeedCharacteristics = true;
                 // ECU Identification strings and address
@@ -560,7 +560,7 @@ namespace MAT.Data
                     break;
                 case "DataSetup":
                     {
-                        mDataSetup.ValueChanged -= mWorkingPage_ValueChanged;
+                        mDataSetup.ValueChanged -= mDataSetup_ValueChanged;
                         mDataSetup = mDeviceInstance.DataSetup;
                         // Read new values
                         foreach (IDataElement element in mDataElements)
@@ -571,7 +571,7 @@ namespace MAT.Data
                                 characteristic.DataSetupChanged();
                             }
                         }
-                        mDataSetup.ValueChanged += mWorkingPage_ValueChanged;
+                        mDataSetup.ValueChanged += mDataSetup_ValueChanged;
                     }
                     break;
                 case "Firmware":
@@ -790,12 +790,12 @@ namespace MAT.Data
             get
             {
                 // Highest bit of eConnectionStatus indicates, wether mConnection is set
-                return mConnectionStatus | (mConnection != null ? (eConnectionStatus)0x80 : 0);
+                return mConnectionStatus | (mConnection != null ? eConnectionStatus.Available : 0);
             }
             set
             {
                 // Clear the unity bit
-                value &= (eConnectionStatus)(~0x80);
+                value &= ~eConnectionStatus.Available;
                 if (value == mConnectionStatus)
                 {
                     return;
@@ -1066,7 +1066,7 @@ namespace MAT.Data
                 mUpdatingFirmware = false;
                 // Back to offline
                 ConnectionStatus = eConnectionStatus.Offline;
-                // Connection needs to restart anyway after programming, see #3517
+                // Connection needs to restart anyway after programming
                 ConnectionStatus = eConnectionStatus.Connected;
                 ConnectionStatus = nPrevStatus;
             }

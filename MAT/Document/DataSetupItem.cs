@@ -136,7 +136,7 @@ namespace MAT.Document
             [System.Diagnostics.DebuggerStepperBoundary]
             set 
             {
-                // CAN-7829: Setzen des Wertes immer im GUI-Thread ausführen
+                // Setzen des Wertes immer im GUI-Thread ausführen
                 MATPlugin.CallSync(
                     new SendOrPostCallback((object o) =>
                     {

@@ -287,7 +287,7 @@ namespace MAT.Document
                 // again at the end.
                 mDataSetup.Document.CommandStack.Enabled = false;
 			}
-			eConnectionStatus currentStatus = mConnectionStatus;
+			eConnectionStatus previousStatus = mConnectionStatus;
 			// When no provider is attached, the status counts as Offline.
 			mConnectionStatus = mDataProvider != null ? mDataProvider.ConnectionStatus : eConnectionStatus.Offline;
 
@@ -302,10 +302,10 @@ namespace MAT.Document
 
             // Offline to Online raises both ConnectionStatus and Online. A change between two
             // non-Online states raises only ConnectionStatus.
-            if (mConnectionStatus != currentStatus)
+            if (mConnectionStatus != previousStatus)
             {
                 OnComPropertyChanged("ConnectionStatus");
-                if (mConnectionStatus == eConnectionStatus.Online || currentStatus == eConnectionStatus.Online)
+                if (mConnectionStatus == eConnectionStatus.Online || previousStatus == eConnectionStatus.Online)
                     OnComPropertyChanged("Online");
             }
 			if (mDataSetup.Document != null)

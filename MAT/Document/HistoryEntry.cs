@@ -24,24 +24,24 @@ namespace MAT.Document
       add
       {
         OnLoggingHandler oldHandler;
-        OnLoggingHandler curHandler = cn;
+        OnLoggingHandler curHandler = mOnLogging;
         do
         {
           oldHandler = curHandler;
           OnLoggingHandler newHandler = (OnLoggingHandler)Delegate.Combine(oldHandler, value);
-          curHandler = System.Threading.Interlocked.CompareExchange (ref cn, newHandler, oldHandler);
+          curHandler = System.Threading.Interlocked.CompareExchange (ref mOnLogging, newHandler, oldHandler);
         }
         while (! object.ReferenceEquals (oldHandler, curHandler));
       }
       remove
       {
         OnLoggingHandler oldHandler;
-        OnLoggingHandler curHandler = cn;
+        OnLoggingHandler curHandler = mOnLogging;
         do
         {
           oldHandler = curHandler;
           OnLoggingHandler newHandler = (OnLoggingHandler)Delegate.Remove(oldHandler, value);
-          curHandler = System.Threading.Interlocked.CompareExchange (ref cn, newHandler, oldHandler);
+          curHandler = System.Threading.Interlocked.CompareExchange (ref mOnLogging, newHandler, oldHandler);
         }
         while (! object.ReferenceEquals (oldHandler, curHandler));
       }
@@ -72,7 +72,7 @@ namespace MAT.Document
     #endregion //Private Fields
 
     #region Local Events
-    private static OnLoggingHandler cn = null;
+    private static OnLoggingHandler mOnLogging = null;
 
     #endregion //Local Events
 
@@ -352,12 +352,12 @@ namespace MAT.Document
     }
     protected virtual System.ComponentModel.CancelEventArgs RaiseOnLoggingEvent ()
     {
-      if (cn == null)
+      if (mOnLogging == null)
       {
         return null;
       }
 
-      OnLoggingHandler temp = cn;
+      OnLoggingHandler temp = mOnLogging;
       if (temp != null)
       {
         System.ComponentModel.CancelEventArgs e = new System.ComponentModel.CancelEventArgs ();
@@ -431,7 +431,7 @@ namespace MAT.Document
                 new SolidBrush(e.Item.ForeColor);
 
       Rectangle rcWalk = e.Bounds;
-      String wlk = "";
+      String cellText = "";
 
       foreach (ColumnHeader column in hvwMessages.Columns)
       {
@@ -447,16 +447,16 @@ namespace MAT.Document
             }
             break;
           case 1:
-            wlk = this.Time.ToShortTimeString();
+            cellText = this.Time.ToShortTimeString();
             break;
           case 2:
             rcWalk.Width = e.Bounds.Width - (rcWalk.X - e.Bounds.X);
-            wlk = this.Message;
+            cellText = this.Message;
             break;
           default:
             continue;
         }
-        e.Graphics.DrawString(wlk, e.Item.Font, br, rcWalk, strFormat);
+        e.Graphics.DrawString(cellText, e.Item.Font, br, rcWalk, strFormat);
         rcWalk.X = rcWalk.Right;
       }
       strFormat.Dispose();

@@ -56,8 +56,8 @@ namespace MAT.Document
         protected override void OnDelete()
         {
             base.OnDelete();
-            foreach (var testReportTemplate in Items.ToArray())
-                Items.Remove(testReportTemplate);
+            foreach (var recordingSetup in Items.ToArray())
+                Items.Remove(recordingSetup);
             if (Parent is RecordingSetupFolder && (Parent as RecordingSetupFolder).Folders.Contains(this))
             {
                 (Parent as RecordingSetupFolder).Folders.Remove(this);

@@ -98,7 +98,7 @@ namespace MAT.Document
                 new SolidBrush(e.Item.ForeColor);
 
       Rectangle rcWalk = e.Bounds;
-      String wlk = "";
+      String cellText = "";
 
       foreach (ColumnHeader column in hvwMessages.Columns)
       {
@@ -114,22 +114,22 @@ namespace MAT.Document
             }
             break;
           case 1:
-            wlk = this.Time.ToShortTimeString();
+            cellText = this.Time.ToShortTimeString();
             break;
           case 2:
-            wlk = this.Label;
+            cellText = this.Label;
             break;
           case 3:
-            wlk = this.NewValue.ToString();
+            cellText = this.NewValue.ToString();
             break;
           case 4:
-            wlk = this.OldValue.ToString();
+            cellText = this.OldValue.ToString();
             break;
           default:
-            wlk = "";
+            cellText = "";
             break;
         }
-        e.Graphics.DrawString(wlk, e.Item.Font, br, rcWalk, strFormat);
+        e.Graphics.DrawString(cellText, e.Item.Font, br, rcWalk, strFormat);
         rcWalk.X = rcWalk.Right;
       }
       strFormat.Dispose();

@@ -442,12 +442,12 @@ namespace MAT.Comm.USB
                 int numRead = 0;
                 WaitHandle[] events = new WaitHandle[] { mTerminate, mri };
 
-                int iRemaining = 1;
-                while (iRemaining != 0)
+                int eventIndex = 1;
+                while (eventIndex != 0)
                 {
-                    iRemaining = WaitHandle.WaitAny(events, 200, true);
+                    eventIndex = WaitHandle.WaitAny(events, 200, true);
 
-                    switch (iRemaining)
+                    switch (eventIndex)
                     {
                         case 1:
                             bool readFailed = false;
@@ -471,7 +471,7 @@ namespace MAT.Comm.USB
                                     int lastErr = Marshal.GetLastWin32Error();
                                     if (lastErr != ERROR_SUCCESS)
                                     {
-                                        iRemaining = 0;
+                                        eventIndex = 0;
                                         readFailed = true;
                                         break;
                                     }
@@ -481,7 +481,7 @@ namespace MAT.Comm.USB
 
                             if ((!readFailed) && (Marshal.GetLastWin32Error() != USBConnection.ERROR_IO_PENDING))
                             {
-                                iRemaining = 0;
+                                eventIndex = 0;
                             }
                             break;
                     }

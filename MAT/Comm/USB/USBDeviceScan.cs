@@ -66,18 +66,18 @@ namespace MAT.Comm.USB
                 }
             }
                        
-            foreach (MAT.Comm.USB.USBConnection conn3 in hidDevicesMissingKeys.Values)
+            foreach (MAT.Comm.USB.USBConnection missingConn in hidDevicesMissingKeys.Values)
             {
-                if (conn3.InUse)
+                if (missingConn.InUse)
                 {
-                    conn3.HidDeviceDisconnected();
+                    missingConn.HidDeviceDisconnected();
                 }
                 else
                 {
-                    Common.LogEntry.Create(Common.LogEntry.eLogKind.USB, 99, "USB", "  Removed: " + conn3.HidDevice.Manufacturer);
-                    mHidDevices.Remove(conn3.HidDevice.DevicePath);
-                    mDeviceConnections.Remove(conn3);
-                    conn3.Dispose();
+                    Common.LogEntry.Create(Common.LogEntry.eLogKind.USB, 99, "USB", "  Removed: " + missingConn.HidDevice.Manufacturer);
+                    mHidDevices.Remove(missingConn.HidDevice.DevicePath);
+                    mDeviceConnections.Remove(missingConn);
+                    missingConn.Dispose();
                 }
             }
         }
