@@ -85,7 +85,7 @@ namespace MAT
                 if (mCurrentDataProvider == dataProvider)
                 {
                     int index = Math.Min(e.Index, mDataProviders.Count - 1);
-                    CurrentDataProvider = (index >= 0) ? mDataProviders[index] as MAT.Document.DataProvider : null;
+                    CurrentDataProvider = (index >= 0) ? mDataProviders[index] : null;
                 }
 
                 OnDataProvidersChanged(e);
@@ -293,7 +293,7 @@ namespace MAT
                 {									
                     string filePath = Path.Combine(MATProject.FirmwareRepository, value);
 
-                    filePath += ".mata2l";
+                    filePath += FirmwareInformation.FileExtension;
 
                     mCurrentFirmwareInformation = FirmwareInformation.CreateInstance(filePath);
                 }
@@ -417,7 +417,7 @@ namespace MAT
             {
                 if (mDataProviders[i].IDataProvider == dataProviderInterface)
                 {
-                    return mDataProviders[i] as MAT.Document.DataProvider;
+                    return mDataProviders[i];
                 }
             }
 

@@ -307,9 +307,8 @@ abstract public class MATMeasurement : MATDataElement, IMeasurementElement
                   StringBuilder sb = new StringBuilder((mValues.Length * 9));
                   foreach (double v in mValues)
                   {
-                     double val = v;
                      sb.AppendFormat(System.Globalization.CultureInfo.InvariantCulture,
-                           "{0}{1}", sb.Length == 0 ? "" : ";", val);
+                           "{0}{1}", sb.Length == 0 ? "" : ";", v);
                   }
                   return sb.ToString();
                }

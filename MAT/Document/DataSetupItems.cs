@@ -227,8 +227,7 @@ namespace MAT.Document
             StringBuilder sb = new StringBuilder(mValues.Length * 9);
             foreach (var d in mValues)
             {
-                double d2 = (double)d;
-                sb.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, @"{0}{1}", sb.Length == 0 ? "" : ";", d2);
+                sb.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, @"{0}{1}", sb.Length == 0 ? "" : ";", d);
             }
             return sb.ToString();
         }

@@ -31,8 +31,7 @@ namespace MAT.Gauges
         #region Construction
         public static ImageGauge CreateGauge()
         {
-             ImageGauge gauge = new ImageGauge();
-             return gauge;
+             return new ImageGauge();
         }
 
         public ImageGauge()

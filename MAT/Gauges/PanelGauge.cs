@@ -55,7 +55,7 @@ namespace MAT.Gauges
 
 		[XmlIgnore]
 		SmartList<IDocumentItem> IGaugeContainer.SelectedItems
-		{ get { return (this.Worksheet as IGaugeContainer).SelectedItems; } }
+		{ get { return this.Worksheet.SelectedItems; } }
 
 		#region BackColor
 

@@ -59,15 +59,15 @@ namespace MAT.Data.DarabFileBin
          }
 
          //end position
-         minMax.Last = ((IValueGet)mChannel).Quantisation.ToPhysical(rawValue);
+         minMax.Last = mChannel.Quantisation.ToPhysical(rawValue);
          minMax.LastPosition = mGetPosition(lastIndex);
 
          //min value
-         minMax.Min = ((IValueGet)mChannel).Quantisation.ToPhysical(minRawValue);
+         minMax.Min = mChannel.Quantisation.ToPhysical(minRawValue);
          minMax.MinPosition = mGetPosition(minIndex);
 
          //max value
-         minMax.Max = ((IValueGet)mChannel).Quantisation.ToPhysical(maxRawValue);
+         minMax.Max = mChannel.Quantisation.ToPhysical(maxRawValue);
          minMax.MaxPosition = mGetPosition(maxIndex);
 
          OnIndexChanged();
