@@ -139,7 +139,7 @@ namespace MAT.GuiLayer
             
         }
 
-        private void btnChange_Click(object sender, System.EventArgs e)
+        private void btnApply_Click(object sender, System.EventArgs e)
         {
             if (dgwMain.ItemWasChanged)
             {
@@ -208,7 +208,7 @@ namespace MAT.GuiLayer
         #region Windows Form Designer generated code
 
         /// <summary>
-        /// The Apply button is wired to btnChange_Click here. The grid starts in CreateFromSource
+        /// The Apply button is wired to btnApply_Click here. The grid starts in CreateFromSource
         /// mode with null setups, which are supplied later through SourceDataSetup and
         /// DestDataSetup.
         /// </summary>
@@ -236,7 +236,7 @@ namespace MAT.GuiLayer
             resources.ApplyResources(this.btnApply, "btnApply");
             this.btnApply.Name = "btnApply";
             this.btnApply.UseVisualStyleBackColor = true;
-            this.btnApply.Click += new System.EventHandler(this.btnChange_Click);
+            this.btnApply.Click += new System.EventHandler(this.btnApply_Click);
             // 
             // btnOK
             // 

@@ -172,13 +172,13 @@ namespace MAT.GuiLayer
             set { mRoot = value; }
         }
 
-        #region private bool CheckCorrectUserSelection()
+        #region private bool HasCheckedClassWithoutFirmware()
 
         /// <summary>
         /// Returns true when a checked device class has no checked firmware, which blocks the OK
         /// action; returns false when every checked class has at least one checked firmware.
         /// </summary>
-        private bool CheckCorrectUserSelection()
+        private bool HasCheckedClassWithoutFirmware()
         {
             bool noSelectedNode = true;
 
@@ -501,7 +501,7 @@ namespace MAT.GuiLayer
 
         private void btnCreate_Click(object sender, EventArgs e)
         {
-            if (CheckCorrectUserSelection())
+            if (HasCheckedClassWithoutFirmware())
             {
                 MessageBox.Show("It can not be selected a device class without a firmware!", "Error", MessageBoxButtons.OK);
                 return;

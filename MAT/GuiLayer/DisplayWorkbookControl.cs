@@ -461,7 +461,7 @@ namespace MAT.GuiLayer
         /// running, the ItemCheck handlers of all instances return early, which stops the
         /// SetItemCheckState calls below from re-entering.
         /// </summary>
-        static bool s_In_ctlPages_ItemCheck = false;
+        static bool s_InCheckItem = false;
 
         /// <summary>
         /// Leaves at most one row checked besides e.Index. Every other checked row is unchecked and
@@ -473,10 +473,10 @@ namespace MAT.GuiLayer
         void CheckItem<T> (SmartList<T> container, CheckedListBox listBox, ItemCheckEventArgs e, bool forceCheck)
             where T : DisplayPageBase
         {
-            if (s_In_ctlPages_ItemCheck)
+            if (s_InCheckItem)
                 return;
 
-            s_In_ctlPages_ItemCheck = true;
+            s_InCheckItem = true;
 
             // Walks backwards so that unchecking a row does not shift the entries of the live
             // CheckedIndices collection still to be read.
@@ -503,7 +503,7 @@ namespace MAT.GuiLayer
                 displayPage.DisplayWorkbook = null;
             }
 
-            s_In_ctlPages_ItemCheck = false;
+            s_InCheckItem = false;
         }
 
         /// <summary>
@@ -619,7 +619,7 @@ namespace MAT.GuiLayer
 
         private void ctlPages_ItemCheck (object sender, ItemCheckEventArgs e)
         {
-            if( s_In_ctlPages_ItemCheck )
+            if( s_InCheckItem )
                 return;
 
             // When a message is checked at index k, that message is detached, the page change is
@@ -690,7 +690,7 @@ namespace MAT.GuiLayer
 
         private void ctlMessages_ItemCheck(object sender, ItemCheckEventArgs e)
         {
-            if (s_In_ctlPages_ItemCheck)
+            if (s_InCheckItem)
                 return;
 
             // forceCheck is false, so a message can be unchecked, leaving none active and

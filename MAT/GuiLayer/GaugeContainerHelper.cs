@@ -16,17 +16,17 @@ namespace MAT.GuiLayer
     public class GaugeContainerHelper
     {
         IGridControl mGridControl;
-        IGaugeContainer mPanelGauge;
+        IGaugeContainer mGaugeContainer;
 
         Control Control => mGridControl as Control;
 
         public GaugeContainerHelper(Common.Controls.IGridControl gridControl, IGaugeContainer gaugeContainer)
         {
-            this.mPanelGauge = gaugeContainer;
+            this.mGaugeContainer = gaugeContainer;
             this.mGridControl = gridControl;
 
             // so that the BackColor gets updated:
-            ((INotifyPropertyChanged)gaugeContainer).PropertyChanged += new PropertyChangedEventHandler(mPanelGauge_PropertyChanged);
+            ((INotifyPropertyChanged)gaugeContainer).PropertyChanged += new PropertyChangedEventHandler(GaugeContainer_PropertyChanged);
 
             PropertyValueHelper pvh = new PropertyValueHelper(Control, (IDocumentItem)gaugeContainer);
             pvh.IgnoreProperties = new string []{"BackColor", "GridColor", "GridSize","GridEnabled","GridVisible"};
@@ -42,7 +42,7 @@ namespace MAT.GuiLayer
 
         private void Control_Disposed(object sender, EventArgs e)
         {
-            ((INotifyPropertyChanged)mPanelGauge).PropertyChanged -= new PropertyChangedEventHandler(mPanelGauge_PropertyChanged);
+            ((INotifyPropertyChanged)mGaugeContainer).PropertyChanged -= new PropertyChangedEventHandler(GaugeContainer_PropertyChanged);
         }
 
         private void Control_Paint(object sender, PaintEventArgs e)
@@ -52,7 +52,7 @@ namespace MAT.GuiLayer
 
             if (mGridControl is ScrollableControl)
             {
-                this.mPanelGauge.ScrollPosition = sc.AutoScrollPosition;
+                this.mGaugeContainer.ScrollPosition = sc.AutoScrollPosition;
             }
         }
 
@@ -63,11 +63,11 @@ namespace MAT.GuiLayer
         /// </summary>
         private void Control_HandleCreated(object sender, EventArgs e)
         {
-            Control.BackColor = this.mPanelGauge.BackColor;
-            this.Grid.Color = this.mPanelGauge.GridColor;
-            this.Grid.Size = this.mPanelGauge.GridSize;
-            this.Grid.Enable = this.mPanelGauge.GridEnabled;
-            this.Grid.Visible = this.mPanelGauge.GridVisible;
+            Control.BackColor = this.mGaugeContainer.BackColor;
+            this.Grid.Color = this.mGaugeContainer.GridColor;
+            this.Grid.Size = this.mGaugeContainer.GridSize;
+            this.Grid.Enable = this.mGaugeContainer.GridEnabled;
+            this.Grid.Visible = this.mGaugeContainer.GridVisible;
         }
 
         public Grid Grid
@@ -78,24 +78,24 @@ namespace MAT.GuiLayer
             }
         }
 
-        private void mPanelGauge_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void GaugeContainer_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             switch (e.PropertyName)
             {
                 case "BackColor":
-                    Control.BackColor = this.mPanelGauge.BackColor;
+                    Control.BackColor = this.mGaugeContainer.BackColor;
                     break;
                 case "GridColor":
-                    this.Grid.Color = this.mPanelGauge.GridColor;
+                    this.Grid.Color = this.mGaugeContainer.GridColor;
                     break;
                 case "GridSize":
-                    this.Grid.Size = this.mPanelGauge.GridSize;
+                    this.Grid.Size = this.mGaugeContainer.GridSize;
                     break;
                 case "GridEnabled":
-                    this.Grid.Enable = this.mPanelGauge.GridEnabled;
+                    this.Grid.Enable = this.mGaugeContainer.GridEnabled;
                     break;
                 case "GridVisible":
-                    this.Grid.Visible = this.mPanelGauge.GridVisible;
+                    this.Grid.Visible = this.mGaugeContainer.GridVisible;
                     break;
             }
         }
@@ -104,7 +104,7 @@ namespace MAT.GuiLayer
         {
             e.Effect = DragDropEffects.None;
 
-            if (mPanelGauge.IsLocked)
+            if (mGaugeContainer.IsLocked)
                 return;
 
             IToolListItem item = e.Data.GetData(e.Data.GetFormats()[0]) as IToolListItem;
@@ -133,12 +133,12 @@ namespace MAT.GuiLayer
                     if (mi != null)
                     {
                         Point p = Control.PointToClient(new Point(e.X, e.Y));
-                        if (mPanelGauge is Gauge)
+                        if (mGaugeContainer is Gauge)
                         {
-                            p.X -= ((mPanelGauge as Gauge).Worksheet as IGaugeContainer).ScrollPosition.X;
-                            p.Y -= ((mPanelGauge as Gauge).Worksheet as IGaugeContainer).ScrollPosition.Y;
+                            p.X -= ((mGaugeContainer as Gauge).Worksheet as IGaugeContainer).ScrollPosition.X;
+                            p.Y -= ((mGaugeContainer as Gauge).Worksheet as IGaugeContainer).ScrollPosition.Y;
                         }
-                        IDocumentItem di = mi.Invoke(null, new object[] { mPanelGauge, item, p }) as IDocumentItem;
+                        IDocumentItem di = mi.Invoke(null, new object[] { mGaugeContainer, item, p }) as IDocumentItem;
                         Control visualizer = VisualizerStore.Get(di) as Control;
                         if (visualizer != null)
                             visualizer.Focus();
@@ -150,22 +150,22 @@ namespace MAT.GuiLayer
             IDataElement[] de = e.Data.GetData("IDataElement[]") as IDataElement[];
             if (de != null)
             {
-                using (CommandFrame cf = mPanelGauge.Document.CommandStack.CreateFrame(new UndoCommand(Resources.strUndoDropItems)))
+                using (CommandFrame cf = mGaugeContainer.Document.CommandStack.CreateFrame(new UndoCommand(Resources.strUndoDropItems)))
                 {
                     DataElementGauge vg=null;
                     Point p = new Point(e.X, e.Y);
                     p = Control.PointToClient(p);
-                    mPanelGauge.SelectedItems.Clear();
+                    mGaugeContainer.SelectedItems.Clear();
                     foreach (IDataElement d in de)
                     {
                         LabelKind dataType = d.LabelKind & LabelKind.TypeMask;
                         if (dataType == LabelKind.Array)
                         {
-                            vg = TableGaugeVisualizer.CreateInstance(mPanelGauge, null, p);
+                            vg = TableGaugeVisualizer.CreateInstance(mGaugeContainer, null, p);
                         }
                         else
                         {
-                            vg = ValueGaugeVisualizer.CreateInstance(mPanelGauge, null, p);
+                            vg = ValueGaugeVisualizer.CreateInstance(mGaugeContainer, null, p);
                         }
                         vg.Value = d;
                         vg.Selected = true;

@@ -101,7 +101,7 @@ namespace MAT.GuiLayer
             this.startStopLoggingBtn.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
             this.startStopLoggingBtn.Image = App.Properties.Resources.HistoryStart;
             this.startStopLoggingBtn.Name = "startStopLoggingBtn";
-            this.startStopLoggingBtn.Click += new System.EventHandler(this.startLoggingBtn_Click);
+            this.startStopLoggingBtn.Click += new System.EventHandler(this.startStopLoggingBtn_Click);
             // 
             // openLogBtn
             // 

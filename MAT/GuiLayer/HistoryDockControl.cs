@@ -199,7 +199,7 @@ namespace MAT.GuiLayer
 
         #endregion
 
-		private void startLoggingBtn_Click(object sender, EventArgs e)
+		private void startStopLoggingBtn_Click(object sender, EventArgs e)
 		{
 			HistoryEntry.IsLoggingEnabled = !HistoryEntry.IsLoggingEnabled;
 			startStopLoggingBtn.Checked = HistoryEntry.IsLoggingEnabled;

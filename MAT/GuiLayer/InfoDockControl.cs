@@ -250,7 +250,7 @@ namespace MAT.GuiLayer
           break;
       }
       
-      // fixes #MATI-65 I need to update button images
+      // repaint the tool strip so the new button image shows
       this.toolStrip1.Refresh(); 
       
     }

@@ -497,11 +497,11 @@ namespace MAT.GuiLayer
             }
             else
             {
-                MAT.Document.DeviceClass classes = Project.DeviceClasses.Find("Name", originSetup.DeviceClassName);
+                MAT.Document.DeviceClass deviceClass = Project.DeviceClasses.Find("Name", originSetup.DeviceClassName);
 
-                if (classes != null)
+                if (deviceClass != null)
                 {
-                    MAT.Document.Firmware firmware = classes.FirmwareList.Find("Name", originSetup.FirmwareName);
+                    MAT.Document.Firmware firmware = deviceClass.FirmwareList.Find("Name", originSetup.FirmwareName);
 
                     if (firmware != null)
                     {

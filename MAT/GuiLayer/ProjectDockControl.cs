@@ -290,14 +290,14 @@ namespace MAT.GuiLayer
         {
             if (e.Button == MouseButtons.Right && e.Node is TreeNodeBaseClass)
             {
-                // bug fix #19173 - force-select node under mouse cursor
+                // force-select node under mouse cursor
                 tvwOverview.SelectedNode = e.Node;
                 tvwProjects_AfterSelect(sender, null);
                 // display a local context menu at the location of the right mouse click
                 cmnContextMenu.Tag = e.Node;
                 cmnContextMenu.Show(this, e.Location);
 
-                // bug fix #19529 - force-select node under mouse cursor
+                // force-select node under mouse cursor again
                 tvwOverview.SelectedNode = e.Node;
             }
         }
@@ -336,7 +336,7 @@ namespace MAT.GuiLayer
             if (node == null)
             {
                 if (tvwOverview.Nodes.Count == 0)
-                {   // For R2, when no project is available, open the add device class dialog.
+                {   // When no project is available, open the add device class dialog.
                     tsmAddDeviceClassFromRepository_Click(sender, e);
                     e.Cancel = true;
                     return;
@@ -356,7 +356,7 @@ namespace MAT.GuiLayer
                 ToolStripManager.Merge(mMergedMenu, this.cmnContextMenu);
             }
 
-            // FIX #250, R3: enable/disable clipboard entries based on main menu command state
+            // enable/disable clipboard entries based on main menu command state
             ToolStripMenuItem mnuFile = (ToolStripMenuItem)MATPlugin.PlugIn.MainView.Form.MainMenuStrip.Items["mnuFile"];
             ToolStripMenuItem mnuEdit = (ToolStripMenuItem)MATPlugin.PlugIn.MainView.Form.MainMenuStrip.Items["mnuEdit"];
 
@@ -485,7 +485,6 @@ namespace MAT.GuiLayer
             }
         }
 
-        // bug fix #16513
         // add F2 key-down handler to begin editing of selected node
         private void tvwOverview_KeyDown(object sender, KeyEventArgs e)
         {
@@ -506,7 +505,6 @@ namespace MAT.GuiLayer
 
         }
 
-        // bug fix #16607
         // add Copy and Paste context menu handlers
         private void mnuCopy_Click(object sender, EventArgs e)
         {

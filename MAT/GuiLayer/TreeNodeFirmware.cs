@@ -115,7 +115,7 @@ namespace MAT.GuiLayer
                 mCategoryFullSetups.Text = App.Properties.Resources.strDefault_CompleteSetupCaption;
             }
 
-            if (((CollectionBase)mItem.FullSetups).Count > 0)
+            if (mItem.FullSetups.Count > 0)
             {
                 TreeNodeBaseClass.ClearNodes(mCategoryFullSetups.Nodes);
 
@@ -135,14 +135,14 @@ namespace MAT.GuiLayer
                 mCategoryPartSetups.Text = App.Properties.Resources.strDefault_PartialSetupCaption;
             }
 
-            if (((CollectionBase)mItem.PartialSetups).Count > 0)
+            if (mItem.PartialSetups.Count > 0)
             {
                 TreeNodeBaseClass.ClearNodes(mCategoryPartSetups.Nodes);
 
-                foreach (PartialDataSetup fullSetup in mItem.PartialSetups)
+                foreach (PartialDataSetup partialSetup in mItem.PartialSetups)
                 {
 
-                    mCategoryPartSetups.Nodes.Add(TreeNodePartialDataSetup.CreateObject(fullSetup));
+                    mCategoryPartSetups.Nodes.Add(TreeNodePartialDataSetup.CreateObject(partialSetup));
                 }
                 Nodes.Add(mCategoryPartSetups);
             }
