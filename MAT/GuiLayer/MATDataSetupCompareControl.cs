@@ -667,9 +667,9 @@ namespace MAT.GuiLayer
 
                 if (mDestDataSetup != null && !string.IsNullOrEmpty(result.SourceName))
                 {
-                    FullDataSetup source = mDestDataSetup.Firmware.DefaultDataSetup;
-                    IDataSetupItem existingItem = (source != null) ? source.Find(srcItem.Name) : null;
-                    if (source != null && (existingItem == null || existingItem.A2LCharacteristic == null))
+                    FullDataSetup destDefault = mDestDataSetup.Firmware.DefaultDataSetup;
+                    IDataSetupItem existingItem = (destDefault != null) ? destDefault.Find(srcItem.Name) : null;
+                    if (destDefault != null && (existingItem == null || existingItem.A2LCharacteristic == null))
                     {
                         result.SourceIsA2LIncompatible = true;
                     }
@@ -892,7 +892,6 @@ namespace MAT.GuiLayer
             {
                 return;
             }
-            int rowIndex = compareItem.DataGridRow.Index;
             compareItem.Action = action;
             mItemWasChanged = true;
         }

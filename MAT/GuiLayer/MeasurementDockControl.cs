@@ -507,10 +507,10 @@ namespace MAT.GuiLayer
         {
             string question = string.Empty;
 
-            MAT.Document.RecordingSetup workBook = e.AffectedObject as MAT.Document.RecordingSetup;
-            if (workBook != null)
+            MAT.Document.RecordingSetup recordingSetup = e.AffectedObject as MAT.Document.RecordingSetup;
+            if (recordingSetup != null)
             {
-                question = string.Format("Do you want to delete {0}?", workBook.Text);
+                question = string.Format("Do you want to delete {0}?", recordingSetup.Text);
 
                 DialogResult result = MessageBox.Show(question, "MAT", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
 
@@ -644,8 +644,8 @@ namespace MAT.GuiLayer
                             removeMeasurement = true;
                             if (recordingProvider.Recorder != null)
                             {
-                                RecordingSetupFolder message = tvwMeasurements.SelectedNode.Tag as RecordingSetupFolder;
-                                foreach (RecordingSetup setup in message.Items)
+                                RecordingSetupFolder folder = tvwMeasurements.SelectedNode.Tag as RecordingSetupFolder;
+                                foreach (RecordingSetup setup in folder.Items)
                                 {
                                     if (recordingProvider.Recorder.RecordingSetup == setup)
                                     {
@@ -719,11 +719,11 @@ namespace MAT.GuiLayer
         {
             string question = string.Empty;
 
-            RecordingSetupFolder workBook = e.AffectedObject as RecordingSetupFolder;
-            if (workBook != null)
+            RecordingSetupFolder folder = e.AffectedObject as RecordingSetupFolder;
+            if (folder != null)
             {
 
-                question = workBook.Items.Count > 0 || workBook.Folders.Count > 0 ? question = string.Format("{0} contains still elements! Do you realy want to delete this folder?", workBook.Text) : string.Format("Do you want to delete {0}?", workBook.Text);
+                question = folder.Items.Count > 0 || folder.Folders.Count > 0 ? string.Format("{0} contains still elements! Do you realy want to delete this folder?", folder.Text) : string.Format("Do you want to delete {0}?", folder.Text);
 
                 DialogResult result = MessageBox.Show(question, "MAT", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
 
