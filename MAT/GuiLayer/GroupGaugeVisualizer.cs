@@ -21,11 +21,11 @@ namespace MAT.GuiLayer
 
         public static object CreateInstance(object parent, IToolListItem item, Point location)
         {
-            GroupGauge tgv = new GroupGauge();
-            tgv.Text = "Gruppenbox";
-            tgv.Bounds = new Rectangle(location, new Size(100, 100));
-            WorksheetControl.AddGauge(parent, tgv);
-            return tgv;
+            GroupGauge groupGauge = new GroupGauge();
+            groupGauge.Text = "Gruppenbox";
+            groupGauge.Bounds = new Rectangle(location, new Size(100, 100));
+            WorksheetControl.AddGauge(parent, groupGauge);
+            return groupGauge;
         }
 
         public GroupGaugeVisualizer(GroupGauge groupGauge)

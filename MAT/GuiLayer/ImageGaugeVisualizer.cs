@@ -55,9 +55,9 @@ namespace MAT.GuiLayer
 			this.SetStyle(ControlStyles.ResizeRedraw, true);
 		}
 
-		public ImageGaugeVisualizer(ImageGauge infoGauge)
+		public ImageGaugeVisualizer(ImageGauge imageGauge)
 		{
-			mGauge = infoGauge;
+			mGauge = imageGauge;
 
 			//watch properties from ImageGauge
 			mGauge.PropertyChanged += new PropertyChangedEventHandler(mGauge_PropertyChanged);
@@ -118,8 +118,8 @@ namespace MAT.GuiLayer
 				if (FirmwareInformation != null)
 				{
 					string FileName = System.IO.Path.GetFileName(this.mGauge.ImageFileName);
-					Stream Image = FirmwareInformation.OpenStream("Images/" + FileName);
-					if (Image == null)
+					Stream imageStream = FirmwareInformation.OpenStream("Images/" + FileName);
+					if (imageStream == null)
 					{
 						// if we can't find it in the zip, then look for the standard locations
 						if (System.IO.File.Exists(fullFileName))
@@ -130,17 +130,17 @@ namespace MAT.GuiLayer
 							FileStream fs = new System.IO.FileStream(fullFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Write);
 							FirmwareInformation.AddStream("Images/" + FileName, fs);
 
-							Image = new FileStream(fullFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Write);
+							imageStream = new FileStream(fullFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Write);
 						}
 					}
 
-					if (Image != null)
+					if (imageStream != null)
 					{
 						// Assigning through the Image property disposes the previous pictures and
 						// keeps a clone as the original.
-						this.Image = global::System.Drawing.Image.FromStream(Image);
-						Image.Close();
-						Image.Dispose();
+						this.Image = System.Drawing.Image.FromStream(imageStream);
+						imageStream.Close();
+						imageStream.Dispose();
 					}
 				}
 			}

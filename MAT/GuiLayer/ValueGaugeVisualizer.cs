@@ -50,8 +50,8 @@ namespace MAT.GuiLayer
 
     protected override void OnDataElementChanged()
     {
-      IValueSet mValue = this.mGauge.Value as IValueSet;
-      this.edlValue.ReadOnly = mValue == null || mValue.ReadOnlyUI;
+      IValueSet valueSet = this.mGauge.Value as IValueSet;
+      this.edlValue.ReadOnly = valueSet == null || valueSet.ReadOnlyUI;
       if (this.mGauge.Value is IValueGetAscii)
       {
         this.edlValue.TextAlign = HorizontalAlignment.Left;
@@ -68,9 +68,9 @@ namespace MAT.GuiLayer
 
     protected override void OnValueUpdate(ValueChangedEventArgs e)
     {
-      IValueGetScalar mValue = this.mGauge.Value as IValueGetScalar;
-      if (mValue != null)
-        this.edlValue.Text = mValue.GetText(this.mGauge.Formatter);
+      IValueGetScalar scalarValue = this.mGauge.Value as IValueGetScalar;
+      if (scalarValue != null)
+        this.edlValue.Text = scalarValue.GetText(this.mGauge.Formatter);
       else if (this.mGauge.Value != null)
         this.edlValue.Text = this.mGauge.Value.Text;
       else
@@ -138,36 +138,36 @@ namespace MAT.GuiLayer
       base.OnCalcLayout();
       using (Graphics graphics = this.CreateGraphics())
       {
-        float num;
+        float valueFontSize;
         if (this.Gauge.Multiline)
-          num = (float) this.Gauge.FontSize / 72f * graphics.DpiY;
+          valueFontSize = (float) this.Gauge.FontSize / 72f * graphics.DpiY;
         else
-          num = Math.Max(1f, (float) (this.edlValue.Parent.ClientRectangle.Height * 37 / 40 - 2 * SystemInformation.Border3DSize.Height));
+          valueFontSize = Math.Max(1f, (float) (this.edlValue.Parent.ClientRectangle.Height * 37 / 40 - 2 * SystemInformation.Border3DSize.Height));
         Font oldFont = this.edlValue.Font;
-        this.edlValue.Font = new Font("Arial", num, GraphicsUnit.Pixel);
+        this.edlValue.Font = new Font("Arial", valueFontSize, GraphicsUnit.Pixel);
         if (oldFont != this.edlValue.Parent.Font)
           oldFont.Dispose();
-        Font font1 = new Font("Arial", 100f, GraphicsUnit.Pixel);
-        float val1;
+        Font measureFont = new Font("Arial", 100f, GraphicsUnit.Pixel);
+        float unitFitSize;
         try
         {
-          int val2 = this.spcValueUnit.Panel2.Width - 4;
-          float width = graphics.MeasureString(this.Unit, font1).Width;
-          val1 = val2 < 0 || width == 0f ? 1f : (float) (val2 * 100) / width;
+          int unitAreaWidth = this.spcValueUnit.Panel2.Width - 4;
+          float width = graphics.MeasureString(this.Unit, measureFont).Width;
+          unitFitSize = unitAreaWidth < 0 || width == 0f ? 1f : (float) (unitAreaWidth * 100) / width;
         }
         finally
         {
-          if (font1 != null)
-            font1.Dispose();
+          if (measureFont != null)
+            measureFont.Dispose();
         }
-        float em = Math.Max(1f, Math.Min(this.edlValue.Font.Size * 0.7f, val1));
+        float em = Math.Max(1f, Math.Min(this.edlValue.Font.Size * 0.7f, unitFitSize));
         if (this.mUnitFont != null)
           this.mUnitFont.Dispose();
         this.mUnitFont = new Font("Arial", em, GraphicsUnit.Pixel);
         SizeF sizeF = graphics.MeasureString(this.Unit, this.mUnitFont);
-        float num1 = (float) this.edlValue.Font.FontFamily.GetCellDescent(FontStyle.Regular) * this.edlValue.Font.Size / (float) this.edlValue.Font.FontFamily.GetEmHeight(FontStyle.Regular);
-        float num2 = (float) this.mUnitFont.FontFamily.GetCellDescent(FontStyle.Regular) * this.mUnitFont.Size / (float) this.mUnitFont.FontFamily.GetEmHeight(FontStyle.Regular);
-        this.mUnitBounds = new Rectangle(0, (int) (this.spcValueUnit.Panel2.Bounds.Height - sizeF.Height - (num1 - num2) - SystemInformation.Border3DSize.Height), this.spcValueUnit.Panel2.Bounds.Width, this.spcValueUnit.Panel2.Bounds.Height);
+        float valueDescent = (float) this.edlValue.Font.FontFamily.GetCellDescent(FontStyle.Regular) * this.edlValue.Font.Size / (float) this.edlValue.Font.FontFamily.GetEmHeight(FontStyle.Regular);
+        float unitDescent = (float) this.mUnitFont.FontFamily.GetCellDescent(FontStyle.Regular) * this.mUnitFont.Size / (float) this.mUnitFont.FontFamily.GetEmHeight(FontStyle.Regular);
+        this.mUnitBounds = new Rectangle(0, (int) (this.spcValueUnit.Panel2.Bounds.Height - sizeF.Height - (valueDescent - unitDescent) - SystemInformation.Border3DSize.Height), this.spcValueUnit.Panel2.Bounds.Width, this.spcValueUnit.Panel2.Bounds.Height);
       }
     }
 
@@ -185,13 +185,13 @@ namespace MAT.GuiLayer
 
     private void edlValue_KeyDown(object sender, KeyEventArgs e)
     {
-      bool flag = this.edlValue.BackColor == Color.LightGreen;
-      if (flag)
+      bool editPending = this.edlValue.BackColor == Color.LightGreen;
+      if (editPending)
       {
         switch (e.KeyCode)
         {
           case Keys.Return:
-            if (flag)
+            if (editPending)
             {
               try
               {
@@ -202,20 +202,20 @@ namespace MAT.GuiLayer
                 MessageBox.Show(ex.Message, Resources.msgInputErrorCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
               }
               this.edlValue.Text = (this.mGauge.Value as IValueGetSetScalar).GetText(this.mGauge.Formatter);
-              flag = false;
+              editPending = false;
             }
             break;
           case Keys.Escape:
-            if (flag)
+            if (editPending)
             {
               this.mValueUpdating = true;
               this.edlValue.Text = (this.mGauge.Value as IValueGetSetScalar).GetText(this.mGauge.Formatter);
               this.mValueUpdating = false;
-              flag = false;
+              editPending = false;
             }
             break;
         }
-        if (flag)
+        if (editPending)
           return;
         this.edlValue.BackColor = SystemColors.Window;
       }
