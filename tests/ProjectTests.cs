@@ -360,6 +360,20 @@ namespace MAT.Tests
             Ui.Run(() => Ui.Window.Document.CommandStack.Undo(0));
             Assert.Equal(1, Ui.Run(() => fw2.FullSetups.Count));
         }
+        [Fact]
+        public void PartialSetupDroppedOnADeviceOfAnotherFirmwareTakesTheNameTyped()
+        {
+            DeviceClass deviceClass = NewProject("FW1", "FW2");
+            Firmware fw1 = Firmware(deviceClass, "FW1"), fw2 = Firmware(deviceClass, "FW2");
+            FullDataSetup tuned = Tuned(fw1);
+            Ui.Answer = Take("Speed", "MaxSpeed");
+            Ui.Run(() => Menu(Node<TreeNodeFullDataSetup>(tuned), "tsmCreatePartialSetup"));
+            PartialDataSetup speed = Ui.Run(() => fw1.PartialSetups.Find(p => p.Name == "Speed"));
+            DeviceInstance device = Ui.Run(() => fw2.CreateDeviceInstance("Dev", fw2.DefaultDataSetup));
+            Ui.Answer = form => Name(form, "Speed for FW2") || (form is CreatePartialSetupDialog && Ok(form));
+            Ui.Run(() => Drag(Node<TreeNodePartialDataSetup>(speed), Node<TreeNodeDeviceInstance>(device)));
+            Assert.Equal(new[] { "Speed for FW2" }, Ui.Run(() => device.PartialSetups.Select(p => p.Name).ToArray()));
+        }
         /// <summary>
         /// Answers the partial setup dialog: the labels named go to the partial setup, on OK
         /// </summary>
