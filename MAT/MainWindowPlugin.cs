@@ -912,8 +912,8 @@ namespace MAT
         /// </summary>
         void CurrentDataProvider_Changed(object sender, EventArgs e)
         {
-            MATDataProvider mATDataProvider = CurrentDataProvider == null ? null : CurrentDataProvider.IDataProvider as MATDataProvider;
-            CurrentDeviceInstance = mATDataProvider == null ? null : mATDataProvider.DeviceInstance;
+            MATDataProvider matDataProvider = CurrentDataProvider == null ? null : CurrentDataProvider.IDataProvider as MATDataProvider;
+            CurrentDeviceInstance = matDataProvider == null ? null : matDataProvider.DeviceInstance;
 
             if (CurrentDataProviderChanged != null)
                 CurrentDataProviderChanged(this, System.EventArgs.Empty);
@@ -1049,13 +1049,12 @@ namespace MAT
 
             if (firmwareInformation != null)
             {
-                FirmwareInformation globalFirmwareInfo = firmwareInformation;
                 // Matches only .matws files directly inside the "Worksheets" folder; files in its
                 // subfolders are skipped by [^/]+.
-                string[] sourceFilePaths = globalFirmwareInfo.GetFiles("^Worksheets/[^/]+\\.matws$");
+                string[] sourceFilePaths = firmwareInformation.GetFiles("^Worksheets/[^/]+\\.matws$");
                 foreach (string sourceFilePath in sourceFilePaths)
                 {
-                    Stream stream = globalFirmwareInfo.OpenStream(sourceFilePath);
+                    Stream stream = firmwareInformation.OpenStream(sourceFilePath);
                     IWorksheet wSheet = Common.Framework.ImportExport.Importer.FromStream(this, stream) as IWorksheet;
                     if (wSheet != null)
                     {
@@ -1074,7 +1073,7 @@ namespace MAT
             // Check if connected
             if (CurrentDomain.CurrentDataProvider != null && CurrentDomain.CurrentDataProvider.IDataProvider != null)
             {
-                bool selectedWorkbook = false;
+                bool removedSheetWasSelected = false;
                 foreach (IWorksheet sheet in worksheets)
                     if (sheet.IsDefault || (bCustomWorksheetAdded && sheet is Worksheet && (sheet as Worksheet).Gauges.Count == 0))
                     {
@@ -1085,12 +1084,12 @@ namespace MAT
                             workbook.Worksheets.Add(ws);
                         }
                         if (sheet.Selected)
-                            selectedWorkbook = true;
+                            removedSheetWasSelected = true;
                         workbook.Worksheets.Remove(sheet);
                     }
 
                 // If a removed sheet was selected, the first remaining sheet takes the selection.
-                if (selectedWorkbook)
+                if (removedSheetWasSelected)
                     workbook.Worksheets[0].Select();
             }
         }

@@ -293,8 +293,8 @@ namespace MAT.Controller
           if (somethingReallyNew)
           {
             LogEntry.Create(LogEntry.eLogKind.Event, LogEntry.ePriority.Normal, match.Name, Resources.msgControlUnitAttached);
-            LogEntry.Create(LogEntry.eLogKind.Info, LogEntry.ePriority.Debug, match.Name, string.Format("  {1} Firmware: {0}", match.FirmwareIdent, '\x2022'));
-            LogEntry.Create(LogEntry.eLogKind.Info, LogEntry.ePriority.Debug, match.Name, string.Format("  {1} Serial: {0}", string.IsNullOrEmpty(match.SerialNo) ? "n/a" : match.SerialNo, '\x2022'));
+            LogEntry.Create(LogEntry.eLogKind.Info, LogEntry.ePriority.Debug, match.Name, string.Format("  {1} Firmware: {0}", match.FirmwareIdent, HistoryEntry.CenterDot));
+            LogEntry.Create(LogEntry.eLogKind.Info, LogEntry.ePriority.Debug, match.Name, string.Format("  {1} Serial: {0}", string.IsNullOrEmpty(match.SerialNo) ? "n/a" : match.SerialNo, HistoryEntry.CenterDot));
           }
         }
         PlugIn.DocumentSection.Document.CommandStack.Enabled = true;
@@ -318,7 +318,7 @@ namespace MAT.Controller
             LogEntry.Create(LogEntry.eLogKind.Info, LogEntry.ePriority.Debug, connection.Name, Resources.strDeviceNotIdentified2);
             foreach (string comment in deviceDesc)
             {
-              LogEntry.Create(LogEntry.eLogKind.Info, LogEntry.ePriority.Debug, connection.Name, string.Format("  {0} {1}", '\x2022', comment));
+              LogEntry.Create(LogEntry.eLogKind.Info, LogEntry.ePriority.Debug, connection.Name, string.Format("  {0} {1}", HistoryEntry.CenterDot, comment));
             }
           }
         }

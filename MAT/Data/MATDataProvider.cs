@@ -280,7 +280,7 @@ namespace MAT.Data
                     }
                 }
             }
-            foreach (A2LMemoryLayout memLayout in (ICollection) mA2LModule.ModPar.MemoryLayouts)
+            foreach (A2LMemoryLayout memLayout in mA2LModule.ModPar.MemoryLayouts)
             {
                 if (memLayout.IsValidAddress(address, size))
                 {

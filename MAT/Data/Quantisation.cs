@@ -236,7 +236,7 @@ namespace MAT.Data
 
     public override double ToPhysical(double Logical)
     {
-      return (double) ( revOffset + Logical * revGain );
+      return revOffset + Logical * revGain;
     }
 
     public override double ToRaw(double Physical)
@@ -282,7 +282,7 @@ namespace MAT.Data
     }
     public override double ToPhysical(double Logical)
     {
-      return (double) (revOffset + Logical );
+      return revOffset + Logical;
     }
 
     public override double ToRaw(double Physical)

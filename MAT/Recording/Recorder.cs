@@ -647,7 +647,7 @@ namespace MAT.Recording
 
     internal class RecordingBlock : IValueChangedListener
     {
-        internal readonly Recorder MeasurementManager;
+        internal readonly Recorder Recorder;
         internal readonly string Name;
         internal readonly eRecordingLabelType MeasurementLabelType;
 
@@ -670,9 +670,9 @@ namespace MAT.Recording
 
         // Für Characteristics muss der Wert einmalig bekannt sein bevor eine Messung möglich ist !!
 
-        internal RecordingBlock(Recorder measurementManager, string name, int interval, eRecordingLabelType labelType)
+        internal RecordingBlock(Recorder recorder, string name, int interval, eRecordingLabelType labelType)
         {
-            MeasurementManager = measurementManager;
+            Recorder = recorder;
             Interval = interval;
             Name = name;
             MeasurementLabelType = labelType;
