@@ -1681,7 +1681,7 @@ namespace App
 
                     // Without a target, args stays null; either that or a cancelled paste yields
                     // an error entry and a null result.
-                    if (((object)args == null) || args.Cancel)
+                    if ((args == null) || args.Cancel)
                     {
                         le.LogKind = LogEntry.eLogKind.Error;
                         le.Description = String.Format(Properties.Resources.strErrorImport, Path.GetFileName(ofd.FileName), selectedObject);
@@ -1774,7 +1774,7 @@ namespace App
             foreach (ToolStripMenuItem item in mnuLanguage.DropDownItems)
             {
                 string tagCulture = (item.Tag as string) ?? string.Empty;
-                item.Checked = tagCulture.ToString() == CultureInfo.CurrentUICulture.Name || tagCulture.ToString() == CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+                item.Checked = tagCulture == CultureInfo.CurrentUICulture.Name || tagCulture == CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
             }
         }
         #endregion

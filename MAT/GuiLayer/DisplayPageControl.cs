@@ -17,7 +17,7 @@ namespace MAT.GuiLayer
             InitializeComponent();
         }
 
-        public DisplayPageControl(DisplayPage displayPage) : base((DisplayPageBase)displayPage)
+        public DisplayPageControl(DisplayPage displayPage) : base(displayPage)
         {
             InitializeComponent();
         }

@@ -382,7 +382,7 @@ namespace MAT.GuiLayer
         System.Windows.Forms.DataObject data = new System.Windows.Forms.DataObject();
 
         Common.Framework.ClipboardData clipData = new Common.Framework.ClipboardData();
-        if ((e.Item as TreeNodeBaseClass).DoDrag(clipData, ref effect))
+        if (node.DoDrag(clipData, ref effect))
           data.SetData(clipData.GetType(), clipData);
 
         // allow to serach (eg Drag&drop an OPA into Google to search for the related formula

@@ -212,7 +212,7 @@ namespace MAT.GuiLayer
                 DataObject doBase = new DataObject();
                 ClipboardData clip = new ClipboardData();
 
-                if ((e.Item as TreeNodeBaseClass).DoDrag(clip, ref allowed))
+                if (theNode.DoDrag(clip, ref allowed))
                 {
                     doBase.SetData(clip.GetType(), clip);
 

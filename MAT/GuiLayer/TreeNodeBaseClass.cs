@@ -345,7 +345,7 @@ namespace MAT.GuiLayer
                 // item.
 
                 if (itemObject.CanPaste(t))
-                    clipboardData.Paste((IClipboardCommands)itemObject, index);
+                    clipboardData.Paste(itemObject, index);
             }
         }
         #endregion

@@ -39,7 +39,7 @@ namespace MAT.GuiLayer
         {
             foreach (PartialDataSetup partialDataSetup in mItem.PartialSetups)
             {
-                ((IClipboardCommands)partialDataSetup).Copy(data);
+                partialDataSetup.Copy(data);
             }
             allowedEffect = DragDropEffects.Copy;
             return true;

@@ -82,7 +82,7 @@ namespace MAT.GuiLayer
             {
                 if (deviceClass.FirmwareList.Count > 0)
                 {
-                    this.Nodes.Add(TreeNodeDeviceClass.CreateObject(deviceClass) as TreeNodeDeviceClass);
+                    this.Nodes.Add(TreeNodeDeviceClass.CreateObject(deviceClass));
                 }
             }
 

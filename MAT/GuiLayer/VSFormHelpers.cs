@@ -100,8 +100,7 @@ namespace MAT.GuiLayer
 
 		public static System.Drawing.Point GetGradPointLocation(System.Drawing.Rectangle containerBounds, eGradPointLocations gradpointLocation)
 		{
-			eGradPointLocations _eGradPointLocations = gradpointLocation;
-			switch (_eGradPointLocations)
+			switch (gradpointLocation)
 			{
 				case eGradPointLocations.TopLeft:
 					{
@@ -113,19 +112,19 @@ namespace MAT.GuiLayer
 					}
 				case eGradPointLocations.TopRight:
 					{
-						return new System.Drawing.Point(((int)containerBounds.Width) - 1, 0);
+						return new System.Drawing.Point(containerBounds.Width - 1, 0);
 					}
 				case eGradPointLocations.BottomLeft:
 					{
-						return new System.Drawing.Point(0, ((int)containerBounds.Height) - 1);
+						return new System.Drawing.Point(0, containerBounds.Height - 1);
 					}
 				case eGradPointLocations.BottomCenter:
 					{
-						return new System.Drawing.Point((containerBounds.Width - 1) / 2, ((int)containerBounds.Height) - 1);
+						return new System.Drawing.Point((containerBounds.Width - 1) / 2, containerBounds.Height - 1);
 					}
 				case eGradPointLocations.BottomRight:
 					{
-						return new System.Drawing.Point(((int)containerBounds.Width) - 1, ((int)containerBounds.Height) - 1);
+						return new System.Drawing.Point(containerBounds.Width - 1, containerBounds.Height - 1);
 					}
 				default:
 					{

@@ -41,7 +41,7 @@ namespace MAT.GuiLayer
     }
 
     public ValueGaugeVisualizer(MAT.Gauges.ValueGauge valueGauge)
-      : base((DataElementGauge) valueGauge)
+      : base(valueGauge)
     {
       this.InitializeComponent();
       this.BackColor = SystemColors.Control;
@@ -127,13 +127,13 @@ namespace MAT.GuiLayer
       format.FormatFlags = StringFormatFlags.NoWrap;
       format.Alignment = StringAlignment.Near;
       using (SolidBrush solidBrush = new SolidBrush(this.ChannelNameColor))
-        e.Graphics.DrawString(this.Unit, this.mUnitFont, solidBrush, (RectangleF) this.mUnitBounds, format);
+        e.Graphics.DrawString(this.Unit, this.mUnitFont, solidBrush, this.mUnitBounds, format);
       format.Dispose();
     }
 
     protected override void OnCalcLayout()
     {
-      if (!((DocumentItem) this.mGauge).Created || ((DocumentItem) this.mGauge).Destroying)
+      if (!this.mGauge.Created || this.mGauge.Destroying)
         return;
       base.OnCalcLayout();
       using (Graphics graphics = this.CreateGraphics())
