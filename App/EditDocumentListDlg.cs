@@ -116,8 +116,6 @@ namespace App
         /// </summary>
         private void formSaveBtn_Click(System.Object sender, System.EventArgs e)
         {
-            MainWindow app = (MainWindow)this.Owner;
-
             // save document list
             this.saveDropDownDocuments();
 

@@ -531,8 +531,7 @@ namespace App
                         }
 
                         #region Change language
-                        string lang = value;
-                        Culture.ChangeCulture(lang);
+                        Culture.ChangeCulture(value);
                         // Cleared right after the culture changes, so strings cached for the old
                         // language are not reused.
                         LocalizedStore.Clear();
@@ -1489,8 +1488,7 @@ namespace App
         {
             if (this.AskForSaveDocument())
             {
-                MAT.Document.Document doc = new MAT.Document.Document();
-                this.Document = doc;
+                this.Document = new MAT.Document.Document();
                 this.Document.CommandStack.ResetModified();
             }
         }

@@ -488,9 +488,7 @@ namespace MAT.GuiLayer
         // add F2 key-down handler to begin editing of selected node
         private void tvwOverview_KeyDown(object sender, KeyEventArgs e)
         {
-            Keys keyData = e.KeyCode;
-
-            switch (keyData)
+            switch (e.KeyCode)
             {
                 case Keys.F2:
                     if (tvwOverview.SelectedNode != null &&
@@ -646,11 +644,10 @@ namespace MAT.GuiLayer
         #region Display - DisplayFirmwareNode methods
         private void mnuDisplaysNewDisplay_Click(object sender, EventArgs e)
         {
-            TreeNode node = GetTreeNode(sender);
-            DisplayFirmware di = GetDataObject(sender) as DisplayFirmware;
+            DisplayFirmware displayFirmware = GetDataObject(sender) as DisplayFirmware;
             Display display = new Display();
             display.Name = "New Display";
-            di.Displays.Add(display);
+            displayFirmware.Displays.Add(display);
             DisplayCommands.Show(display);
         }
 
@@ -668,7 +665,6 @@ namespace MAT.GuiLayer
 
         private void mnuDisplayOpen_Click(object sender, EventArgs e)
         {
-            TreeNode node = GetTreeNode(sender);
             Display display = GetDataObject(sender) as Display;
             DisplayCommands.Show(display);
         }
