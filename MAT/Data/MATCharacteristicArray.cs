@@ -29,7 +29,7 @@ namespace MAT.Data
 			{
 				base.A2LCharacteristic = value;
 				int Address = mA2LCharacteristic.Address;
-				int Size = (int) mA2LCharacteristic.RecordLayout.FncValues.DataType & 0xF;
+				int Size = (int)(mA2LCharacteristic.RecordLayout.FncValues.DataType & eA2LDataType.SizeMask);
 				mMemoryPage = mDataProvider.GetMemoryPage(Address , Size * mA2LCharacteristic.Number);
 			}
 		}
@@ -80,7 +80,7 @@ namespace MAT.Data
 		{
 			get
 			{
-				return ((int) mA2LCharacteristic.RecordLayout.FncValues.DataType & 0xF) * Length;
+				return ((int)(mA2LCharacteristic.RecordLayout.FncValues.DataType & eA2LDataType.SizeMask)) * Length;
 			}
 		}
 
@@ -113,7 +113,7 @@ namespace MAT.Data
 			int first = -1;
 			bool valid = false;
 			int address = mA2LCharacteristic.Address;
-			int elementSize = (int) mA2LCharacteristic.RecordLayout.FncValues.DataType & 0xF;
+			int elementSize = (int)(mA2LCharacteristic.RecordLayout.FncValues.DataType & eA2LDataType.SizeMask);
 			for (int i = 0 ; i < Length ; i++) {
 				double raw = mDataSetupItem.Quantisation.ToRaw(this.GetValue(i));
 				bool changed = mMemoryPage.WriteRaw(mA2LCharacteristic.RecordLayout.FncValues.DataType, address, raw);
@@ -146,7 +146,7 @@ namespace MAT.Data
 				return;
 			}
 			int address = mA2LCharacteristic.Address;
-			int elementSize = (int) mA2LCharacteristic.RecordLayout.FncValues.DataType & 0xF;
+			int elementSize = (int)(mA2LCharacteristic.RecordLayout.FncValues.DataType & eA2LDataType.SizeMask);
 			mDataSetupItem.BeginChanges();
 			for (int i = 0 ; i < Length ; i++) {
 				double raw = mMemoryPage.ReadRaw(mA2LCharacteristic.RecordLayout.FncValues.DataType, address);
@@ -159,7 +159,7 @@ namespace MAT.Data
 		internal override bool ReadFromDevice()
 		{
 			int Address = mA2LCharacteristic.Address;
-			int Size = (int) mA2LCharacteristic.RecordLayout.FncValues.DataType & 0xF;
+			int Size = (int)(mA2LCharacteristic.RecordLayout.FncValues.DataType & eA2LDataType.SizeMask);
 			Size = Size * Length;
 			byte[] Data = mMemoryPage.GetData(Address , Size);
 			if (mDataProvider.Connection.Upload(Address, Data)) {
@@ -187,7 +187,7 @@ namespace MAT.Data
 		{
 			get
 			{
-				return (int) mA2LCharacteristic.RecordLayout.FncValues.DataType & 0xF;
+				return (int)(mA2LCharacteristic.RecordLayout.FncValues.DataType & eA2LDataType.SizeMask);
 			}
 		}
 

@@ -25,7 +25,7 @@ namespace MAT.Data
 			{
 				base.A2LCharacteristic = value;
 				int address = mA2LCharacteristic.Address;
-				int size = (int) mA2LCharacteristic.RecordLayout.FncValues.DataType & 0xF;
+				int size = (int)(mA2LCharacteristic.RecordLayout.FncValues.DataType & eA2LDataType.SizeMask);
 				mMemoryPage = mDataProvider.GetMemoryPage(address , size);
 			}
 		}

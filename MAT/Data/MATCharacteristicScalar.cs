@@ -39,7 +39,7 @@ namespace MAT.Data
 		{
 			get
 			{
-				return ((int) mA2LCharacteristic.RecordLayout.FncValues.DataType & 0xF);
+				return ((int)(mA2LCharacteristic.RecordLayout.FncValues.DataType & eA2LDataType.SizeMask));
 			}
 		}
 

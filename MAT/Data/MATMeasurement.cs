@@ -209,7 +209,7 @@ abstract public class MATMeasurement : MATDataElement, IMeasurementElement
 
          int ElementSize
          {
-            get { return (int)Array.mA2LMeasurement.DataType & 0xf; }
+            get { return (int)(Array.mA2LMeasurement.DataType & A2L.eA2LDataType.SizeMask); }
          }
 
          Comm.IMeasurementElement IMeasurementElementPart.MeasurementElement
@@ -256,7 +256,7 @@ abstract public class MATMeasurement : MATDataElement, IMeasurementElement
 
       public override int Size
       {
-         get { return ((int)mA2LMeasurement.DataType & 0xf) * mA2LMeasurement.ArraySize; }
+         get { return ((int)(mA2LMeasurement.DataType & A2L.eA2LDataType.SizeMask)) * mA2LMeasurement.ArraySize; }
       }
 
       #region ILabelArray Members
@@ -356,7 +356,7 @@ abstract public class MATMeasurement : MATDataElement, IMeasurementElement
 
       IMeasurementElementPart IMeasurementElement.GetMeasurementPart(int currOffset, int maxSize, int maxPaketSize)
       {
-         int elementSize = ((int)mA2LMeasurement.DataType & 0xf);
+         int elementSize = ((int)(mA2LMeasurement.DataType & A2L.eA2LDataType.SizeMask));
          int rest = elementSize * this.Length - currOffset;
          if (rest == 0)  
             return null;
@@ -391,7 +391,7 @@ abstract public class MATMeasurement : MATDataElement, IMeasurementElement
 
       int IRawDataGetArray.RawElementSize
       {
-         get { return ((int)mA2LMeasurement.DataType & 0xf); }
+         get { return ((int)(mA2LMeasurement.DataType & A2L.eA2LDataType.SizeMask)); }
       }
 
       void ILabelArray.SetValue(int index, double value)
@@ -450,7 +450,7 @@ abstract public class MATMeasurement : MATDataElement, IMeasurementElement
 
       public override int Size
       {
-         get { return (int)mA2LMeasurement.DataType & 0xf; }
+         get { return (int)(mA2LMeasurement.DataType & A2L.eA2LDataType.SizeMask); }
       }
 
       public override A2L.eA2LDataType DataType
@@ -474,7 +474,7 @@ abstract public class MATMeasurement : MATDataElement, IMeasurementElement
 
       byte IMeasurementElementPart.Size
       {
-         get => (byte)((int)this.mA2LMeasurement.DataType & 0xf);
+         get => (byte)((int)(this.mA2LMeasurement.DataType & A2L.eA2LDataType.SizeMask));
       }
 
       void IMeasurementElementPart.PutData(byte[] data, int index, int length)

@@ -91,7 +91,7 @@ namespace MAT.Document
         public override bool AssignFrom(byte[] data, int index)
         {
             eA2LDataType eType = A2LCharacteristic.RecordLayout.FncValues.DataType;
-            int size = (int)eType & 0x0F;
+            int size = (int)(eType & eA2LDataType.SizeMask);
 
             BeginChanges();
             for (int i = 0; i < this.Length; i++)
@@ -991,7 +991,7 @@ namespace MAT.Document
             if (!mIgnoreLimits && this.A2LCharacteristic != null && value != this.A2LCharacteristic.LowerLimit &&
                 this.A2LCharacteristic.LowerLimit == this.A2LCharacteristic.UpperLimit &&
                 this.DataSetup.Firmware.GetFirmwareCodePage(this.A2LCharacteristic.Address,
-                (int)A2LCharacteristic.RecordLayout.FncValues.DataType & 0x0F) == null)
+                (int)(A2LCharacteristic.RecordLayout.FncValues.DataType & eA2LDataType.SizeMask)) == null)
             {
                 value = this.A2LCharacteristic.LowerLimit;
             }
@@ -1020,7 +1020,7 @@ namespace MAT.Document
                 if (!mIgnoreLimits && mValue != this.A2LCharacteristic.LowerLimit &&
                     this.A2LCharacteristic.LowerLimit == this.A2LCharacteristic.UpperLimit &&
                     this.DataSetup.Firmware.GetFirmwareCodePage(this.A2LCharacteristic.Address,
-                    (int)A2LCharacteristic.RecordLayout.FncValues.DataType & 0x0F) == null)
+                    (int)(A2LCharacteristic.RecordLayout.FncValues.DataType & eA2LDataType.SizeMask)) == null)
                 {
                     InternalSetValue(this.A2LCharacteristic.LowerLimit);
                 }

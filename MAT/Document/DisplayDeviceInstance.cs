@@ -854,7 +854,7 @@ namespace MAT.Document
             byte[] writeData = stream.GetBuffer();
             int writeSize = (int)stream.Length;
             
-            if (a2lLabel.Number * (((int)a2lLabel.RecordLayout.FncValues.DataType) & 0xf)  < writeSize)
+            if (a2lLabel.Number * ((int)(a2lLabel.RecordLayout.FncValues.DataType & eA2LDataType.SizeMask))  < writeSize)
             {
                 LogEntry.Create(LogEntry.eLogKind.Error, 0, global::App.Properties.Resources.strDisplayConfiguration, string.Format("Display label is too small to hold configuration data: {0}", labelName));
                 return;
