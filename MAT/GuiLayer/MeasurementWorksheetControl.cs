@@ -271,23 +271,11 @@ namespace MAT.GuiLayer
 			return null;
 		}
 
-		private bool ContainsEntry(object entry)
-		{
-			foreach (MAT.Document.RecordingEntry item in this.Setup.RecordingEntries)
-			{
-				if (object.ReferenceEquals(item, entry))
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
 		private void RemoveOrphanRows(DataGridView dgw)
 		{
 			for (int index = dgw.Rows.Count - 1; index >= 0; index--)
 			{
-				if (!ContainsEntry(dgw.Rows[index].Tag))
+				if (!this.Setup.RecordingEntries.Contains(dgw.Rows[index].Tag as MAT.Document.IRecordingEntry))
 				{
 					dgw.Rows.RemoveAt(index);
 				}
