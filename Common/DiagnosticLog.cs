@@ -43,10 +43,7 @@ namespace Common
 		public static void LogLine(string message, Exception ex)
 		{
 			Lock(null);
-			lock (m_SyncObject)
-			{
-				LogLine(string.Format("{0} {1}", message, ex.Message), "  ");
-			}
+			LogLine(string.Format("{0} {1}", message, ex.Message), "  ");
 			Unlock(null);
 		}
 		
@@ -55,10 +52,14 @@ namespace Common
 		{
 			if (string.IsNullOrEmpty(message) == false)
 			{
-				// Columns: timestamp, thread ID padded to five characters, indentation, direction
-				// marker, then the message.
-				m_TextWriter.WriteLine(string.Format("{0:dd.MM.yyyy HH:mm:ss.ffff} {1,5} {2} {4,2} {3}", DateTime.Now, Thread.CurrentThread.ManagedThreadId, new string(' ', 2*m_LogFileLocks), message, direction));
-				m_TextWriter.Flush();
+				// The writer is shared by all threads; Lock calls this while it holds the monitor already.
+				lock (m_SyncObject)
+				{
+					// Columns: timestamp, thread ID padded to five characters, indentation, direction
+					// marker, then the message.
+					m_TextWriter.WriteLine(string.Format("{0:dd.MM.yyyy HH:mm:ss.ffff} {1,5} {2} {4,2} {3}", DateTime.Now, Thread.CurrentThread.ManagedThreadId, new string(' ', 2*m_LogFileLocks), message, direction));
+					m_TextWriter.Flush();
+				}
 			}
 		}
 		
@@ -164,10 +165,7 @@ namespace Common
 		/// </summary>
 		public void Log(string message)
 		{
-			lock (m_SyncObject)
-			{
-				LogLine(string.Format("{0} {1}", m_Message, message), "  ");
-			}
+			LogLine(string.Format("{0} {1}", m_Message, message), "  ");
 		}
 		#endregion
 	
