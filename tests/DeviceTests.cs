@@ -38,6 +38,26 @@ namespace MAT.Tests
         }
 
         [Fact]
+        public void UnitOfAnotherModelIsNotAttached()
+        {
+            // a unit with another EPK, and an identification label that the A2L lacks, which fails as
+            // an unreadable one does
+            string image = Path.Combine(Path.GetTempPath(), "mat-ecu-" + Guid.NewGuid().ToString("N") + ".hex");
+            File.WriteAllText(image, File.ReadAllText(TestData.Path("unit.hex")).Replace("2D3100000000000045", "2D3200000000000044"));
+            string a2l = Path.Combine(Path.GetTempPath(), "mat-a2l-" + Guid.NewGuid().ToString("N") + ".a2l");
+            File.WriteAllText(a2l, File.ReadAllText(TestData.Path("ecu.a2l")).Replace("\"Ident_ControlUnit\"", "\"Ident_ControlUnit, Ident_Missing\""));
+            foreach (string unitA2l in new[] { null, a2l })
+            {
+                TestRepository.Make(new[] { "FW1" }, unitA2l == null ? null : (Action<ICSharpCode.SharpZipLib.Zip.ZipFile>)(zip => zip.Add(unitA2l, "ecu.a2l")));
+                Project project = Ui.NewDocument();
+                TestRepository.AddToProject(project);
+                DeviceHelpers.Plug(unitA2l == null ? image : "unit.hex");
+                System.Threading.Thread.Sleep(4500);
+                Assert.Empty(Ui.Run(() => project.DeviceInstances.ToArray()));
+            }
+        }
+
+        [Fact]
         public void UnitPluggedBeforeTheProjectOpensIsAttachedAsItOpens()
         {
             MATDataProvider provider = DeviceHelpers.Attach("unit.hex");

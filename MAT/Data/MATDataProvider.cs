@@ -143,12 +143,16 @@ namespace MAT.Data
             RemoveAllDataElements();
             mMemoryPages = null;
             Connection = null;
-            mDeviceInstance.DataProvider = null;
-            mDeviceInstance.PropertyChanged -= mDeviceInstance_PropertyChanged;
-            mDeviceInstance.DisposeVisualizer -= mDeviceInstance_DisposeVisualizer;
-            mDataSetup.ValueChanged -= mDataSetup_ValueChanged;
-            mFirmware.UserDefinedLabels.ItemAdded -= UserDefinedLabels_Changed;
-            mFirmware.UserDefinedLabels.ItemRemoved -= UserDefinedLabels_Changed;
+            // A provider used only for Test was never opened on a device instance
+            if (mDeviceInstance != null)
+            {
+                mDeviceInstance.DataProvider = null;
+                mDeviceInstance.PropertyChanged -= mDeviceInstance_PropertyChanged;
+                mDeviceInstance.DisposeVisualizer -= mDeviceInstance_DisposeVisualizer;
+                mDataSetup.ValueChanged -= mDataSetup_ValueChanged;
+                mFirmware.UserDefinedLabels.ItemAdded -= UserDefinedLabels_Changed;
+                mFirmware.UserDefinedLabels.ItemRemoved -= UserDefinedLabels_Changed;
+            }
             // Notify listeners
             if (Closed != null)
             {
@@ -197,7 +201,8 @@ namespace MAT.Data
                     break;
                 case SmartListAction.Remove: 
                     IDataElement dataElement = mDataElements[label.Name];
-                    if (dataElement.UserDefinedLabel == label)
+                    // A label of a kind that made no element has none to remove
+                    if (dataElement != null && dataElement.UserDefinedLabel == label)
                     {
                         mDataElements.Remove(dataElement);
                         (dataElement as MATDataElement).Dispose();
@@ -375,7 +380,18 @@ namespace MAT.Data
                 }
             }
             catch
-            { }
+            {
+                // A label without its element, or a read that throws, fails as a failed read does
+                if (characteristic != null)
+                {
+                    characteristic.DataSetupItem.IgnoreLimits = false;
+                }
+                if (compatibleFirmware != null)
+                {
+                    compatibleFirmware.Clear();
+                }
+                bFailed = true;
+            }
             finally
             {
                 // Also when a label fails: otherwise the handler stays and throws on every change
@@ -447,8 +463,8 @@ namespace MAT.Data
                         arrChar = Encoding.ASCII.GetBytes(s);
                     }
                     byte[] BuffBytes = new byte[arrChar.Length];
-                    //Read EPK
-                    if (mConnection.Upload(mA2LModule.ModPar.AddrEPK, BuffBytes) == false)
+                    //Read EPK: a unit that holds another EPK is another model
+                    if (mConnection.Upload(mA2LModule.ModPar.AddrEPK, BuffBytes) == false || !Helpers.Equals<byte>(BuffBytes, arrChar))
                     {
                         return false;
                     }
