@@ -204,6 +204,8 @@ namespace MAT.Tests
 
                     display.EcuA2lFilename = TestData.Path("ecu.a2l");
                     Assert.IsType<DisplayECUDataElement>(display.DataElements["EngineSpeed"]);
+                    // a source that the label has not is no element, not the next one of that source
+                    Assert.Null(display.DataElements["ECU\\Gdu_Counter"]);
 
                     device.DataProvider.Online = true;
                 });

@@ -621,7 +621,13 @@ namespace MAT.Document
             int n = base.IndexOf(label);
             if (n >= 0)
             {
-                for (; n < Count; n++)
+                // The search finds any element of that label: the sources are tried from its first
+                // element to its last
+                while (n > 0 && this[n - 1].Name == label)
+                {
+                    n--;
+                }
+                for (; n < Count && this[n].Name == label; n++)
                 {
                     MAT.Document.DisplayDataElement de = this[n] as MAT.Document.DisplayDataElement;
                     if (String.IsNullOrEmpty(source))
