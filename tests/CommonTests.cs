@@ -11,6 +11,7 @@ namespace MAT.Tests
         [Theory]
         [InlineData(ePredefinedFormatter.F2, 3.14159, "3.14", 3.14)]
         [InlineData(ePredefinedFormatter.Hex, 255.7, "FFh", 255)]
+        [InlineData(ePredefinedFormatter.Hex, -1, "FFFFFFFFFFFFFFFFh", -1)]
         [InlineData(ePredefinedFormatter.FalseTrue, 7, "True", 1)]
         [InlineData(ePredefinedFormatter.OffOn, 0, "Off", 0)]
         [InlineData(ePredefinedFormatter.Timehhmmss, 90061, "25:01:01", 90061)]

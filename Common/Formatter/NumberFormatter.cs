@@ -199,11 +199,12 @@ namespace Common.Formatter
 		{
 			if (mRadix == 10 || mRadix == 16)
 			{
-				// A trailing 'h' is read as hex in either radix, so 'FFh' gives 255. The text must
+				// A trailing 'h' is read as hex in either radix, so 'FFh' gives 255, and 64-bit two's
+				// complement as ToString writes it, so 'FFFFFFFFFFFFFFFFh' gives -1. The text must
 				// not be empty, because its last character is read first.
 				if (text[text.Length - 1] == 'h')
 				{
-					return ulong.Parse(text.Substring(0, text.Length - 1), NumberStyles.HexNumber);
+					return long.Parse(text.Substring(0, text.Length - 1), NumberStyles.HexNumber);
 				}
 
 				return double.Parse(text);
