@@ -51,8 +51,8 @@ namespace Common.Controls
 				}
 
 				// The region holds the grips only while both frame and grips are shown, so it is
-				// rebuilt here from the current window bounds.
-				UpdateClippingRegion(this.Bounds);
+				// rebuilt here from the current window bounds, in owner client coordinates.
+				UpdateClippingRegion(mOwnerControl.RectangleToClient(this.Bounds));
 			}
 		}
 
@@ -144,7 +144,7 @@ namespace Common.Controls
 					if (value != null) mSelectedItemsBounds = (Rectangle[])value.Clone();
 					else mSelectedItemsBounds = null;
 
-					UpdateClippingRegion(this.Bounds);
+					UpdateClippingRegion(mOwnerControl.RectangleToClient(this.Bounds));
 				}
 			}
 		}
@@ -253,7 +253,7 @@ namespace Common.Controls
 		void LayoutFrame(bool updateClipRegion)
 		{
 			// The window stays hidden while grips and bounds change, and is shown again at the end
-			// only if the parent is enabled. While a grip is pressed it stays shown: hiding it would
+			// only if the parent, found by the first SelectionBounds, is enabled. While a grip is pressed it stays shown: hiding it would
 			// end the drag (Mono releases the mouse of a hidden window).
 			if (mDragBoxFromMouseDown.IsEmpty)
 				this.Visible = false;
@@ -312,7 +312,7 @@ namespace Common.Controls
 				this.Bounds = bounds;
 			}
 
-			if (mSelectionFrameParent.Enabled)
+			if (mSelectionFrameParent != null && mSelectionFrameParent.Enabled)
 			{
 				this.Visible = true;
 			}
