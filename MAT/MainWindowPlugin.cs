@@ -999,6 +999,11 @@ namespace MAT
         private void LoadDefaultWorksheets(FirmwareInformation firmwareInformation)
         {
             Workbook workbook = this.CurrentDomain as Workbook;
+            // Without a workbook as the domain, as while a document is switched, there is none to load into
+            if (workbook == null)
+            {
+                return;
+            }
 
             List<KeyValuePair<WeakReference, FirmwareInformation>> cleanupList = new List<KeyValuePair<WeakReference, FirmwareInformation>>();
             bool documentAlreadyLoaded = false;

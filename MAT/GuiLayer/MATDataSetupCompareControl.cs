@@ -1058,8 +1058,8 @@ namespace MAT.GuiLayer
             }
 
 
-            if (e.ColumnIndex == colSourceValue.Index && compareItem.WorkingSourceItem == null ||
-                compareItem.SourceIsReadOnly)
+            if (e.ColumnIndex == colSourceValue.Index && (compareItem.WorkingSourceItem == null ||
+                compareItem.SourceIsReadOnly))
             {
                 if (!(compareItem is CompareItemTableItem))
                 {

@@ -35,6 +35,8 @@ namespace MAT.GuiLayer
             this.tvwProject.ShowRootLines = false;
             this.tvwProject.Size = new System.Drawing.Size(329, 129);
             this.tvwProject.TabIndex = 3;
+            this.tvwProject.BeforeCollapse += new System.Windows.Forms.TreeViewCancelEventHandler(this.tvwProject_BeforeCollapse);
+            this.tvwProject.BeforeSelect += new System.Windows.Forms.TreeViewCancelEventHandler(this.tvwProject_BeforeSelect);
             // 
             // panBottom
             // 

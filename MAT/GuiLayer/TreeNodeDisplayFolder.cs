@@ -59,16 +59,16 @@ namespace MAT.GuiLayer
             }
         }
         /// <summary>
-        /// Adds setups to the drag data object
+        /// Adds displays to the drag data object
         /// </summary>
         /// <param name="data">drag data object</param>
         /// <param name="allowedEffect">DragDropEffect</param>
         /// <returns>true - drag operation is possible</returns>
         public override bool DoDrag(ClipboardData data, ref DragDropEffects allowedEffect)
         {
-            foreach (FullDataSetup fullDataSetup in mItem.FullSetups)
+            foreach (Display display in ((DisplayFirmware)mItem).Displays)
             {
-                fullDataSetup.Copy(data);
+                display.Copy(data);
             }
             allowedEffect = DragDropEffects.Copy;
             return true;

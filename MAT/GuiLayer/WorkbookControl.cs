@@ -299,7 +299,8 @@ namespace MAT.GuiLayer
             }
 
             Control oldSelectedSheet = mSelectedSheet;
-            mSelectedSheet = (Control)e.SelectedTab.Tag;
+            // Removing the last tab leaves no tab selected
+            mSelectedSheet = e.SelectedTab == null ? null : (Control)e.SelectedTab.Tag;
 
             if (mSelectedSheet != null)
             {
