@@ -253,8 +253,9 @@ namespace Common.Controls
 		void LayoutFrame(bool updateClipRegion)
 		{
 			// The window stays hidden while grips and bounds change, and is shown again at the end
-			// only if the parent, found by the first SelectionBounds, is enabled. While a grip is pressed it stays shown: hiding it would
-			// end the drag (Mono releases the mouse of a hidden window).
+			// only if the parent, found by the first SelectionBounds, is enabled. While a grip is
+			// pressed it stays shown: hiding it would end the drag (Mono releases the mouse of a
+			// hidden window).
 			if (mDragBoxFromMouseDown.IsEmpty)
 				this.Visible = false;
 

@@ -7,7 +7,6 @@ namespace Common.Framework.Serialisation
     using System.Collections;
     using System.Collections.Generic;
     using System.ComponentModel;
-    using System.Linq;
     using System.Reflection;
 
     using Common.Framework;
@@ -34,11 +33,6 @@ namespace Common.Framework.Serialisation
 
         [ThreadStatic]
         static AppXmlReader mCurrentReader;
-
-        /// <summary>
-        /// Serializers built so far, keyed by the type and the known types, as the writer keeps them.
-        /// </summary>
-        private static readonly Dictionary<string, XmlSerializer> mSerializerCache = new Dictionary<string, XmlSerializer>();
 
         Stack                              mParents = new Stack();
         Dictionary<string, object>         mObjectsMap = new Dictionary<string, object>();
@@ -68,17 +62,7 @@ namespace Common.Framework.Serialisation
                 mParents.Push(parent);
                 try
                 {
-                    XmlSerializer xmlSerializer;
-                    string cacheKey = type.AssemblyQualifiedName + "|" +
-                        string.Join("|", extraTypes.Select(t => t.AssemblyQualifiedName).ToArray());
-                    lock (mSerializerCache)
-                    {
-                        if (!mSerializerCache.TryGetValue(cacheKey, out xmlSerializer))
-                        {
-                            xmlSerializer = new XmlSerializer(type, extraTypes.ToArray());
-                            mSerializerCache.Add(cacheKey, xmlSerializer);
-                        }
-                    }
+                    XmlSerializer xmlSerializer = AppXmlWriter.GetSerializer(type, extraTypes);
                     returnValue = xmlSerializer.Deserialize(this);
                 }
                 finally

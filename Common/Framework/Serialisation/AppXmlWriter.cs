@@ -78,6 +78,26 @@ namespace Common.Framework.Serialisation
         private static readonly Dictionary<string, XmlSerializer> mSerializerCache = new Dictionary<string, XmlSerializer>();
 
         /// <summary>
+        /// The serializer for the type and the known types, built once; the reader takes its
+        /// serializers here too.
+        /// </summary>
+        internal static XmlSerializer GetSerializer(Type type, List<Type> knownTypes)
+        {
+            string cacheKey = type.AssemblyQualifiedName + "|" +
+                string.Join("|", knownTypes.Select(t => t.AssemblyQualifiedName).ToArray());
+            lock (mSerializerCache)
+            {
+                XmlSerializer serializer;
+                if (!mSerializerCache.TryGetValue(cacheKey, out serializer))
+                {
+                    serializer = new XmlSerializer(type, knownTypes.ToArray());
+                    mSerializerCache.Add(cacheKey, serializer);
+                }
+                return serializer;
+            }
+        }
+
+        /// <summary>
         /// The actual Serialisation method...
         /// </summary>
         /// <param name="item"></param>
@@ -96,16 +116,7 @@ namespace Common.Framework.Serialisation
                 mCurrentWriter = this;
 
                 // create the serializer...
-                string cacheKey = item.GetType().AssemblyQualifiedName + "|" +
-                    string.Join("|", knownTypes.Select(t => t.AssemblyQualifiedName).ToArray());
-                lock (mSerializerCache)
-                {
-                    if (!mSerializerCache.TryGetValue(cacheKey, out mSerializer))
-                    {
-                        mSerializer = new XmlSerializer(item.GetType(), knownTypes.ToArray());
-                        mSerializerCache.Add(cacheKey, mSerializer);
-                    }
-                }
+                mSerializer = GetSerializer(item.GetType(), knownTypes);
 
                 mSerializer.Serialize(this, item);
             }
